@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace CalsaVel.Vegas.DetailedRender
+{
+    public partial class DetailedRender : UserControl
+    {
+    }
+}

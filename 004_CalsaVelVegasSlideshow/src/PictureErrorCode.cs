@@ -1,0 +1,13 @@
+using System.Security;
+
+namespace CalsaVel.Vegas.Slideshow
+{
+	internal enum PictureErrorCode
+	{
+		/// <summary>
+		/// Separates a missing file from an existing file that could not be read.
+		/// </summary>
+		FileNotFound,
+		CouldNotRead
+	}
+}

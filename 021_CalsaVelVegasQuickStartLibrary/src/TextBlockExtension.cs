@@ -1,0 +1,28 @@
+using System.Reflection;
+using System.Windows.Controls;
+using System.Linq;
+
+namespace CalsaVel.Vegas.QuickStartLibrary
+{
+	public static class TextBlockExtension
+    {
+        /// <summary>
+        /// Reads TextBlock's non-public LineCount through reflection; if the property is not found,
+        /// v is null and GetValue throws.
+        /// </summary>
+        public static int GetLineCount(this TextBlock tb)
+        {
+            var v = GetPrivatePropertyInfo(typeof(TextBlock), "LineCount");
+            int i = (int)v.GetValue(tb);
+            return i;
+        }
+
+        private static PropertyInfo GetPrivatePropertyInfo(System.Type type, string propertyName)
+        {
+            // Scans the non-public instance properties each call; nothing is cached.
+            PropertyInfo[] propertiesInfo = type.GetProperties(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty);
+            return propertiesInfo
+              .FirstOrDefault(propInfo => propInfo.Name == propertyName);
+        }
+    }
+}

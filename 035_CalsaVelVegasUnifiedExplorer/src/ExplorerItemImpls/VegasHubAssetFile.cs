@@ -1,0 +1,121 @@
+using Belrinor.Hub.Sdk.SdkInterface;
+using CalsaVel.RaldaVo.MediaInfo;
+using System;
+
+namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
+{
+    /// <summary>
+    /// A file inside a Hub collection. It cannot be renamed or deleted, and it has no children.
+    /// </summary>
+    public class VegasHubAssetFile : IExplorerItemImpl
+    {
+        private MxAssetFile m_assetFile;
+
+        public VegasHubAssetFile(MxAssetFile assetFile)
+        {
+            m_assetFile = assetFile;
+        }
+
+        string IExplorerItemImpl.PathPartName
+        {
+            get => m_assetFile.FileName;
+        }
+
+        string IExplorerItemImpl.DisplayName
+        {
+            get => m_assetFile.FileName;
+        }
+
+        ExplorerUserControl.FileType IExplorerItemImpl.FileType
+        {
+            get => ExplorerUserControl.FileType.File;
+        }
+
+        string IExplorerItemImpl.TypeName
+        {
+            get => "File";
+        }
+
+        bool IExplorerItemImpl.IsRenamable
+        {
+            get => false;
+        }
+
+        bool IExplorerItemImpl.IsDeletable
+        {
+            get => false;
+        }
+
+        DateTime IExplorerItemImpl.Date
+        {
+            // Always returns the current time, because no stored date is available for an asset.
+            get => DateTime.Now;
+        }
+
+        long IExplorerItemImpl.FileSize
+        {
+            // -1 marks the size as unknown.
+            get => -1;
+        }
+
+        string IExplorerItemImpl.FileFormat
+        {
+            get => "File";
+        }
+
+        string IExplorerItemImpl.Location
+        {
+            // Favorites and Explorer commands use this path as the item's location.
+            get => m_assetFile.FilePath;
+        }
+
+        MediaInfo IExplorerItemImpl.RequestMediaInfo()
+        {
+            return null;
+        }
+
+        IExplorerItemIcon IExplorerItemImpl.ItemIcon
+        {
+            get => VegasHubIcons.Instance.AssetFile;
+        }
+
+        bool IExplorerItemImpl.IsFavorite
+        {
+            get => false;
+        }
+
+        /// <summary>
+        /// Calls into the SDK despite IsRenamable being false; the Rename menu entry stays disabled
+        /// for these items.
+        /// </summary>
+        void IExplorerItemImpl.Rename(string value)
+        {
+            m_assetFile.Rename(value, true);
+        }
+
+        void IExplorerItemImpl.Populate(ExplorerItem item, Action<ExplorerItem> append)
+        {
+        }
+
+        /// <summary>
+        /// Has no children, so no enumeration is queued and onFinished is never called.
+        /// </summary>
+        void IExplorerItemImpl.EnqueueEnumeration(Action onFinished)
+        {
+        }
+
+        void IExplorerItemImpl.Refresh()
+        {
+        }
+
+        bool IExplorerItemImpl.Represents(object item)
+        {
+            return false;
+        }
+
+        object IExplorerItemImpl.RawData
+        {
+            get => null;
+        }
+    }
+}
