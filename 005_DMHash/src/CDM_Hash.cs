@@ -158,7 +158,7 @@ namespace DM_Hash
                     access = FileAccess.Write;
                     break;
                 default:
-                    m_DMError = DM_ERROR.INVALID_MODE;
+                    m_DMError = DM_ERROR.INVALID_ACCMODE;
                     return -1;
             }
             // reset
@@ -179,9 +179,9 @@ namespace DM_Hash
             // open the file
             try{
                 m_file = new FileStream(filename, mode, access,FileShare.None,DM_MAX_IOSIZE);
-                // A length set by SetLength is applied to every later open, for read as well as
-                // write, until it is set back to 0 or less.
-                if(m_length > 0) m_file.SetLength(m_length);
+                // A length set by SetLength is applied to every later open for write, until it is
+                // set back to 0 or less.
+                if(m_length > 0 && access == FileAccess.Write) m_file.SetLength(m_length);
             }catch(Exception e){
                 // The constructor either returns a stream or throws; m_file here can still hold
                 // the stream of an earlier session.
@@ -380,6 +380,9 @@ namespace DM_Hash
             case DM_ERROR.INVALID_MODE:
                 str = "The process mode of unknown DM DLL was specified.";
                 break;
+            case DM_ERROR.DIGEST_PARAM:
+                str = "The digest file and the digest buffer are not specified.";
+                break;
             case DM_ERROR.DM_INVALID_DIGESTFILE:
                 str = "The digest file is invalid.";
                 break;
@@ -412,6 +415,9 @@ namespace DM_Hash
                 break;
             case DM_ERROR.SYSTEM_STATFAILD:
                 str = "It failed in the new FileInfo().";
+                break;
+            case DM_ERROR.SYSTEM_ARRAY:
+                str = "It failed in the copy to the digest buffer.";
                 break;
             default:
                 str = "UNKNOWN";

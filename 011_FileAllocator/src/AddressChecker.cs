@@ -155,7 +155,7 @@ namespace FileAllocator
 					if(extentSize != fileSize)
 					{	//ファイルサイズと合計値を比較し違う場合はNG
 						m_errMsg = string.Format("Extent Size is not corresponding to the File Size. AllExtentSize={0} FileSize={1} Path={2}",
-							extentSize , allocFile.FileSize , allocFile.FilePath);
+							extentSize , fileSize , allocFile.FilePath);
 						return false;
 					}
 				}

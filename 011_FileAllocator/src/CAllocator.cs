@@ -267,11 +267,10 @@ namespace FileAllocator
                 }
                 CExtent pLastExtent = pFile.GetExtent(pFile.NumOfExtents - 1);
                 CExtent pFirstExtentNext = pNextFile.GetExtent(0);
-                // An empty next file ends the whole check with success, skipping every file after
-                // this one as well.
+                // An empty next file has no jump to check.
                 if (pFirstExtentNext == null)
                 {
-                  return true;
+                  continue;
                 }
                 ulong jumpDist = 0;
                 // Distance is the gap in sectors between the end of the last extent and the start
@@ -1315,8 +1314,10 @@ private bool CheckSeamlessConnection( ulong nExtSsSize,  ulong nExtSizeSsFrom,  
         CAllocationFile pSsifFile = pGrp.GetFile(i);
         if (pSsifFile.IsSSIFFile == true)
         {
-          // A failed SSIF allocation here is ignored.
-          AllocateStereoScopic(pSsifFile, ref nLBN, ref byLayer);
+          if (AllocateStereoScopic(pSsifFile, ref nLBN, ref byLayer) == false)
+          {
+            return false;
+          }
         }
       }
 

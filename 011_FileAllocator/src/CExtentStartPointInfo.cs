@@ -95,7 +95,7 @@ namespace FileAllocator
 				return false;
 			}
 
-			String path = m_strimfFolder + "\\" + FILE_EXT_START_POINT;
+			String path = System.IO.Path.Combine(m_strimfFolder, FILE_EXT_START_POINT);
 			FileStream fs = null;
 			BinaryWriter writer = null;
 

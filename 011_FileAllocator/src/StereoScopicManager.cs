@@ -2157,7 +2157,7 @@ ulong 	GetMinSizeExt2ByC3(ulong nExt1iSize, ulong nExt2iBitRate)
 			string strFileName = m_pSsifFile.m_pFile.FileName.Substring(0, nDotPos) 
 								+ m_pSsifFile.m_pFile.FileName.Substring(nDotPos + 1);
 			strFileName += ".log";
-			string strPathName = m_pAlloc.FsIntermediateFolder + @"\" + strFileName;
+			string strPathName = System.IO.Path.Combine(m_pAlloc.FsIntermediateFolder, strFileName);
 
 			// Overwrites any earlier log and writes in Shift_JIS.
 			m_pLogWriter = new StreamWriter(strPathName, false, System.Text.Encoding.GetEncoding("shift_jis"));

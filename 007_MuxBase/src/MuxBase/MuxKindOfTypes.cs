@@ -46,7 +46,19 @@ namespace MuxBase
     public enum MuxDriveType
     {
         MUX_BD9 = 0x01,
-        MUX_BD25_50 = 0x02
+        MUX_BD25_50 = 0x02,
+        HD_DVD = 0x03,
+        // names the other components use for the types above
+        eDvd = MUX_BD9,
+        DRIVE_TYPE_BD_ROM = MUX_BD9,
+        DT_6X = MUX_BD9,
+        ODMuxTypeRecorder = MUX_BD9,
+        eBd = MUX_BD25_50,
+        HD = MUX_BD25_50,
+        DT_1X = MUX_BD25_50,
+        ODMuxTypeBD25 = MUX_BD25_50,
+        DRIVE_BD = MUX_BD25_50,
+        BDR_SEQ_SRM = MUX_BD25_50
     }
 
     /// <summary>
@@ -88,7 +100,9 @@ namespace MuxBase
         /// </summary>
         DEFAULT = 0,                   // default
         VALID = 1,                  // valid
-        INVALID = 2                 // invalid
+        INVALID = 2,                // invalid
+        FLAG_SET = VALID,
+        FLAG_RESET = INVALID
     }
 
 
@@ -99,6 +113,7 @@ namespace MuxBase
     {
         Base = 0,
         Dependent = 1,
+        FULL_EXTENT = 2,
     }
 
     /// <summary>

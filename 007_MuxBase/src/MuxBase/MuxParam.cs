@@ -219,7 +219,7 @@ namespace MuxBase
                                 {
                                     // Reset per dependent subpath so its connections are not
                                     // chained to the main path's last item.
-                                    prevClipFilename = null;
+                                    prevClipFilename = "";
                                     for (int j = 0; j < mi[i].Extension.data_block[ext1].SubPathEntriesExtension.SubPath_extension[ext].SubPath.SubPlayItem.Count; j++)
                                     {
                                         // sync_PlayItem_id must index an existing PlayItem; with 3
@@ -561,11 +561,12 @@ namespace MuxBase
                     {
                         break;/*該当あり*/
                     }
-                    else if (hoge < 0)
+                    else if (hoge > 0)
                     {
                         ClipInfo.MultiAngle.FileName.Insert(
-                             j
+                             i
                              , ma.AngleClipInfoFileNames[j]);
+                        break;
                     }
                     else if (i + 1 == ClipInfo.MultiAngle.FileName.Count)//最後まで来た
                     {
@@ -628,11 +629,12 @@ namespace MuxBase
                     {
                         break;/*該当あり*/
                     }
-                    else if (hoge < 0)
+                    else if (hoge > 0)
                     {
                         ClipInfo.MultiAngle.FileName.Insert(
-                             j
+                             i
                              , mc.subClip_entry[j].Clip_Information_file_name);
+                        break;
                     }
                     else if (i + 1 == ClipInfo.MultiAngle.FileName.Count)//最後まで来た
                     {
@@ -683,7 +685,7 @@ namespace MuxBase
                         }
                         else if (ClipInfo.Mark[j] > mi.PlayListMark[i].mark_time_stamp)
                         {
-                            ClipInfo.Mark.Add(mi.PlayListMark[i].mark_time_stamp);
+                            ClipInfo.Mark.Insert(j, mi.PlayListMark[i].mark_time_stamp);
                             break;
                         }
                         else if (j + 1 >= ClipInfo.Mark.Count)//最後まで来た
@@ -737,7 +739,7 @@ namespace MuxBase
                 }
                 else if (hoge > 0)
                 {
-                    ClipInfo1.PairClip.Add(ClipInfo2);
+                    ClipInfo1.PairClip.Insert(i, ClipInfo2);
                     break;
                 }
                 else if (i + 1 >= ClipInfo1.PairClip.Count)

@@ -130,7 +130,7 @@ namespace MuxBase
                 System.Xml.XmlReaderSettings xmlSettings = new System.Xml.XmlReaderSettings();
                 xmlSettings.DtdProcessing = System.Xml.DtdProcessing.Prohibit;
                 xmlSettings.XmlResolver = null;
-                using (System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(dir + @"\" + "StatusCodeTable.xml", xmlSettings))
+                using (System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(System.IO.Path.Combine(dir, "StatusCodeTable.xml"), xmlSettings))
                 {
                     muxStatusCodeList.ReadXml(xmlReader);
                 }

@@ -806,6 +806,7 @@ namespace UdfCore {
             
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public uint file_id {
+                get { return ((uint)(this[this.tableSSIF_file.file_idColumn])); }
                 set {
                     // A uint file id. Other tables also carry a file_id column, and no check here
                     // links them.
@@ -896,6 +897,7 @@ namespace UdfCore {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public uint file_id {
+                get { return ((uint)(this[this.tableBase_file.file_idColumn])); }
                 set {
                     this[this.tableBase_file.file_idColumn] = value;
                 }
@@ -950,6 +952,7 @@ namespace UdfCore {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public uint file_id {
+                get { return ((uint)(this[this.tableDependent_file.file_idColumn])); }
                 set {
                     this[this.tableDependent_file.file_idColumn] = value;
                 }

@@ -91,5 +91,41 @@ namespace udf_core
             m_SystemStreamDirectoryICB.SetImplementationUse(pUseBuf, (uint)(pUseBuf.Length));
             return true;
         }
+
+        // File Set Descriptor (tag 256); the root directory ICB is in the metadata partition
+        [return: MarshalAs(UnmanagedType.U1)]
+        public override bool Write(CFile file)
+        {
+            byte[] sffix = new byte[8];
+            if (!file.InitBuffer(SECTOR))
+            {
+                return false;
+            }
+            byte[] b = file.Buf;
+            DateTime dt = RecordingDateandTime;
+            CopyTimestamp(b, 16, ref dt);
+            Swap16(b, 28, InterchangeLevel);
+            Swap16(b, 30, MaximumInterchangeLevel);
+            Swap32(b, 32, CharacterSetList);
+            Swap32(b, 36, MaximumCharacterSetList);
+            Swap32(b, 40, FileSetNumber);
+            Swap32(b, 44, FileSetDescriptorNumber);
+            CopyCharspec(b, 48);
+            CopyDstring(b, 112, LogicalVolumeIdentifier, 128);
+            CopyCharspec(b, 240);
+            CopyDstring(b, 304, FileSetIdentifer, 32);
+            Swap32(b, 400, 2048);
+            Swap32(b, 404, LBNOfRootDirectoryICB);
+            Swap16(b, 408, 1);
+            GetDomainIdentifierSuffix(sffix, sffix.Length);
+            CopyEntityID(b, 416, "*OSTA UDF Compliant", sffix, sffix.Length);
+            if (m_SystemStreamDirectoryICB != null)
+            {
+                Swap32(b, 464, m_SystemStreamDirectoryICB.GetExtentLength());
+                Swap32(b, 468, m_SystemStreamDirectoryICB.ExtentLBN);
+                Swap16(b, 472, m_SystemStreamDirectoryICB.ExtentPRN);
+            }
+            return WriteDescriptor(file, 256, 512);
+        }
     }
 }

@@ -70,6 +70,11 @@ namespace udf_core
             get { return m_RecordingDate; }
             set { m_RecordingDate = value; }
         }
+        public CLVIDS()
+        {
+            Size = 16;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool Write(CFile file)
         {

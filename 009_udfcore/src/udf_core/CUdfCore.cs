@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using MuxBase;
-using Vegmuxdh;
 using MuxCommon;
 
 namespace udf_core
@@ -10,7 +9,7 @@ namespace udf_core
     public class CUdfCore : MuxBase.CMuxBase
     {
         private CErrorDetail m_pError;                         //エラー詳細Object
-        private Vegmuxdh.UdfCore.udf_image m_udf;
+        private UdfCore.udf_image m_udf;
         private CInterfaceFile m_udfIF;
         private CVolumeSpace m_volume;
         private Thread m_pThread;                   //処理スレッド
@@ -24,6 +23,24 @@ namespace udf_core
             m_pThread = null;
             m_udf = null;
             m_udfIF = null;
+        }
+        // Load the UDF interface file (the udf_image XML) and build the volume from it.
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool Init(string pInterfaceFile)
+        {
+            m_udfIF = new CInterfaceFile(m_pError);
+            if (m_udfIF.Load(pInterfaceFile))
+            {
+                m_udf = m_udfIF.Udf;
+                CFileData root = m_udfIF.CreateFileData();
+                m_volume = (root == null) ? null : m_udfIF.CreateVolume(root);
+            }
+            if (m_volume == null)
+            {
+                SetErrorInfo(MuxCommon.MuxStatusCode.STS_INIT_FAIL, m_pError.GetErrorList());
+                return false;
+            }
+            return true;
         }
         // Create the image.
         [return: MarshalAs(UnmanagedType.U1)]
@@ -97,9 +114,10 @@ namespace udf_core
             else
             {
                 // Runs synchronously and returns only after ThreadProc ends. m_pThread stays null,
-                // so a later Pause fails. The true returned does not reflect how ThreadProc ended.
+                // so a later Pause fails.
                 m_pThread = null;
                 CWorkThread.ThreadProc();
+                return CWorkThread.Result;
             }
             return true;
         }
@@ -170,7 +188,7 @@ namespace udf_core
         [return: MarshalAs(UnmanagedType.U1)]
         protected virtual bool IsSSIFFile(uint fileID)
         {
-            Vegmuxdh.UdfCore.udf_image.SSIF_fileRow[] pdr;
+            UdfCore.udf_image.SSIF_fileRow[] pdr;
             int i;
             pdr = null;
             // Only the first SSIF_info entry is searched. With no entries, no file counts as SSIF.

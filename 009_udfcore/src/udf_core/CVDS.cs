@@ -170,6 +170,11 @@ namespace udf_core
 		/// number 1, the IUVD at LSN+1 with number 2, and so on. Reordering or removing a step
 		/// shifts both values for every descriptor after it.
 		/// </summary>
+		public CVDS()
+		{
+			Size = 16;
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
         public override bool Write(CFile file)
 		{

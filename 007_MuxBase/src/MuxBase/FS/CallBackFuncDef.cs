@@ -31,5 +31,6 @@ namespace MuxBase.FS
         /// range.
         /// </summary>
         PROG_ALLOCATION_SSIF = 11,  // SSIF/FILE output
+        JOB_VOLUME_ALOC_SSIF = PROG_ALLOCATION_SSIF,
     }
 }
