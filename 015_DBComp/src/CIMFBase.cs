@@ -1,5 +1,7 @@
 using System;
 using MuxBase;
+using DBComp.dBparse;
+using System.IO;
 
 namespace DBComp
 {
@@ -32,6 +34,11 @@ namespace DBComp
         
         abstract public void Open();
         abstract public void Close();
+
+        public void Dispose()
+        {
+            closeDB();
+        }
         #endregion
         #region [ Constructor ]
         /// <summary>

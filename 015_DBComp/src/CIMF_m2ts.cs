@@ -1,3 +1,6 @@
+using DBComp.dBparse;
+using MuxBase;
+
 namespace DBComp
 {
     /// <summary>
@@ -41,6 +44,43 @@ namespace DBComp
         public override void Close()
         {
             this.closeDB();
+        }
+
+        /// <summary>
+        /// Reads the transport stream summary once: TS recording rate (u32), number of STC
+        /// sequences (u8) and number of source packets (u32), big-endian after the header.
+        /// </summary>
+        public void ReadData(ref IMFData_MSTSInfo pData)
+        {
+            if (!m_bIsRead)
+            {
+                try
+                {
+                    Open();
+                    byte[] rec = m_pBinReader.ReadBytes(9);
+                    if (rec.Length < 9)
+                    {
+                        throw new System.IO.EndOfStreamException(m_pPath + "/m2ts.ifo");
+                    }
+                    m_data.uiTSRecRate = (uint)(rec[0] << 24 | rec[1] << 16 | rec[2] << 8 | rec[3]);
+                    m_data.byNumSSQ = rec[4];
+                    m_data.uiNumSourcePackets = (uint)(rec[5] << 24 | rec[6] << 16 | rec[7] << 8 | rec[8]);
+                    m_bIsRead = true;
+                }
+                catch (MuxApplicationException)
+                {
+                    throw;
+                }
+                catch (System.Exception e)
+                {
+                    ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_ST_FILE_ACCESS_ERROR, e.Message);
+                }
+                finally
+                {
+                    closeDB();
+                }
+            }
+            pData = m_data;
         }
 
         #endregion

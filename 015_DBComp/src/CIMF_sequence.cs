@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Schema;
 using MuxBase;
+using DBComp.dBparse;
 
 namespace DBComp
 {

@@ -209,6 +209,21 @@ internal class CXMLItem : CMuxBase
 	}
 
 
+    /// <summary>
+    /// Puts the attribute text into the string that GetString returns (null when the attribute
+    /// is missing) and, when it is a decimal number, into piVal.
+    /// </summary>
+    public void GetAttributeValue(XmlNode pNode, String pAttrName, ref int piVal)
+    {
+        XmlAttribute pAttr = (pNode.Attributes != null) ? pNode.Attributes[pAttrName] : null;
+        m_pString = (pAttr != null) ? pAttr.Value : null;
+        int iVal;
+        if (m_pString != null && int.TryParse(m_pString, out iVal))
+        {
+            piVal = iVal;
+        }
+    }
+
     // method : private //
     private uint get_DecToInt()
     {

@@ -115,6 +115,23 @@ namespace DBComp
 
             return list.ToArray(typeof(UInt32)) as UInt32[];
         }
+
+        /// <summary>
+        /// Records a mark PTS for a clip; the same PTS is kept once.
+        /// </summary>
+        public void AddClipPTS(string clipName, UInt32 pts)
+        {
+            System.Collections.ArrayList list = this.table[clipName] as System.Collections.ArrayList;
+            if (list == null)
+            {
+                list = new System.Collections.ArrayList();
+                this.table[clipName] = list;
+            }
+            if (!list.Contains(pts))
+            {
+                list.Add(pts);
+            }
+        }
     }
 
     // 制作物作成クラス
@@ -145,7 +162,7 @@ namespace DBComp
 
         // 初期化
 #pragma warning disable 0109
-        public override bool Initialize()
+        public bool Initialize()
 #pragma warning restore 0109
         {
             try
@@ -190,7 +207,7 @@ namespace DBComp
 
         // 中止
 #pragma warning disable 0109
-        public override bool Cancel()
+        public bool Cancel()
 #pragma warning restore 0109
         {
             try
@@ -360,7 +377,7 @@ namespace DBComp
 
         // 一時中止
 #pragma warning disable 0109
-        public override bool Pause()
+        public bool Pause()
 #pragma warning restore 0109
         {
             try
@@ -384,7 +401,7 @@ namespace DBComp
         }
 
         // 再開
-        public override bool Resume()
+        public bool Resume()
         {
             try
             {
@@ -417,7 +434,7 @@ namespace DBComp
         }
 
         // スレッド破棄&リソース開放
-        public override bool Termination(int millisecondsTimeout)
+        public bool Termination(int millisecondsTimeout)
         {
             try
             {
@@ -453,6 +470,54 @@ namespace DBComp
             }
 
             return true;
+        }
+
+        // XMLを解析して映像集ファイルを作成するスレッドを開始
+        // ret True:成功 False:失敗
+        public bool Create(string xmlFileName, string outputPathName, int[] id)
+        {
+            Thread tret = m_pProcThread;
+            if ((tret != null) && tret.IsAlive)
+            {
+                this.ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_INVALID_API_CALLORDER, "XML is analyzed, and generated.");
+                return false;
+            }
+            m_XmlFileName = xmlFileName;
+            m_OutputPathName = outputPathName;
+            m_ID = id;
+            m_pNotice = new CNotice();
+            m_bAnalyzeXmlFlag = false;
+            m_pProcThread = new Thread(new ThreadStart(this.ProcThreadMain));
+            m_pProcThread.Name = "DB Create Thread";
+            m_pProcThread.Start();
+            return true;
+        }
+
+        // 進捗状況取得
+        public ProgressRetCode GetProgress(out StatusInfo ExecuteStatusInfo)
+        {
+            ExecuteStatusInfo = new StatusInfo();
+            ExecuteStatusInfo.FileName = m_OutputPathName;
+            Thread tret = m_pProcThread;
+            if ((tret != null) && tret.IsAlive)
+            {
+                ExecuteStatusInfo.StatusNum = MuxCommon.MuxStatusCode.MUX_SN_S_PROC_DB;
+                return ProgressRetCode.PRC_EXECUTE;
+            }
+            if (m_bAnalyzeXmlFlag)
+            {
+                ExecuteStatusInfo.StatusNum = MuxCommon.MuxStatusCode.MUX_SN_S_DONE_DB;
+                ExecuteStatusInfo.Percentage = 100;
+                return ProgressRetCode.PRC_DONE;
+            }
+            ExecuteStatusInfo.StatusNum = (m_pNotice != null && m_pNotice.IsAborted()) ? MuxCommon.MuxStatusCode.MUX_SN_E_ABORTED : MuxCommon.MuxStatusCode.MUX_SN_E_DB_START;
+            ExecuteStatusInfo.Percentage = -1;
+            return ProgressRetCode.PRC_ERROR;
+        }
+
+        public string GetMinorVersion()
+        {
+            return typeof(CDBComp).Assembly.GetName().Version.ToString();
         }
 
         //クリップで使用したPlayListの収集

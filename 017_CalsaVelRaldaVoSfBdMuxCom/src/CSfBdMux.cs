@@ -229,7 +229,10 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom
             {
                 long l = 0;
                 
-                l = timeGetTime();
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    l = timeGetTime();
+                }
 
                 CSfBdMuxStatusMsgItem pItem = new CSfBdMuxStatusMsgItem();
 
@@ -376,13 +379,13 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom
                 case MuxCommon.MuxStatusCode.MUX_SN_W_TS_START : return SfBdMuxStatusCode.SFBDMUX_SN_W_TS_START;
                 case MuxCommon.MuxStatusCode.MUX_SN_W_TS_END: return SfBdMuxStatusCode.SFBDMUX_SN_W_TS_END;
                 case MuxCommon.MuxStatusCode.MUX_SN_W_DB_START: return SfBdMuxStatusCode.SFBDMUX_SN_W_DB_START;
-                case MuxCommon.MuxStatusCode.LN_W_DB_ILLEGAL_EPMAP: return SfBdMuxStatusCode.SFBDMUX_SN_W_DB_ILLEGAL_EPMAP;
+                case MuxCommon.MuxStatusCode.MUX_SN_W_DB_ILLEGAL_EPMAP: return SfBdMuxStatusCode.SFBDMUX_SN_W_DB_ILLEGAL_EPMAP;
                 case MuxCommon.MuxStatusCode.MUX_SN_W_DB_MAXIMUM_DATABASE_SIZE: return SfBdMuxStatusCode.SFBDMUX_SN_W_DB_MAXIMUM_DATABASE_SIZE;
                 case MuxCommon.MuxStatusCode.MUX_SN_W_DB_END: return SfBdMuxStatusCode.SFBDMUX_SN_W_DB_END;
                 case MuxCommon.MuxStatusCode.MUX_SN_W_FS_START: return SfBdMuxStatusCode.SFBDMUX_SN_W_FS_START;
                 case MuxCommon.MuxStatusCode.MUX_SN_W_FS_VOLUME_SET_ID_SHORT: return SfBdMuxStatusCode.SFBDMUX_SN_W_FS_VOLUME_SET_ID_SHORT;
                 case MuxCommon.MuxStatusCode.MUX_SN_W_FS_END: return SfBdMuxStatusCode.SFBDMUX_SN_W_FS_END;
-                case MuxCommon.MuxStatusCode.MUX_SN_TOTAL_NUM_OF_STATUS: return SfBdMuxStatusCode.SFBDMUX_SN_TOTAL_NUM_OF_STATUS;
+                case MuxCommon.MuxStatusCode.TOTAL_NUM_OF_STATUS: return SfBdMuxStatusCode.SFBDMUX_SN_TOTAL_NUM_OF_STATUS;
                 default: return SfBdMuxStatusCode.SFBDMUX_SN_S_SUCCESS;
             }
         }

@@ -646,9 +646,8 @@ namespace DBComp.dBparse
                     pIMF.Close();
                 }
 
-                // After all sequences this checks the member list m_pCPIData, not the pCPIData
-                // argument, and throws when it is still empty.
-                if (m_pCPIData.Count == 0)
+                // After all sequences this throws when the table is still empty.
+                if (pCPIData.Count == 0)
                 {
                     ThrowMuxErr((MuxStatusCode)IMF_MCStatusCodes.MUX_CPILIST_EMPTY, m_pIMFDir);
                 }
@@ -1058,7 +1057,7 @@ namespace DBComp.dBparse
                 }
 			}
 
-			if (m_pCPIData.Count == 0)
+			if (pCPIData.Count == 0)
 			{
                 ThrowMuxErr((MuxStatusCode)IMF_MCStatusCodes.MUX_CPILIST_EMPTY, m_pIMFDir);
 			}

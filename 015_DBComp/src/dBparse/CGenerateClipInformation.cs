@@ -1,4 +1,3 @@
-using DBComp.datastore;
 using System;
 using System.IO;
 
@@ -240,6 +239,16 @@ namespace DBComp.dBparse
         /// ClipInformationFileのパース情報からデータを作成
         /// </summary>
         /// <param name="pDBData"></param>
+        /// <summary>
+        /// Writes a clip information file (.clpi) to pFileName: derived lengths and addresses, size check, then the bytes.
+        /// </summary>
+        public void Generate(ref CParseClipDescriptor.DBData pDBData, string pFileName)
+        {
+            setOptionalVal(ref pDBData);
+            CParseClipDescriptor.DBData data = pDBData;
+            output(pFileName, () => write(ref data));
+        }
+
         private void write( ref CParseClipDescriptor.DBData pDBData )
         {
             // Type indicator
@@ -690,7 +699,7 @@ namespace DBComp.dBparse
                         }
                         else
                         {
-                            CParseClipDescriptor.Coding_TextST ct;
+                            CParseClipDescriptor.CodingInfo_textST ct;
 
                             // ST ストリーム
                             ct = pStreamCodingInfo.pTextST;

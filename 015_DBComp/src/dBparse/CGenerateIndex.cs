@@ -38,6 +38,20 @@ namespace DBComp.dBparse
         /// Field order follows the file layout; header, app info, indexes, padding, extension,
         /// padding.
         /// </summary>
+        /// <summary>
+        /// Writes index.bdmv to pFileName: derived lengths and addresses, size check, then the bytes.
+        /// </summary>
+        public void Generate(ref CParseIndex.DBData pDBData, string pFileName)
+        {
+            setOptionalVal(ref pDBData);
+            if (!checkDBSize(ref pDBData))
+            {
+                InternalWarning(MuxCommon.MuxStatusCode.MUX_SN_W_DB_MAXIMUM_DATABASE_SIZE, pFileName);
+            }
+            CParseIndex.DBData data = pDBData;
+            output(pFileName, () => write(ref data));
+        }
+
         private void write(ref CParseIndex.DBData pDBData)
         {
             set_string(pDBData.type_indicator, 4);
@@ -140,13 +154,12 @@ namespace DBComp.dBparse
         }
         #endregion
         /// <summary>
-        /// Finalization is suppressed and the finalizer called directly, so it runs only once.
+        /// Suppresses finalization; the class holds nothing else to release.
         /// </summary>
         public void Dispose()
         {
             System.GC.SuppressFinalize(this);
 
-            Finalize();
         }
     }
 }

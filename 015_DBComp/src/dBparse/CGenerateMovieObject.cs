@@ -2,8 +2,7 @@ namespace DBComp.dBparse
 {
 	using System;
 	using MuxBase;
-	using Muxdw.projItem;
-
+	
 	//================================================================
 	internal class CGenerateMovieObject : CGenerateBase
 	{
@@ -19,7 +18,6 @@ namespace DBComp.dBparse
 		public void awe() {
 
 			System.GC.SuppressFinalize(this);
-			Finalize();
 		}
 		#endregion
 
@@ -39,7 +37,7 @@ namespace DBComp.dBparse
 				{
 					// Each navigation command adds 96 to the running total and each movie object
 					// adds 32 more, so two objects with 3 and 0 commands give 288 + 32 + 32 = 352.
-					lMO  += ((CParseMovieObject.MovieObject)pDBData.movieObjects.loop_MovieObject[i]).number_of_navigation_commands * 96 + 32;
+					lMO  += (uint)(((CParseMovieObject.MovieObject)pDBData.movieObjects.loop_MovieObject[i]).number_of_navigation_commands * 96 + 32);
 				}
 				lPPW  = lMO + get_loopPaddingWordSize(pDBData.loop_Padding_word_1) + 80;
 				lPPW2 = get_loopPaddingWordSize(pDBData.loop_Padding_word_2);
@@ -53,11 +51,25 @@ namespace DBComp.dBparse
 			//----------------
 			if (pDBData.extensionData_start_address == 0 && pDBData.pExtension_data != null)
 			{
-				// lPPW is set only when the length was zero on entry, so with a preset length and
-				// extension data present this writes 0.
-				pDBData.extensionData_start_address = lPPW;
+				// lPPW (bits) is set only when the length was zero on entry, so with a preset length
+				// and extension data present this gives only the 40-byte header size.
+				pDBData.extensionData_start_address = (lPPW >> 3) + 40;
 			}
 		}
+
+        /// <summary>
+        /// Writes MovieObject.bdmv to pFileName: derived lengths and addresses, size check, then the bytes.
+        /// </summary>
+        public void Generate(ref CParseMovieObject.DBData pDBData, string pFileName)
+        {
+            setOptionalVal(ref pDBData);
+            if (!checkDBSize(ref pDBData))
+            {
+                InternalWarning(MuxCommon.MuxStatusCode.MUX_SN_W_DB_MAXIMUM_DATABASE_SIZE, pFileName);
+            }
+            CParseMovieObject.DBData data = pDBData;
+            output(pFileName, () => write(ref data));
+        }
 
 		//================================================================
 		private void write(ref CParseMovieObject.DBData	pDBData)

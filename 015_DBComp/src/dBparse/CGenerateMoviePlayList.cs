@@ -4,9 +4,7 @@ namespace DBComp.dBparse {
     using System.Runtime.InteropServices;
     using static System.Runtime.InteropServices.MarshalAsAttribute;
     using static System.Runtime.InteropServices.UnmanagedType;
-    using static System.Text.Encoding;
-    using static DBComp.dBparse.CMemory;
-    using static DBComp.dBparse.CParseMoviePlayList;
+            using static DBComp.dBparse.CParseMoviePlayList;
     internal class CGenerateMoviePlayList : CGenerateBase
     {
 
@@ -320,6 +318,20 @@ namespace DBComp.dBparse {
         /// Field order must match the sizes summed in setOptionalVal; any change here shifts the
         /// computed start addresses.
         /// </summary>
+        /// <summary>
+        /// Writes a movie playlist (.mpls) to pFileName: derived lengths and addresses, size check, then the bytes.
+        /// </summary>
+        public void Generate(ref DBData pDBData, string pFileName)
+        {
+            setOptionalVal(ref pDBData);
+            if (!checkDBSize(ref pDBData))
+            {
+                InternalWarning(MuxCommon.MuxStatusCode.MUX_SN_W_DB_MAXIMUM_DATABASE_SIZE, pFileName);
+            }
+            DBData data = pDBData;
+            output(pFileName, () => write(ref data));
+        }
+
         private void write([In] ref DBData pDBData)
         {
             set_string(pDBData.type_indicator, 4u);
@@ -826,13 +838,11 @@ namespace DBComp.dBparse {
         #endregion
 
         /// <summary>
-        /// Explicit cleanup: it stops the runtime finalizer running and releases base resources
-        /// through BaseFinalize.
+        /// Explicit cleanup: it stops the runtime finalizer running.
         /// </summary>
-        public void Finalize()
+        public void Dispose()
         {
             GC.SuppressFinalize(this);
-            BaseFinalize();
         }
     }
 }

@@ -9,7 +9,7 @@ namespace DBComp.dBparse
     /// This is the namespace of the Base class for this system which reads list file
     /// dBparse provides methods to read list file and to set information which is read to each member variable. 
     /// </summary>
-    abstract class CParseBase : MuxBase.CMuxBase
+    abstract partial class CParseBase : MuxBase.CMuxBase
     {
         #region [ Public Type ]
         /// <summary>
@@ -73,6 +73,15 @@ namespace DBComp.dBparse
 		}
 
         #region [ Method : public ]
+        /// <summary>
+        /// Method:Dispose
+        /// Releases nothing of its own; the children call it on failure and when done.
+        /// </summary>
+        public void Dispose()
+        {
+            System.GC.SuppressFinalize(this);
+        }
+
         /// <summary>
         /// Method:Parse
         /// Read each of BDMV object list files.

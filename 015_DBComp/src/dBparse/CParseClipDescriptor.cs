@@ -290,6 +290,61 @@ namespace DBComp.dBparse
             }
         }
 
+        /// <summary>
+        /// Method:Parse
+        /// Reads the clip description under the current node (attribute "name" = clip name).
+        /// TS_recording_rate, number_of_source_packets, PCR_PID and SPN_STC_start left out of the
+        /// XML are taken from the clip's IMF files; a CPI of type 1 without ep_map gets the EP map
+        /// built from them.
+        /// </summary>
+        public override void Parse()
+        {
+            object data = new DBData();
+            fill_Object(m_pCurrNode, data, typeof(CParseClipDescriptor));
+            m_DBData = (DBData)data;
+
+            int iDummy = 0;
+            m_pXMLItem.GetAttributeValue(m_pCurrNode, "name", ref iDummy);
+            string clipName = m_pXMLItem.GetString();
+            if (cwdx.GetDbInformation_SeenFromClip() == null)
+            {
+                ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_INVALID_API_CALLORDER, "SetDbInformation_SeenFromClip");
+            }
+            MuxBase.DbInformation_SeenFromClip pClip = cwdx.GetDbInformation_SeenFromClip(clipName);
+            if (pClip == null)
+            {
+                ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_SN_E_CTRL_XML_NOT_FOUND_CLIP_FILENAME, clipName);
+            }
+            m_pIMFDir = pClip.Intermediatefile_dir;
+
+            getOptional_ClipInfo(ref m_DBData.clipInfo, given(m_pCurrNode, "clipInfo/TS_recording_rate", "clipInfo/number_of_source_packets"));
+            System.Xml.XmlNodeList atcNodes = m_pCurrNode.SelectNodes("sequenceInfo/loop_ATC_sequence/*");
+            for (int i = 0; i < m_DBData.sequenceInfo.loop_ATC_sequence.Count; i++)
+            {
+                ATC_sequence atc = (ATC_sequence)m_DBData.sequenceInfo.loop_ATC_sequence[i];
+                System.Xml.XmlNodeList stcNodes = atcNodes[i].SelectNodes("loop_STC_sequence/*");
+                for (int j = 0; j < atc.loop_STC_sequence.Count; j++)
+                {
+                    getOptional_STC_sequence((byte)(atc.offset_STC_id + j), (STC_sequence)atc.loop_STC_sequence[j], given(stcNodes[j], "PCR_PID", "SPN_STC_start"));
+                }
+            }
+
+            CPI_data cpiData = m_DBData.cpi.cpi_data;
+            if (cpiData != null && cpiData.CPI_type == 1 && cpiData.ep_map == null)
+            {
+                ClipHashtable marks = cwdx.GetPL_MarkLists();
+                cpiData.ep_map = new CCreateEPMap.EP_map();
+                new CCreateEPMap(m_pIMFDir, m_myM2TSIfoData.byNumSSQ, m_DBData.clipInfo.application_type, clipName, WngDelegate,
+                    marks != null ? marks.GetMarkList(clipName) : null, pClip, pClip.PairClip != null).Create(cpiData.ep_map);
+            }
+        }
+
+        /// <summary>Flag bits 1 and 2 for the two optional items present under pNode.</summary>
+        private static byte given(System.Xml.XmlNode pNode, string pItem1, string pItem2)
+        {
+            return (byte)((pNode.SelectSingleNode(pItem1) != null ? 1 : 0) | (pNode.SelectSingleNode(pItem2) != null ? 2 : 0));
+        }
+
         public ref DBData GetDBData()
         {
             return ref m_DBData;
@@ -363,13 +418,12 @@ namespace DBComp.dBparse
                 pIMF_sequence.Dispose();
         }
         /// <summary>
-        /// Finalization is suppressed before the direct call so it runs only once.
+        /// Suppresses finalization; the class holds nothing else to release.
         /// </summary>
         public void Dispose()
         {
             System.GC.SuppressFinalize(this);
 
-            Finalize();
         }
     }
 }

@@ -134,6 +134,17 @@ namespace DBComp.dBparse
         }
 
         /// <summary>
+        /// Method:Parse
+        /// Reads the index table description under the current node.
+        /// </summary>
+        public override void Parse()
+        {
+            object data = new DBData();
+            fill_Object(m_pCurrNode, data, typeof(CParseIndex));
+            m_DBData = (DBData)data;
+        }
+
+        /// <summary>
         /// Returns a reference, so callers change the stored struct in place rather than a copy.
         /// </summary>
         public ref DBData GetDBData()
@@ -142,14 +153,12 @@ namespace DBComp.dBparse
         }
 
         /// <summary>
-        /// Suppresses finalization first, then runs the finalizer directly, so cleanup runs once
-        /// here and not again from the collector.
+        /// Suppresses finalization; the class holds nothing else to release.
         /// </summary>
         public void Dispose()
         {
             System.GC.SuppressFinalize(this);
 
-            Finalize();
         }
 
     }

@@ -62,6 +62,17 @@ namespace DBComp.dBparse
         }
 
         /// <summary>
+        /// Method:Parse
+        /// Reads the movie object description under the current node.
+        /// </summary>
+        public override void Parse()
+        {
+            object data = new DBData();
+            fill_Object(m_pCurrNode, data, typeof(CParseMovieObject));
+            m_DBData = (DBData)data;
+        }
+
+        /// <summary>
         /// Returns a reference so edits reach the stored struct, not a copy.
         /// </summary>
         public ref DBData GetDBData()
@@ -70,14 +81,12 @@ namespace DBComp.dBparse
         }
 
         /// <summary>
-        /// Finalization is suppressed before the direct call so the finalizer does not run a second
-        /// time.
+        /// Suppresses finalization; the class holds nothing else to release.
         /// </summary>
         public void Dispose()
         {
             System.GC.SuppressFinalize(this);
 
-            Finalize();
         }
     }
 }

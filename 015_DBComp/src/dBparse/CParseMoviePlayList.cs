@@ -374,19 +374,29 @@ namespace DBComp.dBparse
             }
         }
 
+        /// <summary>
+        /// Method:Parse
+        /// Reads the movie playlist description under the current node.
+        /// </summary>
+        public override void Parse()
+        {
+            object data = new DBData();
+            fill_Object(m_pCurrNode, data, typeof(CParseMoviePlayList));
+            m_DBData = (DBData)data;
+        }
+
         public ref DBData GetDBData()
         {
             return ref m_DBData;
         }
 
         /// <summary>
-        /// Finalization is suppressed and the finalizer called directly, so it runs only once.
+        /// Suppresses finalization; the class holds nothing else to release.
         /// </summary>
         public void Dispose()
         {
             System.GC.SuppressFinalize(this);
 
-            Finalize();
         }
     }
 }

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System;
-using DBComp.datastore;
-using DBComp.error;
 
 namespace DBComp.dBparse
 {

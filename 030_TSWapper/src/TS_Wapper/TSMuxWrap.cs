@@ -291,10 +291,10 @@ namespace TS_Wapper
     public partial class CTSWrapper : MuxBase.CMuxBase, ITSComp
     {
 	    private Thread procThread;
-	    private unsafe ts_comp.CTsMuxer* tsMuxer;
+	    private ts_comp.CTsMuxer tsMuxer;
 	    private ts_comp.CM2ts cm2ts;
 	    private string[] m2tsFileName;
-	    private unsafe ts_comp.CStcSequence* stcSequence;
+	    private ts_comp.CStcSequence stcSequence;
 	    private ts_comp.CProgress progress;
 	    private int totalCreateCount;
 	    private int createIndex;
@@ -315,7 +315,7 @@ namespace TS_Wapper
 	    }
 
 	    [return: MarshalAs(UnmanagedType.U1)]
-	    public override bool SetDriveType(MuxBase.MuxDriveType driveType)
+	    public bool SetDriveType(MuxBase.MuxDriveType driveType)
 	    {
 		    if (driveType == MuxBase.MuxDriveType.DRIVE_BD)
 		    {
@@ -331,7 +331,7 @@ namespace TS_Wapper
 	    }
 
 	    [return: MarshalAs(UnmanagedType.U1)]
-	    public override bool SetBufferSize(uint outPutBufferSize, uint intermediatefileBufferSize)
+	    public bool SetBufferSize(uint outPutBufferSize, uint intermediatefileBufferSize)
 	    {
 		    this.outPutRwBufferSize = outPutBufferSize;
 		    this.intermediatefileRwBufferSize = intermediatefileBufferSize;
@@ -342,7 +342,7 @@ namespace TS_Wapper
 	    // [2]Interfaceメソッドの実装
 	    //-----------------
 	    [return: MarshalAs(UnmanagedType.U1)]
-	    public override bool Create()
+	    public bool Create()
 	    {
 		    try
 		    {
@@ -414,7 +414,7 @@ namespace TS_Wapper
 	    // *****************************
 	    // TSコア部バージョン取得関数
 	    // *****************************
-	    unsafe public override string GetTSCoreVersionNumber()
+	    unsafe public string GetTSCoreVersionNumber()
 	    {
 		    // The version string is built from the char pointer that the native muxer returns.
 		    string strRef = new string(ts_comp.CTsMuxer.version_no_ref());
@@ -422,7 +422,7 @@ namespace TS_Wapper
 	    }
 
 	    [return: MarshalAs(UnmanagedType.U1)]
-	    unsafe public override bool Clean()
+	    unsafe public bool Clean()
 	    {
 		    try
 		    {
@@ -456,7 +456,7 @@ namespace TS_Wapper
 	    }
     	
 	    [return: MarshalAs(UnmanagedType.U1)]
-	    unsafe public override bool Initialize()
+	    unsafe public bool Initialize()
 	    {
 		    try
 		    {
@@ -481,7 +481,7 @@ namespace TS_Wapper
 	    }
 
 	    [return: MarshalAs(UnmanagedType.U1)]
-	    public override bool Resume()
+	    public bool Resume()
 	    {
 		    try
 		    {
@@ -514,7 +514,7 @@ namespace TS_Wapper
 	    }
 
 	    [return: MarshalAs(UnmanagedType.U1)]
-	    public override bool Pause()
+	    public bool Pause()
 	    {
 		    try
 		    {
@@ -546,7 +546,7 @@ namespace TS_Wapper
 	    }
 
 	    [return: MarshalAs(UnmanagedType.U1)]
-	    public override bool Termination(int millisecondsTimeout)
+	    public bool Termination(int millisecondsTimeout)
 	    {
 
 		    try
