@@ -71,7 +71,7 @@ namespace CalsaVel.RaldaVo
       }
       catch (Exception e)
       {
-        theTool.Inform(e.ToString());
+        theTool.Inform("{0}", e.ToString());
         theTool.Inform("");
         theTool.PrintUsage();
       }

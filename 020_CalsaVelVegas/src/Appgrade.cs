@@ -33,6 +33,11 @@ namespace CalsaVel.Vegas
          return false;
       }
 
+      public static bool IsVMSPE()
+      {
+         return false;
+      }
+
       /// <summary>
       /// Gets whether loading or saving a project with a rotated output video resolution is permitted
       /// in this version of the product.

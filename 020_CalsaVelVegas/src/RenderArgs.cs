@@ -290,6 +290,15 @@ namespace CalsaVel.Vegas
             set { myGenerateLoudnessLog = value; }
         }
 
+        /// <summary>
+        /// Stereoscopic 3D mode to render in instead of the project's; null keeps the project's.
+        /// </summary>
+        public Stereo3DOutputMode? Stereo3DModeOverride
+        {
+            get { return myStereo3DModeOverride; }
+            set { myStereo3DModeOverride = value; }
+        }
+
         #endregion
         #region Variables
 
@@ -372,6 +381,11 @@ namespace CalsaVel.Vegas
         /// Generate loudness log file.
         /// </summary>
         protected bool myGenerateLoudnessLog;
+
+        /// <summary>
+        /// Stereoscopic 3D mode override, null for none.
+        /// </summary>
+        protected Stereo3DOutputMode? myStereo3DModeOverride;
 
         /// <summary>
         /// Which Render Template to use.

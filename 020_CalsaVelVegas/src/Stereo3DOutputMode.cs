@@ -21,6 +21,9 @@ namespace CalsaVel.Vegas {
 		RightOnly = 11,
 		Blend = 12,
 		Difference = 13,
-		LeftAndRight = 14
+		LeftAndRight = 14,
+		Anaglyph = AnaglyphicRedCyan,
+		TopAndBottomHalf = TopBottomHalf,
+		Render3D = 15
 	}
 }

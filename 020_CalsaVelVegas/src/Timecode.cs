@@ -273,15 +273,11 @@ namespace CalsaVel.Vegas
             return valueMinusOne;
         }
 
-        /// <summary>
-        /// The snapped result is built with FromNanos, so it binds to the active project and is a
-        /// length, whatever this instance's project and flag were.
-        /// </summary>
         public Timecode SnapToFrame(double fps)
         {
             long nanos = myNanos;
             myProject.GetCOM().SnapNanosToFrame(ref nanos, fps);
-            return Timecode.FromNanos(nanos);
+            return new Timecode(myProject, nanos, myIsPosition);
         }
 
         public override string ToString()

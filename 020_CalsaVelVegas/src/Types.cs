@@ -295,6 +295,8 @@ namespace CalsaVel.Vegas
 	TPT_uOptFlowBlending,
 
     TPT_idEnableShiftScrollLockCrashTestDummy,
+	AutoRippleMode,
+	QuickfileMaxFiles = TPT_cQuickfileMaxFiles,
     }
 
     public enum TPreferenceUnsignedIntVectorType

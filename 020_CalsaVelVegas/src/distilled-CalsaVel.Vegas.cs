@@ -122,6 +122,8 @@ public enum PixelFormat : int {
 	Int8BitFullRange = 1,
 	Float32Bit = 2,
 	Float32BitFullRange = 3,
+	Rgb48PlanarLinearLightHdr = 4,
+	Int8 = Int8Bit,
 }
 public enum PlugInType : int {
 	None = 0,
@@ -168,6 +170,7 @@ public enum RenderStatus : int {
 	Canceled = 5,
 	Failed = 6,
 	Quit = 7,
+	Waiting = Queued,
 }
 public enum RenderTemplateStatus : int {
 	OK = 0,
@@ -214,6 +217,12 @@ public enum RulerFormat : int {
 	AudioCDTime = 15,
 	Nanoseconds = 16,
 	Microseconds = 17,
+	None = Unknown,
+	Timecode = SmpteNonDrop,
+	Time24 = SmpteFilmSync,
+	Time25 = SmpteEBU,
+	Time30 = SmpteNonDrop,
+	Time30Drop = SmpteDrop,
 }
 /// <summary>
 /// Fields run Blue, Green, Red, Alpha, and a C# struct is laid out sequentially by default, so
@@ -247,6 +256,7 @@ public enum ShowDialogOption : int {
 }
 public enum SpecialPrefsPathID : int {
 	SlideshowCreatorPrefsPath = 0,
+	SPECIAL_USER_PREFS__SLIDESHOW = SlideshowCreatorPrefsPath,
 }
 public enum Stereo3DInputMode : int {
 	Off = 0,

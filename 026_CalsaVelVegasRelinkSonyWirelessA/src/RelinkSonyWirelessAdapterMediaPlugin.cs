@@ -119,7 +119,7 @@ namespace CalsaVel.Vegas.RelinkSonyWirelessAdapterMedia
 
                                 // Search for files in folder
 
-                                List<string> rawFilesList = new List<string> (System.IO.Directory.GetFiles (folderPath, "*.mxf"));
+                                List<string> rawFilesList = new List<string> (System.IO.Directory.GetFiles (folderPath, "*.mxf", System.IO.SearchOption.AllDirectories));
                                 foreach (string filePath in rawFilesList)
                                 {
                                     bool wasJustAdded = false;

@@ -742,19 +742,17 @@ namespace CalsaVel.Vegas.PublishOFA
             {
                 // progress dialogue
                 m_uploadStartTime = DateTime.Now;
-                m_dlgUploadProgress.Show(m_Vegas.MainWindow);
 
                 m_Vegas.UploadToOFACommunity((uint)m_communityInfo.ID,
                     m_vidFilename, m_vidTitle, m_vidDescr, m_vidTags,
                     !m_vidBroadcastPublic);
 
                 // UploadToOFACommunity is an asynchronous method which returns immediately.
-                // Wait 2.5 seconds to allow the upload service to start up and connect.
-                Thread.Sleep(250 * 10);
+                // The progress dialogue stays until the user closes it after the upload finished
+                // or cancels it.
+                m_dlgUploadProgress.ShowDialog(m_Vegas.MainWindow);
 
-                // m_completionStatus is set by UploadFinishedEventHandler. If the upload has not
-                // finished within the wait, it is still Invalid and falls into the default branch,
-                // which deletes the file without asking.
+                // m_completionStatus is set by UploadFinishedEventHandler.
                 switch (m_completionStatus)
                 {
                     case UploadState.Canceled:

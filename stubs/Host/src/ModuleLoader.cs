@@ -1,0 +1,94 @@
+// Stands in for: the host application's extension loader: it loads module assemblies, creates each
+// ICustomCommandModule, hands it the Vegas object and collects the commands it offers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using CalsaVel.Vegas;
+
+namespace Host
+{
+    public class ModuleLoader
+    {
+        private readonly Vegas myVegas;
+        public readonly List<ICustomCommandModule> Modules = new List<ICustomCommandModule>();
+        public readonly List<CustomCommand> Commands = new List<CustomCommand>();
+        public readonly List<string> Errors = new List<string>();
+
+        public ModuleLoader(Vegas vegas)
+        {
+            myVegas = vegas;
+        }
+
+        /// <summary>Loads every module assembly (*.dll) of a folder.</summary>
+        public void LoadFolder(string folder)
+        {
+            if (!Directory.Exists(folder))
+                return;
+            foreach (string path in Directory.GetFiles(folder, "*.dll").OrderBy(p => p, StringComparer.Ordinal))
+                LoadAssembly(path);
+        }
+
+        /// <summary>Loads one assembly and starts the modules it holds.</summary>
+        public void LoadAssembly(string path)
+        {
+            Assembly assembly;
+            try
+            {
+                assembly = Assembly.LoadFrom(path);
+            }
+            catch (Exception ex)
+            {
+                Errors.Add(path + ": " + ex.Message);
+                return;
+            }
+            LoadModules(assembly);
+        }
+
+        public void LoadModules(Assembly assembly)
+        {
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                types = ex.Types.Where(t => t != null).ToArray();
+            }
+            foreach (Type type in types)
+            {
+                try
+                {
+                    // a type whose fields need assemblies this runtime lacks (e.g. WPF on Mono) is no module here
+                    if (!type.IsClass || type.IsAbstract || !typeof(ICustomCommandModule).IsAssignableFrom(type) ||
+                        type.GetConstructor(Type.EmptyTypes) == null || Modules.Any(m => m.GetType() == type))
+                        continue;
+                    ICustomCommandModule module = (ICustomCommandModule)Activator.CreateInstance(type);
+                    module.InitializeModule(myVegas);
+                    Modules.Add(module);
+                    ICollection commands = module.GetCustomCommands();
+                    if (commands != null)
+                        foreach (object command in commands)
+                            if (command is CustomCommand)
+                                Commands.Add((CustomCommand)command);
+                }
+                catch (TypeLoadException)
+                {
+                }
+                catch (Exception ex)
+                {
+                    Errors.Add(type.FullName + ": " + (ex.InnerException ?? ex).Message);
+                }
+            }
+        }
+
+        /// <summary>The command of that name (the name it was created with), or null.</summary>
+        public CustomCommand Find(string name)
+        {
+            return Commands.FirstOrDefault(c => c.Name == name);
+        }
+    }
+}
