@@ -6,6 +6,9 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using CalsaVel.RaldaVo.Skins;
+using Button = System.Windows.Forms.Button;
+using Panel = System.Windows.Forms.Panel;
+using RichTextBox = System.Windows.Forms.RichTextBox;
 
 namespace CalsaVel.RaldaVo.VideoEffectsUI
 {
@@ -822,7 +825,7 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 			}
 		}
 
-		private sealed class PaletteMouseHook
+		private sealed class PaletteMouseHook : IMessageFilter
 		{
 			private delegate IntPtr HookProc(int code, IntPtr wParam, IntPtr lParam);
 
@@ -851,6 +854,9 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 			private readonly HookProc hookProc;
 			private readonly TextColorizer owner;
 			private IntPtr hookHandle = IntPtr.Zero;
+			// Off Windows a message filter on this UI thread stands in for the thread mouse hook.
+			private readonly bool useMessageFilter = Environment.OSVersion.Platform != PlatformID.Win32NT;
+			private bool filterInstalled;
 
 			public PaletteMouseHook(TextColorizer owner)
 			{
@@ -862,6 +868,11 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 
 			public void Install()
 			{
+				if (useMessageFilter) {
+					if (!filterInstalled) Application.AddMessageFilter(this);
+					filterInstalled = true;
+					return;
+				}
 				if (hookHandle != IntPtr.Zero) return;
 				// A thread-local WH_MOUSE hook with a null module sees only this UI thread's mouse
 				// messages.
@@ -870,6 +881,10 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 
 			public void Uninstall()
 			{
+				if (filterInstalled) {
+					filterInstalled = false;
+					Application.RemoveMessageFilter(this);
+				}
 				if (hookHandle == IntPtr.Zero) return;
 				IntPtr handle = hookHandle;
 				hookHandle = IntPtr.Zero;
@@ -885,6 +900,14 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 					owner.HandlePaletteOutsideMouseDown();
 				}
 				return CallNextHookEx(handle, code, wParam, lParam);
+			}
+
+			bool IMessageFilter.PreFilterMessage(ref Message m)
+			{
+				if (owner != null && IsMouseDownMessage(m.Msg)) {
+					owner.HandlePaletteOutsideMouseDown();
+				}
+				return false;
 			}
 
 			private static bool IsMouseDownMessage(int message)
@@ -1789,10 +1812,11 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 
 		private static void ClearSelectionBackColor(RichTextBox richTextBox)
 		{
-			// Before a handle exists the property setter is the only route. With a handle,
-			// EM_SETCHARFORMAT sets the auto-background effect, which the property cannot express.
+			// Before a handle exists, and off Windows, the property setter is the only route. With
+			// a handle, EM_SETCHARFORMAT sets the auto-background effect, which the property cannot
+			// express.
 			if (richTextBox == null) return;
-			if (!richTextBox.IsHandleCreated) {
+			if (!richTextBox.IsHandleCreated || Environment.OSVersion.Platform != PlatformID.Win32NT) {
 				richTextBox.SelectionBackColor = Color.Empty;
 				return;
 			}

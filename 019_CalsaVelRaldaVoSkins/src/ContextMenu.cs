@@ -135,7 +135,7 @@ namespace CalsaVel.RaldaVo.Skins
 
             // Background
 
-            using (Brush br = new SolidBrush(CalsaVel.RaldaVo.Skins.Colors.MenuBackground))
+            using (Brush br = new SolidBrush(CalsaVel.RaldaVo.Skins.Skins.Colors.MenuBackground))
             {
                 g.FillRectangle(br, rItem);
             }
@@ -146,7 +146,7 @@ namespace CalsaVel.RaldaVo.Skins
             {
                 Rectangle rHighlight = rItem;
 
-                using (Brush br = new SolidBrush(CalsaVel.RaldaVo.Skins.Colors.Highlight))
+                using (Brush br = new SolidBrush(CalsaVel.RaldaVo.Skins.Skins.Colors.Highlight))
                 {
                     g.FillRectangle(br, rHighlight);
                 }
@@ -158,12 +158,12 @@ namespace CalsaVel.RaldaVo.Skins
             {
                 Rectangle rSeparator = rText;
                 int midy = (rSeparator.Top + rSeparator.Bottom) / 2;
-                using (Pen pen = new Pen(CalsaVel.RaldaVo.Skins.Colors.ButtonShadow))
+                using (Pen pen = new Pen(CalsaVel.RaldaVo.Skins.Skins.Colors.ButtonShadow))
                 {
                     g.DrawLine(pen, rSeparator.Left, midy, rSeparator.Right, midy);
                 }
  
-                using (Pen pen = new Pen(CalsaVel.RaldaVo.Skins.Colors.ButtonHighlight))
+                using (Pen pen = new Pen(CalsaVel.RaldaVo.Skins.Skins.Colors.ButtonHighlight))
                 {
                     g.DrawLine(pen, rSeparator.Left, midy + 1, rSeparator.Right, midy + 1);
                 }
@@ -177,11 +177,11 @@ namespace CalsaVel.RaldaVo.Skins
                 fmt.LineAlignment = StringAlignment.Center;
                 fmt.HotkeyPrefix = HotkeyPrefix.Show;
 
-                Color txtclr = CalsaVel.RaldaVo.Skins.Colors.MenuText;
+                Color txtclr = CalsaVel.RaldaVo.Skins.Skins.Colors.MenuText;
 
                 if ((e.State & DrawItemState.Selected) != 0)
                 {
-                    txtclr = CalsaVel.RaldaVo.Skins.Colors.HighlightText;
+                    txtclr = CalsaVel.RaldaVo.Skins.Skins.Colors.HighlightText;
                 }
 
                 // Disabled text is drawn twice: a highlight copy offset one pixel down and right,
@@ -190,12 +190,12 @@ namespace CalsaVel.RaldaVo.Skins
                 {
                     Rectangle rOffsetText = rText;
                     rOffsetText.Offset(1, 1);
-                    using (Brush br = new SolidBrush(CalsaVel.RaldaVo.Skins.Colors.ButtonHighlight))
+                    using (Brush br = new SolidBrush(CalsaVel.RaldaVo.Skins.Skins.Colors.ButtonHighlight))
                     {
                         g.DrawString(item.Text, m_font, br, rOffsetText, fmt);
                     }
 
-                    txtclr = CalsaVel.RaldaVo.Skins.Colors.GrayText;
+                    txtclr = CalsaVel.RaldaVo.Skins.Skins.Colors.GrayText;
                 }
 
                 using (Brush br = new SolidBrush(txtclr))

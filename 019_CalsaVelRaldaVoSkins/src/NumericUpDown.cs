@@ -326,7 +326,9 @@ namespace CalsaVel.RaldaVo.Skins
             /// <summary>
             /// Skinning is forced on for this control, regardless of the skinning mode of the application
             /// </summary>
-            ForcedOn
+            ForcedOn,
+            // the name the slideshow's designer code uses for the application's mode
+            Default = Enabled
         }
     } //end NumericUpDown class
 

@@ -87,7 +87,7 @@ public class RichTextBox : System.Windows.Forms.RichTextBox
     /// <summary>
     /// Loaded once per process; a failed load leaves zero and the base window class stays in use.
     /// </summary>
-    static readonly IntPtr s_msftEditModule = LoadLibrary("msftedit.dll");
+    static readonly IntPtr s_msftEditModule = Environment.OSVersion.Platform == PlatformID.Win32NT ? LoadLibrary("msftedit.dll") : IntPtr.Zero;
 
     protected override CreateParams CreateParams
     {

@@ -13,7 +13,10 @@ namespace CalsaVel.RaldaVo.Skins
 		{
 			Enabled,
 			Disabled,
-			ForcedOn
+			ForcedOn,
+			// the names the capture panel uses: a plain forms up-down, and one on a dark panel
+			FormsUpDown = Disabled,
+			Dark = ForcedOn
 		}
 
 		/// <summary>

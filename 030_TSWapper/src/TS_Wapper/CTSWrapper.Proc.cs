@@ -250,8 +250,8 @@ namespace TS_Wapper
         private void Fail(MuxStatusCode code, string message)
         {
             this.lastError = new StatusInfo { StatusNum = code, ResultTemplate1 = message, Percentage = -1 };
-            this.createFailed = true;
             this.SetErrorInfo(code, message);
+            this.createFailed = true;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

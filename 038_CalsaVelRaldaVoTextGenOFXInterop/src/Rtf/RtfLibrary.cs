@@ -195,9 +195,12 @@ namespace CalsaVel.RaldaVo.TextGen.OFXInterop.Rtf
                             FlushText();
                             int domark = loc;
                             while (char.IsLetter(rtf[loc]) || rtf[loc] == '*') loc++;
+                            // A control symbol such as \- or \~ is one non-letter character with no parameter.
+                            bool symbol = loc == domark;
+                            if (symbol) loc++;
                             ControlWord cw = new ControlWord();
                             cw.Value = rtf.Substring(domark, loc - domark);
-                            if (rtf[loc] == '-' || char.IsDigit(rtf[loc]))
+                            if (!symbol && (rtf[loc] == '-' || char.IsDigit(rtf[loc])))
                             {
                                 domark = loc;
                                 while (rtf[loc] == '-' || char.IsDigit(rtf[loc])) loc++;
@@ -208,7 +211,7 @@ namespace CalsaVel.RaldaVo.TextGen.OFXInterop.Rtf
                             }
                             // One space after a control word is a delimiter and is consumed, not
                             // kept as text.
-                            if (rtf[loc] == ' ') loc++;
+                            if (!symbol && rtf[loc] == ' ') loc++;
                             currentgroup.Add(cw);
                         }
                     }

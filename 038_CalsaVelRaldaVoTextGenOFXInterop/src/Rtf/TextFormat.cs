@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Drawing;
-using RtfLibrary;
+using static CalsaVel.RaldaVo.TextGen.OFXInterop.Rtf.RtfLibrary;
 
 namespace CalsaVel.RaldaVo.TextGen.OFXInterop.Rtf
 {
@@ -264,6 +264,22 @@ namespace CalsaVel.RaldaVo.TextGen.OFXInterop.Rtf
 					else if (a == "bullet")
 					{
 						AddText("•");
+					}
+					else if (a == "tab")
+					{
+						AddText("\t");
+					}
+					else if (a == "emdash")
+					{
+						AddText("—");
+					}
+					else if (a == "endash")
+					{
+						AddText("–");
+					}
+					else if (a == "~")
+					{
+						AddText("\u00A0");
 					}
 					else if (a == "uc")
 					{
