@@ -207,11 +207,13 @@ namespace CalsaVel.Vegas
 
 		public void LogEvent(string message) { myCOM.LogEvent(message); }
 
-		public void NewProject()
+		/// <summary>Starts a new project; false when the host made none.</summary>
+		public bool NewProject()
 		{
 			IProjectCOM com;
 			myCOM.NewProject(out com);
 			ProjectChanged();
+			return null != com;
 		}
 
 		public bool OpenProject(string path)
@@ -255,7 +257,15 @@ namespace CalsaVel.Vegas
 
 		public void UpdateUI() { myCOM.UpdateUI(); }
 		public void UpdateUI_Ex() { myCOM.UpdateUI(); }
-		public void WaitForIdle() { myCOM.WaitForIdle(); }
+		/// <summary>Waits until the queued progress workers have ended, then lets the host go idle.</summary>
+		public void WaitForIdle()
+		{
+			System.Threading.Thread[] workers;
+			lock (myWorkers) { workers = myWorkers.ToArray(); myWorkers.Clear(); }
+			foreach (System.Threading.Thread worker in workers)
+				worker.Join();
+			myCOM.WaitForIdle();
+		}
 
 		public void SignalNewListOfSyncFiles() { myCOM.SignalNewListOfSyncFiles(); }
 
@@ -489,13 +499,18 @@ namespace CalsaVel.Vegas
 			return status;
 		}
 
-		public void BeginRender(RenderArgs args)
+		/// <summary>
+		/// Starts a render in the background (RenderFinished tells its end): Rendering when the host
+		/// started it, Waiting when it queued it (S_FALSE), Failed when it refused it.
+		/// </summary>
+		public RenderStatus BeginRender(RenderArgs args)
 		{
 			if (null == args)
 				throw new ArgumentNullException("args");
 			int hr = myCOM.BeginRender(args);
-			if (hr < 0)
-				Marshal.ThrowExceptionForHR(hr);
+			if (MS.Failed(hr))
+				return RenderStatus.Failed;
+			return 0 == hr ? RenderStatus.Rendering : RenderStatus.Waiting;
 		}
 
 		public void UploadToOFACommunity(uint communityID, string file, string title, string description, string tags, bool isPrivate)
@@ -524,8 +539,11 @@ namespace CalsaVel.Vegas
 			// Workers run in the background, one thread each, as queued.
 			System.Threading.Thread thread = new System.Threading.Thread(worker.Run);
 			thread.IsBackground = true;
+			lock (myWorkers) myWorkers.Add(thread);
 			thread.Start();
 		}
+
+		private readonly List<System.Threading.Thread> myWorkers = new List<System.Threading.Thread>();
 
 		#endregion
 
@@ -949,7 +967,7 @@ namespace CalsaVel.Vegas
 	/// </summary>
 	public class ProgressWorker
 	{
-		private int myProgress;
+		private long myProgress;
 		private string myProgressText;
 
 		public event ProgressEventHandler DoWork;
@@ -966,9 +984,9 @@ namespace CalsaVel.Vegas
 
 		public void Cancel() { Canceled = true; }
 
-		public int ProgressMax { get; set; }
+		public long ProgressMax { get; set; }
 
-		public int Progress
+		public long Progress
 		{
 			get { return myProgress; }
 			set { myProgress = value; RaiseEvent(StatusUpdate); }

@@ -488,9 +488,8 @@ namespace CalsaVel.Vegas.MobileSync
 
             // Finalize name
             String returnString = Path.Combine(tgtDir, appendedFilename);
-            // The name has no extension yet, so ChangeExtension appends .mp4; a dot in the project
-            // name would be treated as an extension and replaced.
-            returnString = Path.ChangeExtension(returnString, ".mp4");
+            // The name has no extension yet, so .mp4 is appended; a dot in the project name stays.
+            returnString = returnString + ".mp4";
 
             return returnString;
         }

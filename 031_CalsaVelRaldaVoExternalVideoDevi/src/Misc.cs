@@ -98,6 +98,11 @@ namespace CalsaVel.RaldaVo.ExternalVideoDevice
 			get { return device.IsHotSwappable(); }
 		}
 
+		public bool SupportsCapture
+		{
+			get { return device.SupportsCapture(); }
+		}
+
 		public bool SupportsPreview
 		{
 			get { return device.SupportsPreview(); }
@@ -642,7 +647,9 @@ namespace CalsaVel.RaldaVo.ExternalVideoDevice
 				if (async.Control.Created)
 				{
 					async.Method.DynamicInvoke(async.Args);
-					async.Control.EndInvoke(async.Result);
+					// Off Windows EndInvoke waits for this very invocation to finish, so it is left out.
+					if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+						async.Control.EndInvoke(async.Result);
 				}
 			}
 		}
@@ -660,7 +667,10 @@ namespace CalsaVel.RaldaVo.ExternalVideoDevice
 				{
 					if (async.Control == control)
 					{
-						async.Control.EndInvoke(async.Result);
+						// Off Windows EndInvoke on the control's thread waits for the pending call it
+						// would run, so it is left out.
+						if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+							async.Control.EndInvoke(async.Result);
 						async.Result = null;
 					}
 				}
@@ -1008,7 +1018,7 @@ namespace CalsaVel.RaldaVo.ExternalVideoDevice
 		protected uint myModifyLockCount = 0;
 		protected AsyncInvocation eventInvoker = new AsyncInvocation();
 
-		public void DeviceMessage(IMessage msg)
+		public virtual void DeviceMessage(IMessage msg)
 		{
 			try
 			{
@@ -1284,8 +1294,9 @@ namespace CalsaVel.RaldaVo.ExternalVideoDevice
 
 		public virtual void SetPageSite(IPropertyPageSite pSite)
 		{
-			// The old site is released only when it is cleared with null.
-			if (PageSite != null && pSite == null)
+			// The old site is released only when it is cleared with null; a managed site (such as
+			// the device selector) is no COM object and has nothing to release.
+			if (PageSite != null && pSite == null && Marshal.IsComObject(PageSite))
 				Marshal.ReleaseComObject(PageSite);
 			PageSite = pSite;
 		}

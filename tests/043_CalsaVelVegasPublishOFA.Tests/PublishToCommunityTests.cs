@@ -83,6 +83,7 @@ namespace PublishOFA.Tests
                 myLoader.Find("PublishToYouTube").Invoke();
                 Assert.Equal(0, driver.Pending);
             }
+            myEngine.Upload.Wait();
 
             string uploaded = Path.Combine(myDir, "site", "YouTube", "My Film.mp4");
             Assert.True(File.Exists(uploaded));

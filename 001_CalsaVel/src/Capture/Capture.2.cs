@@ -5,10 +5,13 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
+using CalsaVel.RaldaVo;
 using CalsaVel.RaldaVo.Skins;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
 
 using Panel = CalsaVel.RaldaVo.Skins.Panel;
+using Label = CalsaVel.RaldaVo.Skins.Label;
+using ContextMenu = CalsaVel.RaldaVo.Skins.ContextMenu;
 using ToolBar = CalsaVel.RaldaVo.Skins.ToolBar;
 using ToolBarButton = CalsaVel.RaldaVo.Skins.ToolBarButton;
 

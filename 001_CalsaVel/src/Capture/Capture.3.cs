@@ -6,6 +6,8 @@ using CalsaVel.Capture.Controls;
 using CalsaVel.RaldaVo.Skins;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
 using Panel = CalsaVel.RaldaVo.Skins.Panel;
+using Label = CalsaVel.RaldaVo.Skins.Label;
+using TextBox = System.Windows.Forms.TextBox;
 using ToolBar = CalsaVel.RaldaVo.Skins.ToolBar;
 using ToolBarButton = CalsaVel.RaldaVo.Skins.ToolBarButton;
 
@@ -351,7 +353,7 @@ namespace CalsaVel.Capture
             ReloadCaptureDirCombo();
             myCaptureDirCombo.SelectedIndexChanged += new EventHandler(HandleCaptureDirComboSelectionChanged);
             myBrowseCaptureDirButton.Margin = DefaultClipEditControlMargin;
-            myBrowseCaptureDirButton.Text = Capture.LRZ("Browse...");
+            myBrowseCaptureDirButton.Text = LRZ("Browse...");
             myBrowseCaptureDirButton.AutoSize = true;
             myBrowseCaptureDirButton.FlatStyle = FlatStyle.System;
             myBrowseCaptureDirButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;

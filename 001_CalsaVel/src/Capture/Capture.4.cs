@@ -8,6 +8,7 @@ using System.Drawing;
 using CalsaVel.RaldaVo;
 using CalsaVel.RaldaVo.Skins;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
+using ContextMenu = CalsaVel.RaldaVo.Skins.ContextMenu;
 
 namespace CalsaVel.Capture {
   public abstract partial class Capture : CalsaVel.RaldaVo.Skins.Panel
@@ -863,7 +864,7 @@ namespace CalsaVel.Capture {
 			if (IsDeckControlEnabled)
 			{
 			  //	Clips require a timecode reader.  Without one, the log is useless and no batch capture is possible.
-			  if ((DeckControlCap.TimecodeReader == (DeckControlCap.TimecodeReader & DeckCaps)))
+			  if ((DeckCapabilities.HasTimecodeReader == (DeckCapabilities.HasTimecodeReader & DeckCaps)))
 			  {
 					retrievedTimecode = GetCurrentTimecodeForRealz();
 			  }

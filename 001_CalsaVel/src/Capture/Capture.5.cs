@@ -13,6 +13,7 @@ namespace CalsaVel.Capture
 	using System.Drawing;
 	using System.Windows.Forms;
 	using CalsaVel.RaldaVo;
+	using CalsaVel.RaldaVo.Tools;
 	using CalsaVel.RaldaVo.Skins;
 	using CalsaVel.RaldaVo.ExternalVideoDevice;
 

@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using CalsaVel.Capture.Controls;
 using CalsaVel.RaldaVo;
+using CalsaVel.RaldaVo.Tools;
 using CalsaVel.RaldaVo.Skins;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
 
@@ -28,6 +29,7 @@ public abstract partial class Capture
     public bool FastMode{set{SetStyle(ControlStyles.UserPaint|ControlStyles.Opaque|ControlStyles.AllPaintingInWmPaint,value);}}
   }
 
+  private EventHandler ai, aj;
   public event EventHandler CaptureBeginning
   {
     add{ai += value;}

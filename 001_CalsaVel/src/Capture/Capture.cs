@@ -10,6 +10,8 @@ using System.Windows.Forms;
 using CalsaVel.RaldaVo;
 using CalsaVel.RaldaVo.Skins;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
+using ContextMenu = CalsaVel.RaldaVo.Skins.ContextMenu;
+using CustomColorTabControl = CalsaVel.RaldaVo.Skins.TabControl;
 
 using CalsaVel.Capture;
 using CalsaVel.Capture.Controls;

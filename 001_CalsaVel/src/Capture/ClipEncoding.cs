@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using CalsaVel.RaldaVo;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
+using Message = CalsaVel.RaldaVo.Message;
 
 namespace CalsaVel.Capture
 {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using CalsaVel.RaldaVo;
+using CalsaVel.RaldaVo.Tools;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
 using CalsaVel.Capture.Controls;
 using ST = CalsaVel.RaldaVo.SkinTypes;

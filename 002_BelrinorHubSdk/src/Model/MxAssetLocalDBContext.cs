@@ -38,10 +38,10 @@ namespace Belrinor.Hub.Sdk.Model
             if (databasePath != null)
                 dbPath = databasePath;
 
-            // Migrate runs in the constructor, so every instance built this way opens the database
-            // file and brings the schema up to date before first use; a failure here throws from
-            // the constructor.
-            this.Database.Migrate();
+            // The schema is created in the constructor (the SDK ships no migrations), so every
+            // instance built this way opens the database file and has its tables before first use;
+            // a failure here throws from the constructor.
+            this.Database.EnsureCreated();
             
         }
 

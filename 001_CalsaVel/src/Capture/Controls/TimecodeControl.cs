@@ -5,6 +5,8 @@ using System.Drawing;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
 using CalsaVel.RaldaVo.Skins;
 using CalsaVel.RaldaVo;
+using TextBox = System.Windows.Forms.TextBox;
+using UpDownBase = CalsaVel.RaldaVo.Skins.UpDownBase;
 
 namespace CalsaVel.Capture.Controls
 {
@@ -53,7 +55,7 @@ namespace CalsaVel.Capture.Controls
         {
           if(myValue != null)
           {
-            myCreateTimecode.CreateReadOnlyFromTimecode(myValue,out myValueRO);
+            myCreateTimecode.CreateReadOnlyFromTimecode(myValue as ISMPTETimecode,out myValueRO);
           }
         }
         

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using CalsaVel.RaldaVo;
+using CalsaVel.RaldaVo.Tools;
 using CalsaVel.RaldaVo.ExternalVideoDevice;
 
 namespace CalsaVel.Capture.Controls {

@@ -240,6 +240,8 @@ namespace Host.Engine
         public void PreviewStart(string path) { LogEvent("Preview " + path); }
         public void PreviewStop() { LogEvent("Preview stopped"); }
         public void FileAction(string action, string path) { LogEvent(action + " " + path); }
+        /// <summary>The picture types the host imports, comma-separated with dots.</summary>
+        public void GetImageExtensions(out string extensions) { extensions = ".bmp,.gif,.jpg,.jpeg,.png,.tif,.tiff"; }
 
         /// <summary>Asks for a file and opens it (a project, or media into the pool).</summary>
         public int ShowOpenFileDialog()

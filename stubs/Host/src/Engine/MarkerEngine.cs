@@ -140,6 +140,13 @@ namespace Host.Engine
         public void GetApplyBeforePanCrop(uint sessionID, out bool value) { value = Effect(sessionID).ApplyBeforePanCrop; }
         public void SetApplyBeforePanCrop(uint sessionID, bool value) { Effect(sessionID).ApplyBeforePanCrop = value; myProject.Changed(); }
         public void SetApplyAfterComposite(uint sessionID, bool value) { Effect(sessionID).ApplyAfterComposite = value; myProject.Changed(); }
+        public void GetOFXPlugCOM(uint sessionID, out IOFXPlugCOM ofxCOM)
+        {
+            EffectData e = Effect(sessionID);
+            List<OFXParameterDef> set = OFXParameterSets.Of(e.PlugInUniqueID);
+            ofxCOM = set == null ? null : ComDispatch.Create<IOFXPlugCOM>(new OFXPlugEngine(myProject, e, set));
+        }
+
         public void GetPresetName(uint sessionID, out string preset) { preset = Effect(sessionID).Preset; }
         public void SetPresetName(uint sessionID, string preset) { Effect(sessionID).Preset = preset ?? ""; myProject.Changed(); }
         public void GetKeyframeCount(uint sessionID, out int count) { count = Effect(sessionID).Keyframes.Count; }

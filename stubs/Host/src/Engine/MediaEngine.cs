@@ -57,7 +57,7 @@ namespace Host.Engine
         public void SetComment(uint mediaID, string comment) { Data.MediaByID(mediaID).Comment = comment ?? ""; myProject.Changed(); }
         public void GetTapeName(uint mediaID, out string name) { name = Data.MediaByID(mediaID).TapeName; }
         public void SetTapeName(uint mediaID, string name) { Data.MediaByID(mediaID).TapeName = name ?? ""; myProject.Changed(); }
-        public void IsOffline(uint mediaID, out bool isOffline) { isOffline = !File.Exists(Data.MediaByID(mediaID).Path); }
+        public void IsOffline(uint mediaID, out bool isOffline) { MediaData m = Data.MediaByID(mediaID); isOffline = m.MetaType != MetaPathType.Generator && !File.Exists(m.Path); }
         public void GetStreamIsOffline(uint mediaID, uint streamID, out bool isOffline) { IsOffline(mediaID, out isOffline); }
 
         public void GetUseCount(uint mediaID, out int useCount)
@@ -162,6 +162,24 @@ namespace Host.Engine
         public void GetEffectCOM(uint mediaID, out IEffectCOM context)
         {
             context = ComDispatch.Create<IEffectCOM>(new EffectEngine(myProject, "media:" + mediaID));
+        }
+
+        /// <summary>Generated media: a generator plug-in with a preset, one video stream of the project's format.</summary>
+        public void CreateGenerated(string plugInUniqueID, string preset, out uint mediaID)
+        {
+            MediaData m = new MediaData { ID = myProject.NextID(), Path = plugInUniqueID, MetaType = MetaPathType.Generator, Length = 10 * ProjectEngine.UnitsPerSecond };
+            m.Streams.Add(new StreamData { ID = myProject.NextID(), Type = MediaType.Video, Length = m.Length, Width = Data.Width, Height = Data.Height,
+                                           FrameRate = Data.FrameRate, PixelAspect = Data.PixelAspect });
+            Data.Media.Add(m);
+            Data.Bins[0].Media.Add(m.ID);
+            Data.Effects["generator:" + m.ID] = new List<EffectData> { new EffectData { SessionID = myProject.NextID(), PlugInUniqueID = plugInUniqueID, Preset = preset ?? "" } };
+            mediaID = m.ID;
+            PoolChanged();
+        }
+
+        public void GetGeneratorEffectCOM(uint mediaID, out IEffectCOM context)
+        {
+            context = Data.MediaByID(mediaID).MetaType == MetaPathType.Generator ? ComDispatch.Create<IEffectCOM>(new EffectEngine(myProject, "generator:" + mediaID)) : null;
         }
 
         // ---- streams

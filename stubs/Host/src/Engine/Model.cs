@@ -171,6 +171,8 @@ namespace Host.Engine
         public string Preset = "";
         public bool Bypass, ApplyBeforePanCrop, ApplyAfterComposite;
         public List<long> Keyframes = new List<long>();
+        // OFX parameter values by name (unset = the plug-in's default)
+        public Dictionary<string, object> Params = new Dictionary<string, object>();
     }
 
     [Serializable]

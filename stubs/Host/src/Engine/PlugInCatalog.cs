@@ -41,6 +41,10 @@ namespace Host.Engine
             PlugIn(video, "Brightness and Contrast", "Color", Video | OFX, "Default", "Brighter");
             PlugIn(video, "Gaussian Blur", "Blur", Video | OFX, "Default", "Strong");
             PlugIn(video, "Color Curves", "Color", Video | OFX, "Default");
+            // plug-ins the colour grading panel adds by their unique IDs
+            Add(video, new Node { Name = "Color Grading", UniqueID = OFXParameterSets.ColorGrading, ClassID = ClassIDOf(OFXParameterSets.ColorGrading), Group = "Color", Type = video.Type, Flags = Video | OFX });
+            Add(video, new Node { Name = "Bezier Masking", UniqueID = "{Svfx:beziermasking}", ClassID = ClassIDOf("{Svfx:beziermasking}"), Group = "Mask", Type = video.Type, Flags = Video | OFX });
+            Add(video, new Node { Name = "Broadcast Colors", UniqueID = "{Svfx:broadcastcolors}", ClassID = ClassIDOf("{Svfx:broadcastcolors}"), Group = "Color", Type = video.Type, Flags = Video | OFX });
             PlugIn(transitions, "Crossfade", "Dissolve", Video | OFX, "Default");
             PlugIn(transitions, "Push", "Move", Video | OFX, "Left", "Right");
             PlugIn(generators, "Solid Color", "Color", Video | OFX, "Black", "White");

@@ -56,8 +56,9 @@ namespace Host.Engine
         public void CreateGroupCOM(out IGroupCOM groupCOM) { groupCOM = ComDispatch.Create<IGroupCOM>(new GroupEngine(this)); }
         public void CreateMediaBinCOM(out IMediaBinCOM mediaBinCOM) { mediaBinCOM = ComDispatch.Create<IMediaBinCOM>(new MediaBinEngine(this)); }
         public void CreateBusTrackCOM(out IBusTrackCOM busTrackCOM) { busTrackCOM = ComDispatch.Create<IBusTrackCOM>(new EngineObject(Values)); }
-        public void CreateVideoMotionCOM(out IVideoMotionCOM videoMotionCOM) { videoMotionCOM = ComDispatch.Create<IVideoMotionCOM>(new EngineObject(Values)); }
+        public void CreateVideoMotionCOM(out IVideoMotionCOM videoMotionCOM) { videoMotionCOM = ComDispatch.Create<IVideoMotionCOM>(new VideoMotionEngine(this)); }
         public void GetMarkerCOM(MarkerType type, out IMarkerCOM markerCOM) { markerCOM = ComDispatch.Create<IMarkerCOM>(new MarkerEngine(this, type, 0)); }
+        public void CreateGeneratedMedia(string plugInUniqueID, string preset, out uint mediaID) { Media.CreateGenerated(plugInUniqueID, preset, out mediaID); }
 
         // ---- tracks
 

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Grpc.Core;
 using TTS;
-using CalsaVel.Vegas.TtsGrpcClient;
+using TtsGrpcClient;
 
 namespace CalsaVel.Vegas.Ai
 {
