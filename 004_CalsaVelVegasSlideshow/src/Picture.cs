@@ -23,7 +23,7 @@ namespace CalsaVel.Vegas.Slideshow
 			get { return _path; }
 			set { 
                 _path = value;
-                Filename = _path.Substring(_path.LastIndexOf('\\') + 1);
+                Filename = System.IO.Path.GetFileName(_path);
             }
 		}
         public String Filename { get; private set; }
@@ -90,16 +90,16 @@ namespace CalsaVel.Vegas.Slideshow
                     }
                     switch (Orientation)
                     {
-                        case VideoOutputRotation.Rotate90:
+                        case VideoOutputRotation.QuarterTurnClockwise:
                             _image.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
                             break;
-                        case VideoOutputRotation.Rotate180:
+                        case VideoOutputRotation.Inverted:
                             _image.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipNone);
                             break;
-                        case VideoOutputRotation.Rotate270:
+                        case VideoOutputRotation.QuarterTurnCounterclockwise:
                             _image.RotateFlip(System.Drawing.RotateFlipType.Rotate270FlipNone);
                             break;
-                        case VideoOutputRotation.Rotate0:
+                        case VideoOutputRotation.None:
                             break;
                     }
 
@@ -107,29 +107,14 @@ namespace CalsaVel.Vegas.Slideshow
                     // date taken.
                     PhotoDate = System.IO.File.GetCreationTime(Path);
                     imageStreamSource = new System.IO.FileStream(Path, FileMode.Open, FileAccess.Read);
-                    BitmapDecoder bmd = BitmapDecoder.Create(imageStreamSource, 
-                                                             BitmapCreateOptions.PreservePixelFormat,
-                                                             BitmapCacheOption.Default);
-                    if (bmd.Frames.Count > 0)
+                    // WPF imaging is not there off Windows: the date taken is read from the EXIF tag there.
+                    if (Environment.OSVersion.Platform != PlatformID.Win32NT)
                     {
-                        BitmapMetadata md = (BitmapMetadata)bmd.Frames[0].Metadata;
-                        // Could be null if no metadata on image (e.g. created w/o EXIF)
-                        if (md != null)
-                        {
-                            try
-                            {
-                                // Prefer the date the camera says it took the photo
-                                DateTime result;
-                                if (DateTime.TryParse(md.DateTaken, out result))
-                                {
-                                    PhotoDate = result;
-                                }
-                            }
-                            catch (NotSupportedException)
-                            {
-                                // Image has exif but DateTaken is not filled in
-                            }
-                        }
+                        ReadDateTakenManaged();
+                    }
+                    else
+                    {
+                        ReadDateTaken(imageStreamSource);
                     }
                     // Closed here and nulled so the finally block does not close it a second time.
                     imageStreamSource.Close();
@@ -162,6 +147,55 @@ namespace CalsaVel.Vegas.Slideshow
             }
             
             return _image;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ReadDateTaken(Stream imageStreamSource)
+        {
+                    BitmapDecoder bmd = BitmapDecoder.Create(imageStreamSource, 
+                                                             BitmapCreateOptions.PreservePixelFormat,
+                                                             BitmapCacheOption.Default);
+                    if (bmd.Frames.Count > 0)
+                    {
+                        BitmapMetadata md = (BitmapMetadata)bmd.Frames[0].Metadata;
+                        // Could be null if no metadata on image (e.g. created w/o EXIF)
+                        if (md != null)
+                        {
+                            try
+                            {
+                                // Prefer the date the camera says it took the photo
+                                DateTime result;
+                                if (DateTime.TryParse(md.DateTaken, out result))
+                                {
+                                    PhotoDate = result;
+                                }
+                            }
+                            catch (NotSupportedException)
+                            {
+                                // Image has exif but DateTaken is not filled in
+                            }
+                        }
+                    }
+        }
+
+        /// <summary>
+        /// The date the camera took the photo from the EXIF DateTimeOriginal tag (0x9003,
+        /// "yyyy:MM:dd HH:mm:ss"); a picture without it keeps the file date.
+        /// </summary>
+        private void ReadDateTakenManaged()
+        {
+            // read from the file: the picture's tags are not read when it is loaded from a stream
+            using (Image img = new Bitmap(Path))
+            {
+                if (Array.IndexOf(img.PropertyIdList, 0x9003) < 0)
+                    return;
+                string text = System.Text.Encoding.ASCII.GetString(img.GetPropertyItem(0x9003).Value).TrimEnd('\0');
+                DateTime result;
+                if (DateTime.TryParseExact(text, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out result))
+                {
+                    PhotoDate = result;
+                }
+            }
         }
 
         private void UseErrorImage()
@@ -209,8 +243,9 @@ namespace CalsaVel.Vegas.Slideshow
 
         internal void Dispose()
         {
-            
-            _image.Dispose();
+            // A picture never shown, or rotated since, holds no image.
+            if (_image != null)
+                _image.Dispose();
             _image = null;
         }
     }

@@ -163,6 +163,11 @@ namespace CalsaVel.Vegas.Slideshow
 			SlideshowDebug.Print( "Entering..." );
 
 			_settings.CopySettings( DefaultSettings.GetDefaults( _vegas.Project, GetSettingsPath() ) );
+			// The defaults name their effect set only; the set of that name in the list carries
+			// the transitions.
+			int effectIndex = EffectsList.IndexOf( _settings.Effects );
+			if ( effectIndex >= 0 )
+				_settings.Effects = EffectsList[effectIndex];
 
 			OnRefreshAllSettings();
 		}
@@ -213,7 +218,8 @@ namespace CalsaVel.Vegas.Slideshow
 			using ( UndoBlock ub = new UndoBlock( proj, LRZ( "undoTitle" ) ) )
 			{
 				Vegas.COM.SuppressUndoBlockCheck( true );
-
+				try
+				{
 				SlideshowDebug.Print( "Entering..." );
 
 				//Get destination Track
@@ -269,18 +275,20 @@ namespace CalsaVel.Vegas.Slideshow
 							pictureErrors.Add( new PictureError( p.Path, PictureErrorCode.CouldNotRead ) );
 							addPicture = false;
 						}
+					}
 
-						//Create new Event on Track project here, even if pictureErrors are present
+					if ( addPicture )
+					{
 						vEvent = destTrack.AddVideoEvent( currentStartPos, pictureLength );
 
 						currentStartPos += distToNextPicture;
 					}
 					else
 					{
-						// In prompt mode a placeholder event still takes its slot and advances the
-						// position, so the layout matches what a full run would produce. The undo
-						// block is cancelled afterwards anyway.
-						if ( CreateSlideshowMode.PromptForBadFiles == mode )
+						// In prompt mode and when empty events are asked for, a placeholder event
+						// takes the bad picture's slot and advances the position. In prompt mode the
+						// undo block is cancelled afterwards anyway.
+						if ( CreateSlideshowMode.PromptForBadFiles == mode || CreateSlideshowMode.InsertEmptyEventsForBadFiles == mode )
 						{
 							vEvent = destTrack.AddVideoEvent( currentStartPos, pictureLength );
 
@@ -334,8 +342,11 @@ namespace CalsaVel.Vegas.Slideshow
 				OnSlideshowCreated();
 
 				Vegas.COM.TutorNotify( Vegas.TutorIDs.TUTOR_ID_SLIDESHOW );
-
-				Vegas.COM.SuppressUndoBlockCheck( false );
+				}
+				finally
+				{
+					Vegas.COM.SuppressUndoBlockCheck( false );
+				}
 			}
 
 		}

@@ -200,7 +200,7 @@ namespace CalsaVel.Vegas.Slideshow
         #endregion
 
         /// <summary>
-        /// A missing file yields four built-in sets with no transitions; an existing file with no
+        /// A missing file yields five built-in sets with no transitions; an existing file with no
         /// root element yields an empty list.
         /// </summary>
         public static List<SlideshowTransitionSet> ReadFromXml(String path)
@@ -233,6 +233,8 @@ namespace CalsaVel.Vegas.Slideshow
                 effectsList.Add(new SlideshowTransitionSet(SlideshowModule.LRZ("FadesPan"), true, false));
                 effectsList.Add(new SlideshowTransitionSet(SlideshowModule.LRZ("FadesZoom"), false, true));
                 effectsList.Add(new SlideshowTransitionSet(SlideshowModule.LRZ("FadesPanZoom"), true, true));
+                // the set the hard-coded default settings name
+                effectsList.Add(new SlideshowTransitionSet(SlideshowModule.LRZ("Random"), false, false));
             }
 
             return effectsList;

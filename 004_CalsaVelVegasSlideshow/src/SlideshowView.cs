@@ -512,7 +512,7 @@ namespace CalsaVel.Vegas.Slideshow
 
 		private int ShowHelp()
 		{
-			return COM.ShowHelp(this.Handle, 99073u);
+			return Vegas.COM.ShowHelp(this.Handle, 99073u);
 		}
 
 		private void pictureLengthUpDown_ValueChanged(object sender, EventArgs e)

@@ -14,8 +14,8 @@ namespace CalsaVel.RaldaVo.DeviceExp
     {
         private string[] BasePaths =
         {
-            "private\\avchd\\bdmv",
-            "avchd\\bdmv",
+            Path.Combine("private", "avchd", "bdmv"),
+            Path.Combine("avchd", "bdmv"),
             "bdmv"
         };
 

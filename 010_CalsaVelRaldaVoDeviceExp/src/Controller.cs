@@ -15,7 +15,6 @@ using Log4NetExceptionRenderer = CalsaVel.RaldaVo.Tools.Log4NetExceptionRenderer
 using log4net.Config;
 using CalsaVel.RaldaVo.Kernel;
 using CalsaVel.RaldaVo.Kernel.Threading;
-using CalsaVel.RaldaVo.Kernel.Xml;
 using CalsaVel.RaldaVo.Tools;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
@@ -204,11 +203,12 @@ namespace CalsaVel.RaldaVo.DeviceExp
 			}
 			catch (Exception ex)
 			{
-				m_log.Fatal("Controller.Initialize() failed with an unhandled exception.", ex);
+				if (m_log != null)
+					m_log.Fatal("Controller.Initialize() failed with an unhandled exception.", ex);
 				// On failure, Terminate saves the configuration and releases the host objects
 				// before the exception is thrown again.
 				this.Terminate();
-				throw ex;
+				throw;
 			}
 		}
 		#endregion
@@ -305,19 +305,22 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
 			if (this.m_fileIOHost != null)
 			{
-				Marshal.ReleaseComObject(this.m_fileIOHost);
+				if (Marshal.IsComObject(this.m_fileIOHost))
+					Marshal.ReleaseComObject(this.m_fileIOHost);
 				this.m_fileIOHost = null;
 			}
 
 			if (this.m_generalHost != null)
 			{
-				Marshal.ReleaseComObject(this.m_generalHost);
+				if (Marshal.IsComObject(this.m_generalHost))
+					Marshal.ReleaseComObject(this.m_generalHost);
 				this.m_generalHost = null;
 			}
 
 			m_theController = null;
 
-			VegasApp.RulerFormatChanged -= new EventHandler(HandleRulerFormatChanged);
+			if (VegasApp != null)
+				VegasApp.RulerFormatChanged -= new EventHandler(HandleRulerFormatChanged);
 		}
 
 		public void SetAppFrame(IntPtr hwndAppFrame)
@@ -738,7 +741,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
 			if (clip != null)
 			{
-				details.ntLength		= clip.Duration;
+				details.ntLength		= clip.Duration * 10000L;
 				details.iAudioStreams	= (Int16) clip.AudioStreams;
 				details.iVideoStreams	= (Int16) clip.VideoStreams;
 
@@ -767,7 +770,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 				details.ntLength		= 0L;
 				details.iAudioStreams	= 0;
 				details.iVideoStreams	= 0;
-				details.sourceFirstFileName = String.Empty.ToCharArray();
+				details.sourceFirstFileName = new char[ImportMediaDetails.MAX_PATH];
 			}
 		}
 
@@ -882,7 +885,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
 			// This builds the name of numbered part idx next to the base file. For example,
 			// C:\cap\clip.m2t with idx 2 becomes C:\cap\clip-2.m2t.
-			return string.Format("{0}\\{1}-{2}{3}", folder, fileName, idx, ext);
+			return Path.Combine(folder, string.Format("{0}-{1}{2}", fileName, idx, ext));
 		}
 
 		private ClipInfo MakeClipInfo(string path)

@@ -21,6 +21,8 @@ namespace CalsaVel.RaldaVo.DeviceExp
         {
             OnDevice = 1,
             Imported = 2,
+            HasMultipleVideoFiles = 4,
+            AspectRatioVerified = 8,
             All = 0xFFFFFFFFFFFFFFFF,
             None = 0
         };

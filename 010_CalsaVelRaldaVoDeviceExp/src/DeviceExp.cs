@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Schema;
@@ -98,7 +99,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
             if (uiState.m_captureFolders.Folders.Count == 0)
             {
                 ResourceFactory rfac = ResourceFactory.GetInstance();
-                string path = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + rfac.GetString("defaultCaptureDirName");
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), rfac.GetString("defaultCaptureDirName"));
                 uiState.m_captureFolders.Folders.Add(new WorkingDir(path));
                 uiState.m_captureFolders.ActiveIndex = 0;
             }
@@ -139,7 +140,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
             ResourceFactory rfac = ResourceFactory.GetInstance();
             String strCaptureDir =
-                Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + rfac.GetString("defaultCaptureDirName");
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), rfac.GetString("defaultCaptureDirName"));
 
             WorkingDir wrkCaptureDir = new WorkingDir(strCaptureDir);
             List<WorkingDir> wrkCaptureDirList = new List<WorkingDir>(1);
@@ -149,7 +150,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
             m_captureFolders.ActiveIndex = 0;
 
             String strImageDir = 
-                Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + rfac.GetString("defaultImageDirName");
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), rfac.GetString("defaultImageDirName"));
 
             WorkingDir wrkImageDir = new WorkingDir(strImageDir);
             List<WorkingDir> wrkImageDirList = new List<WorkingDir>(1);
@@ -160,7 +161,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
             // The cache path is based on the per-user config folder and is not checked here. Load
             // is what creates the folder.
-            m_commonThumbnailCacheLocation = Controller.ConfigDirPerUser + ResourceFactory.UT("\\Device Explorer Thumbnails");
+            m_commonThumbnailCacheLocation = Path.Combine(Controller.ConfigDirPerUser, ResourceFactory.UT("Device Explorer Thumbnails"));
             m_commonThumbnailCacheSizeLimitMB = 10;
             // Size.Empty means no size has been saved yet. The image dialog size starts as
             // Size.Empty too, since that is the default for a struct.

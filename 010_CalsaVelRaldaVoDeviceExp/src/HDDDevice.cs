@@ -29,7 +29,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
                 // Verify the existence of directories, which could contain clip information
                 for (int i = 0; i < rootDirectories.Length; i++)
                 {
-                    string path = Path.Combine(rootPath, rootDirectories[i]);
+                    string path = Path.Combine(rootPath, rootDirectories[i].Replace('\\', Path.DirectorySeparatorChar));
                     if (Directory.Exists(path))
                     {
                         // SUB-FOLDER: ???Mxx??
@@ -79,7 +79,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
                 // e.g. HDVF\ or DVF\
                 for (int r = 0; r < rootDirectories.Length; r++)
                 {
-                    string path = Path.Combine(storage.RootPath, rootDirectories[r]);
+                    string path = Path.Combine(storage.RootPath, rootDirectories[r].Replace('\\', Path.DirectorySeparatorChar));
                     if (Directory.Exists(path))
                     {
                         // SUB-FOLDER: ???Mxx??

@@ -1,4 +1,3 @@
-using CalsaVel.RaldaVo.DeviceReader;
 
 namespace CalsaVel.RaldaVo.DeviceExp
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using CalsaVel.RaldaVo.Kernel;
-using CalsaVel.RaldaVo.Kernel.Control;
 
 
 namespace CalsaVel.RaldaVo.DeviceExp

@@ -213,7 +213,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
         private const string M2TNamePattern = "??_????_????-??-??_??????.M2T";
         private const string AVINamePattern = "??_????_????-??-??_??????.AVI";
 
-        private string rootDirectory = @"VIDEO\HVR\";
+        private string rootDirectory = Path.Combine("VIDEO", "HVR");
         private string[] fileIdentifiers = new string[] { "*.M2T", "*.AVI", "*.DV" };
     }
 }

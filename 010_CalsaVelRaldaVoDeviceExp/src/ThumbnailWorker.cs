@@ -83,7 +83,8 @@ namespace CalsaVel.RaldaVo.DeviceExp
 				{
 					// The COM reader is released as soon as each clip is done, instead of waiting
 					// for finalization.
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(reader);
+					if(System.Runtime.InteropServices.Marshal.IsComObject(reader))
+						System.Runtime.InteropServices.Marshal.ReleaseComObject(reader);
 					reader = null;
 				}
 

@@ -5,8 +5,8 @@ using System.IO;
 using System.Xml.Schema;
 using log4net;
 using CalsaVel.RaldaVo.Kernel;
-using CalsaVel.RaldaVo.DeviceExpLib;
 using CalsaVel.RaldaVo.Tools;
+using CalsaVel.RaldaVo.Dialogs;
 using CalsaVel.RaldaVo.Controls;
 
 namespace CalsaVel.RaldaVo.DeviceExp

@@ -4,9 +4,7 @@ using System.Drawing;
 using System.Collections.Generic;
 
 using CalsaVel.RaldaVo.Kernel;
-using CalsaVel.RaldaVo.Kernel.PersistedSettings;
 
-using CalsaVel.RaldaVo.DeviceExpLib;
 using CalsaVel.RaldaVo.Controls;
 using CalsaVel.Vegas;
 

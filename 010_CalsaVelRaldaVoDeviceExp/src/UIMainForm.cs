@@ -10,7 +10,6 @@ using CalsaVel.RaldaVo.Tools;
 using CalsaVel.RaldaVo.Controls;
 using CalsaVel.RaldaVo.Kernel;
 using CalsaVel.RaldaVo.Skins;
-using ExternalVideoDevice;
 
 namespace CalsaVel.RaldaVo.DeviceExp
 {
@@ -30,7 +29,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 		private HotSplitter splitter1;
         private UIMarkerView uiMarkerView;
 		private System.ComponentModel.Container components;
-        private CalsaVel.RaldaVo.Controls.ToolBar toolBar1;
+        private CalsaVel.RaldaVo.Skins.ToolBar toolBar1;
         private System.Windows.Forms.ToolBarButton toolBarButtonPlay;
         private System.Windows.Forms.ToolBarButton toolBarButtonStop;
         private System.Windows.Forms.ToolBarButton toolBarButtonAutoPreview;
@@ -65,7 +64,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
             InitializeComponent();
             splitter1.ControlToResize = this.listViewDiscs;
-            m_workerManager           = new WorkerManager(this, m_controller, this.uiStatusBar, this);
+            m_workerManager           = new WorkerManager(this, m_controller, this.uiStatusBar, new Control[] { this });
             uiMarkerView.SetController(c);
             this.uiStatusBar.SetController(c);
             menuItemAllClips.Checked      = true;
@@ -283,7 +282,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
             this.toolBar2 = new System.Windows.Forms.ToolStrip();
             this.toolBarButtonProps = new System.Windows.Forms.ToolStripButton();
             this.toolBarButtonImport = new System.Windows.Forms.ToolStripButton();
-            this.toolBar1 = new CalsaVel.RaldaVo.Controls.ToolBar();
+            this.toolBar1 = new CalsaVel.RaldaVo.Skins.ToolBar();
             this.toolBarButtonPlay = new System.Windows.Forms.ToolBarButton();
             this.toolBarButtonStop = new System.Windows.Forms.ToolBarButton();
             this.toolBarButtonAutoPreview = new System.Windows.Forms.ToolBarButton();
@@ -505,7 +504,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 		{
 		}
 
-		protected override void WndProc(ref Message m)
+		protected override void WndProc(ref System.Windows.Forms.Message m)
 		{
 			if (m.Msg == WM_DESTROY)
 			{
@@ -864,16 +863,6 @@ namespace CalsaVel.RaldaVo.DeviceExp
         public void UpdateClipStatus()
         {
             uiMarkerView.Invalidate();
-        }
-    }
-
-    /// <summary>
-    /// Draws no border, so the second toolbar blends into the panel.
-    /// </summary>
-    class MinimalRenderer : ToolStripRenderer
-    {
-        protected override void OnRenderToolStripBorder(ToolStripRenderEventArgs e)
-        {
         }
     }
 }

@@ -1,4 +1,3 @@
-using CalsaVel.RaldaVo.Kernel.Logging;
 using CalsaVel.RaldaVo.Kernel.Threading;
 
 namespace CalsaVel.RaldaVo.DeviceExp

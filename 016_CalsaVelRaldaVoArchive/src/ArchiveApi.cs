@@ -25,5 +25,4 @@ namespace CalsaVel.RaldaVo.Archive
 		uint HelpID { get; }
 	}
 
-	public delegate void StepsCompletedHandler();
 }

@@ -117,9 +117,9 @@ namespace CalsaVel.RaldaVo.Archive
 			set
 			{
 				this._IncludeMedia = value;
-				// The three media sub-options read as false while media is off, so their bindings
+				// The media sub-options read as false while media is off, so their bindings
 				// must re-read when this flips.
-				OnPropertyChanged("IncludeMedia", "ExcludeUnusedMedia", "TrimMedia", "IncludeProxy");
+				OnPropertyChanged("IncludeMedia", "ExcludeUnusedMedia", "TrimMedia", "IncludeProxy", "IncludeRAWCompanions");
 			}
 		}
 
@@ -191,7 +191,7 @@ namespace CalsaVel.RaldaVo.Archive
 			set
 			{
 				this._IncludeRAWCompanions = value;
-				OnPropertyChanged("_IncludeRAWCompanions");
+				OnPropertyChanged("IncludeRAWCompanions");
 			}
 		}
 

@@ -6,10 +6,10 @@ namespace CalsaVel.RaldaVo.Archive
 {
 	public class ArchiveCommand: CustomCommand
 	{
-		protected readonly Vegas m_Vegas;
+		protected readonly Vegas.Vegas m_Vegas;
 		protected readonly IArchiveType m_archiveType;
 
-		public ArchiveCommand(Vegas vegas, string commandName, IArchiveType archiveType) :
+		public ArchiveCommand(Vegas.Vegas vegas, string commandName, IArchiveType archiveType) :
 				base((CommandCategory)2, commandName)
 		{
 			CanAddToToolbar = false;

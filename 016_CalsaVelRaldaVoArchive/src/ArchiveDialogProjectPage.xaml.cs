@@ -7,6 +7,8 @@ using CalsaVel.Vegas;
 using Microsoft.Win32;
 using CalsaVel.RaldaVo.Skins;
 using Button = System.Windows.Controls.Button;
+using TextBox = System.Windows.Controls.TextBox;
+using Label = System.Windows.Controls.Label;
 
 
 

@@ -38,6 +38,8 @@ namespace CalsaVel.RaldaVo.Archive
             InitializeComponent();
             SetupSkins();
             this.Loaded += ArchiveDialogSinglePage_Loaded;
+            // No page follows this one: its forward button reads Finish.
+            Controls.IsLastPage = true;
             if (!isFirstPage)
             {
                 Controls.IsOnlyPage = false;

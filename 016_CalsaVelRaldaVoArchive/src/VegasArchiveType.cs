@@ -6,9 +6,9 @@ namespace CalsaVel.RaldaVo.Archive
 	class VegasArchiveType : IArchiveType, IArchiveTypeHelpProvider
 	{
 		const uint IDH_IDD_EXPORT_VEGASARCHIVE = 0x15FE1;
-		private readonly Vegas myVegas;
+		private readonly Vegas.Vegas myVegas;
 
-		internal VegasArchiveType(Vegas vegas)
+		internal VegasArchiveType(Vegas.Vegas vegas)
 		{
 			myVegas = vegas;
 		}

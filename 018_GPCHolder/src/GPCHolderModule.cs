@@ -57,7 +57,7 @@ namespace GPCHolder
         {
             // The name passed here and to FindDockView must stay in step, or the pane is opened a
             // second time and the check mark is never shown.
-            if (!myVegas.ActivateDockView("GPCPane"))
+            if (!myVegas.ActivateDockView(Vegas.LRZ("GuidedVideoCreator.Title")))
             {
                 GPCHolderView gpcRemix = new GPCHolderView();
                 myVegas.LoadDockView(gpcRemix);
@@ -71,7 +71,7 @@ namespace GPCHolder
         {
             // Refreshed each time the menu opens, so the check mark tracks whether the pane is
             // currently open.
-            myViewCommand.Checked = myVegas.FindDockView("GPCPane");
+            myViewCommand.Checked = myVegas.FindDockView(Vegas.LRZ("GuidedVideoCreator.Title"));
         }
     }
 }

@@ -109,6 +109,8 @@ namespace CalsaVel.Vegas
         // file utilities: action is EditInVegas, OpenInAudioEditor, OpenInTrimmer or OpenProperties
         void FileAction([In] string action, [In] string path);
         void GetImageExtensions([Out] out string extensions);
+        /// <summary>Every media type the host imports, comma-separated with dots.</summary>
+        void GetFileExtensions([Out] out string extensions);
         /// <summary>Shows the host's open-project dialog; returns a System.Windows.Forms.DialogResult value.</summary>
         [PreserveSig] int ShowOpenFileDialog();
 

@@ -592,8 +592,53 @@ namespace CalsaVel.Vegas.VegasUtilities
 	using System.Windows.Forms;
 
 	/// <summary>Message boxes in the host's style.</summary>
-	public static class InformationDialog
+	public class InformationDialog
 	{
+		/// <summary>Texts and outcome of a dialog shown through an instance.</summary>
+		public class DialogArgs
+		{
+			public string Title { get; set; }
+			public string Description { get; set; }
+			public bool WasCancelled { get; set; }
+		}
+
+		public DialogArgs m_dlgArgs = new DialogArgs();
+		private readonly Vegas myOwner;
+		private readonly bool myShowCancel;
+		private readonly bool myYesOrNo;
+		private MessageBoxButtons myButtons;
+
+		/// <summary>
+		/// A message dialog over the host window of vegas (none when null): OK, OK/Cancel, Yes/No
+		/// or Yes/No/Cancel. The check box, link and warning options of the host's dialog are not
+		/// shown here.
+		/// </summary>
+		public InformationDialog(Vegas vegas, bool warning, bool showCancel, bool yesOrNo, bool showCheckBox, bool checkBoxChecked,
+			string checkBoxText, string linkText, bool modeless)
+		{
+			myOwner = vegas;
+			myShowCancel = showCancel;
+			myYesOrNo = yesOrNo;
+		}
+
+		/// <summary>Chooses the buttons before the dialog shows.</summary>
+		public void SetupDialogStrings()
+		{
+			myButtons = myYesOrNo ? (myShowCancel ? MessageBoxButtons.YesNoCancel : MessageBoxButtons.YesNo)
+				: (myShowCancel ? MessageBoxButtons.OKCancel : MessageBoxButtons.OK);
+		}
+
+		/// <summary>Shows the dialog; m_dlgArgs.WasCancelled tells whether it was cancelled or answered No.</summary>
+		public DialogResult ShowDialog()
+		{
+			IWin32Window owner = null == myOwner ? null : myOwner.MainWindow;
+			if (null != owner && IntPtr.Zero == owner.Handle)
+				owner = null;
+			DialogResult result = MessageBox.Show(owner, m_dlgArgs.Description, m_dlgArgs.Title, myButtons);
+			m_dlgArgs.WasCancelled = DialogResult.Cancel == result || DialogResult.No == result;
+			return result;
+		}
+
 		private static IWin32Window Owner
 		{
 			get

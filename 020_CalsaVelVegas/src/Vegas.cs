@@ -156,9 +156,13 @@ namespace CalsaVel.Vegas
 			get { string shortName, longName; myCOM.GetAppNames(out shortName, out longName); return longName; }
 		}
 
-		public void GetVersionInfo(out int major, out int minor, out int patch)
+		public void GetVersionInfo(out uint major, out uint minor, out uint patch)
 		{
-			myCOM.GetVersionInfo(out major, out minor, out patch);
+			int comMajor, comMinor, comPatch;
+			myCOM.GetVersionInfo(out comMajor, out comMinor, out comPatch);
+			major = (uint)comMajor;
+			minor = (uint)comMinor;
+			patch = (uint)comPatch;
 		}
 
 		public bool IsTrialMode
@@ -263,7 +267,8 @@ namespace CalsaVel.Vegas
 			System.Threading.Thread[] workers;
 			lock (myWorkers) { workers = myWorkers.ToArray(); myWorkers.Clear(); }
 			foreach (System.Threading.Thread worker in workers)
-				worker.Join();
+				if (worker != System.Threading.Thread.CurrentThread)
+					worker.Join();
 			myCOM.WaitForIdle();
 		}
 
@@ -712,6 +717,7 @@ namespace CalsaVel.Vegas
 		}
 
 		public void GetImageExtensions(out string extensions) { myCOM.GetImageExtensions(out extensions); }
+		public void GetFileExtensions(out string extensions) { myCOM.GetFileExtensions(out extensions); }
 
 		/// <summary>
 		/// Lets the user pick a folder; selectedDir stays null when the dialog is cancelled.

@@ -3,6 +3,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using CalsaVel.RaldaVo.Skins;
+using Button = System.Windows.Controls.Button;
 
 namespace CalsaVel.Vegas.QuickStartLibrary
 {

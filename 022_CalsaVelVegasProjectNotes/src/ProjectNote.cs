@@ -60,7 +60,7 @@ namespace CalsaVel.Vegas.ProjectNotes
                 string path = "Resources/collab_unresolved_dark.png";
                 if (myVegas.UIIsLiteInterface())
                 {
-                    path = myVegas.UIScaleFactor() > 2 ? "Resources/collab_unresolve_4x_lite.png" : myVegas.UIScaleFactor() > 1 ? "Resources/collab_unresolved_2x_lite.png" : "Resources/collab_unresolved_lite.png";
+                    path = myVegas.UIScaleFactor() > 2 ? "Resources/collab_unresolved_4x_lite.png" : myVegas.UIScaleFactor() > 1 ? "Resources/collab_unresolved_2x_lite.png" : "Resources/collab_unresolved_lite.png";
                 }
                 else
                 {
@@ -285,6 +285,9 @@ namespace CalsaVel.Vegas.ProjectNotes
             set 
             { 
                 m_labelText = value;
+                // the label shows in the header; it is no edit of the user's to report
+                m_LabelText.Text = value;
+                m_LabelHasChanged = false;
                 SetNoLabelMessageVisibility();
             }
             get { return m_labelText; }

@@ -26,10 +26,10 @@ namespace ColorGradingTools {
 
         private void HandleInvoked(object sender, EventArgs args)
         {
-            // The panel is looked up by the name "ColorGradingTools". A new view is created and
-            // loaded only when none is found, so repeated invocations bring back the one existing
-            // panel.
-            if( !myVegas.ActivateDockView("ColorGradingTools") )
+            // The panel is looked up by its instance name (the view's title). A new view is created
+            // and loaded only when none is found, so repeated invocations bring back the one
+            // existing panel.
+            if( !myVegas.ActivateDockView(Vegas.LRZ("ColorGradingTools.Title")) )
             {
                 ColorGradingToolsView view = new ColorGradingToolsView();
                 myVegas.LoadDockView(view);
@@ -40,7 +40,7 @@ namespace ColorGradingTools {
         {
             // The menu check mark follows whether the panel is currently loaded, and it is
             // refreshed each time the menu opens.
-            myViewCommand.Checked = myVegas.FindDockView("ColorGradingTools");
+            myViewCommand.Checked = myVegas.FindDockView(Vegas.LRZ("ColorGradingTools.Title"));
         }
 
         private CustomCommand myViewCommand = new CustomCommand(CommandCategory.View, "ColorGradingToolsCommand");

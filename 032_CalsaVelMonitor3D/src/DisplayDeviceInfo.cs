@@ -80,6 +80,22 @@ namespace CalsaVel.Monitor3D
         }                
 
         /// <summary>
+        /// Off Windows: the screen as the managed layer reports it (no refresh rate).
+        /// </summary>
+        public DisplayDeviceInfo(
+            System.Windows.Forms.Screen screen
+            )
+        {
+            myDevice.DeviceName = screen.DeviceName;
+            myDevice.DeviceString = screen.DeviceName;
+            myDevice.StateFlags = DISPLAY_DEVICE_ATTACHED_TO_DESKTOP | (screen.Primary ? DISPLAY_DEVICE_PRIMARY_DEVICE : 0);
+            myCurrentDevMode.dmOrientation = screen.Bounds.X;
+            myCurrentDevMode.dmPaperLength = screen.Bounds.Y;
+            myCurrentDevMode.dmPelsWidth = screen.Bounds.Width;
+            myCurrentDevMode.dmPelsHeight = screen.Bounds.Height;
+        }
+
+        /// <summary>
         /// Enumerated lazily on first access and cached; later mode changes are not reflected.
         /// </summary>
         public List<DEVMODE> Modes
@@ -248,6 +264,14 @@ namespace CalsaVel.Monitor3D
         /// </summary>
         public DisplayDevices()
         {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                foreach (System.Windows.Forms.Screen screen in System.Windows.Forms.Screen.AllScreens)
+                {
+                    base.Add(new DisplayDeviceInfo(screen));
+                }
+                return;
+            }
             uint iDevice = 0;
             while (true)
             {

@@ -39,8 +39,16 @@ namespace CalsaVel.Monitor3D
         {
             myCallback = callback;
             myHostApp = callback as IHostApplication;
-            // Render overlay to a bitmap.
-            RenderOverlay();
+            // Render overlay to a bitmap. Where WPF is absent RenderOverlay cannot even be compiled,
+            // which fails at this call; that too leaves no overlay.
+            try
+            {
+                RenderOverlay();
+            }
+            catch (Exception)
+            {
+                myOverlayBitmap = null;
+            }
         }
 
 
@@ -253,9 +261,9 @@ namespace CalsaVel.Monitor3D
             {
                 lock (this)
                 {
-                    // Capabilities are queried only when no display was chosen yet; afterwards the
-                    // cached value is returned.
-                    if (myDisplayInfo == null && FindDisplay() == true)
+                    // Capabilities are queried for the chosen display, finding one first when none
+                    // was chosen yet.
+                    if (myDisplayInfo != null || FindDisplay() == true)
                     {
                         Monitor3D_GetMVCaps(myDisplayInfo.DeviceName, out myMultiviewCapabilities);
                     }
@@ -421,7 +429,7 @@ namespace CalsaVel.Monitor3D
             long ticks = 0;
             // Reports latency as (bias+1) frames in 100 ns units, e.g. bias 2 at 25 fps gives 3 ×
             // 400000 = 1200000 ticks. Zero bias or frame rate reports none.
-            if (0 < myVideoInfo.FrameRate() && 0 < myBias)
+            if (myVideoInfo != null && 0 < myVideoInfo.FrameRate() && 0 < myBias)
             {
                 ticks = (long)(( myBias+1 ) * (10.0E6 / myVideoInfo.FrameRate()));
             }
@@ -431,10 +439,17 @@ namespace CalsaVel.Monitor3D
 
         public void PreviewFrame(IMediaBuffer mediaBuffer, OutputFrameFlags flags)
         {
-            myMonitor.PushFrame(mediaBuffer, flags);
+            // After Unload there is no monitor and the frame is dropped.
+            if (myMonitor != null)
+            {
+                myMonitor.PushFrame(mediaBuffer, flags);
+            }
             // The buffer reference from the host is released right after handing it to the native
             // monitor.
-            Marshal.ReleaseComObject(mediaBuffer);
+            if (Marshal.IsComObject(mediaBuffer))
+            {
+                Marshal.ReleaseComObject(mediaBuffer);
+            }
         }
 
         public void SetDiscontinuity()
@@ -506,7 +521,8 @@ namespace CalsaVel.Monitor3D
         private IVideoInfo              myVideoInfo;
         private DisplayDeviceInfo       myDisplayInfo;
         private bool                    IsSingleDisplay = true;
-        private RenderTargetBitmap      myOverlayBitmap;
+        // A RenderTargetBitmap, held as object so the class loads where WPF is absent.
+        private object                  myOverlayBitmap;
 
         //
         //  Private methods
@@ -634,7 +650,7 @@ namespace CalsaVel.Monitor3D
                 myOverlayBitmap = bitmap;
                 // Frozen so the bitmap can be read later from another thread when the overlay
                 // buffer is built.
-                myOverlayBitmap.Freeze();
+                bitmap.Freeze();
             }
             catch (Exception)
             {
@@ -656,9 +672,10 @@ namespace CalsaVel.Monitor3D
                 {
                     return null;
                 }
+                RenderTargetBitmap overlayBitmap = (RenderTargetBitmap)myOverlayBitmap;
 
                 IVideoInfo srcVI;
-                ((ICreateVideoInfo)myCallback).CreateReadOnlyFromSettings((uint)FourCC.ARGB, myOverlayBitmap.PixelWidth, myOverlayBitmap.PixelHeight, 1.0, 1.0, InterlaceType.Progressive, out srcVI);
+                ((ICreateVideoInfo)myCallback).CreateReadOnlyFromSettings((uint)FourCC.ARGB, overlayBitmap.PixelWidth, overlayBitmap.PixelHeight, 1.0, 1.0, InterlaceType.Progressive, out srcVI);
 
                 IVideoBuffer videoBuffer;
                 ((ICreateVideoBuffer)myCallback).CreateFromVideoInfo(srcVI, out videoBuffer);
@@ -668,7 +685,7 @@ namespace CalsaVel.Monitor3D
                 // Size is the full buffer, stride times row count, so CopyPixels fills every row
                 // of the destination.
                 cb = (uint)Math.Abs(stride * videoBuffer.RowCount());
-                myOverlayBitmap.CopyPixels(Int32Rect.Empty, videoBuffer.WritePointer(), (int)cb, stride);
+                overlayBitmap.CopyPixels(Int32Rect.Empty, videoBuffer.WritePointer(), (int)cb, stride);
 
                 videoBuffer.SetDataSize(new UIntPtr(cb));
                 videoBuffer.SetSampleCount(1);

@@ -213,18 +213,30 @@ namespace CalsaVel.RaldaVo.FileExplorer
                 // Default location under roaming application data; a host application, when
                 // present, overrides it with its local data path below.
                 m_favoritesFullFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppDataSubDir + m_favoritesFileName);
-                // Invoke runs the lookup synchronously on the UI thread, which blocks if that
-                // thread is waiting on this constructor from elsewhere.
-                Application.Current?.Dispatcher?.Invoke(() =>
+                Action useHostPath = () =>
                 {
                     var vegas = DomainManager.VegasDomainManager?.GetVegas();
 
                     if (vegas != null)
                     {
-                        m_favoritesFullFilePath = vegas.GetApplicationDataPath(Environment.SpecialFolder.LocalApplicationData) + m_favoritesFileName;
+                        m_favoritesFullFilePath = Path.Combine(vegas.GetApplicationDataPath(Environment.SpecialFolder.LocalApplicationData), m_favoritesFileName);
                     }
-                });
+                };
+                // Off Windows there is no WPF application: the lookup runs here.
+                if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                    useHostPath();
+                else
+                    InvokeOnApplicationThread(useHostPath);
             }
+        }
+
+        /// <summary>
+        /// Invoke runs the lookup synchronously on the UI thread, which blocks if that
+        /// thread is waiting on this constructor from elsewhere.
+        /// </summary>
+        private static void InvokeOnApplicationThread(Action action)
+        {
+            Application.Current?.Dispatcher?.Invoke(action);
         }
 
         public void Save()

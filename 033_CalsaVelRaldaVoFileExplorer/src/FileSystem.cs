@@ -46,6 +46,9 @@ namespace CalsaVel.RaldaVo.FileExplorer
 
         public static string GetShellFileType(string filename)
         {
+            // Off Windows there is no shell: the type is named after the extension, as the shell does for unknown types.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return Path.GetExtension(filename).TrimStart('.').ToUpperInvariant() + " File";
             Win32.SHFILEINFO fileinfo = new Win32.SHFILEINFO();		
             Win32.SHGFI flags = 0;
             flags |= Win32.SHGFI.TypeName;
@@ -939,7 +942,9 @@ namespace CalsaVel.RaldaVo.FileExplorer
 
         public enum ThumbnailSource
         {
-            OwnerCallback, FileThumbnail, FileIcon
+            OwnerCallback, FileThumbnail, FileIcon,
+            // Cache: the thumbnail cache; Cloud: an online service (none here); Provider: the owner (host) callback
+            Cache, Cloud, Provider
         }
 
         public delegate void IconLoaded(string filename, BitmapSource img);
@@ -959,6 +964,7 @@ namespace CalsaVel.RaldaVo.FileExplorer
             switch (source)
             {
                 case ThumbnailSource.OwnerCallback:
+                case ThumbnailSource.Provider:
                     if (GetFileThumbnail != null)
                     {
                         GetFileThumbnailArgs args = new GetFileThumbnailArgs(filename);

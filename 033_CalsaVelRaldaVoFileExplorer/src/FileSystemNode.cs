@@ -247,7 +247,10 @@ namespace CalsaVel.RaldaVo.FileExplorer
         public enum PathEnumeratedResult
         {
             DoesNotExist,
-            Success
+            Success,
+            // the walk stopped below the requested path's parent / the whole path was walked
+            ResultPathIsChild,
+            PathParsed
         }
 
         private abstract class WorkItemBase
@@ -418,7 +421,7 @@ namespace CalsaVel.RaldaVo.FileExplorer
                 List<String> ResultPathParts = new List<String>();
                 PathEnumeratedEventArgs args = new PathEnumeratedEventArgs();
                 args.Path = Path;
-                args.Result = PathEnumeratedResult.Success;
+                args.Result = PathEnumeratedResult.PathParsed;
                 FileSystemNode node = system.RootNode;
                 // Walks down from the root, enumerating each level before looking up the next
                 // part, and stops at the first part that is not found. For "C:\Media\Missing" with

@@ -10,7 +10,9 @@ namespace CalsaVel.RaldaVo.FileExplorer
 {
     #region Enums
     public enum FileSystemNodeType { Root, Computer, Favorites, Libraries, RecentLocations, Network, Workgroup, NetworkComputer, 
-        Drive, RemovableDrive, CDRomDrive, Directory, File, AudioTrack, AudioDisc
+        Drive, RemovableDrive, CDRomDrive, Directory, File, AudioTrack, AudioDisc,
+        // node kinds the unified explorer (035) tells apart
+        MyComputerFolder, ThisPC, Recent, NetworkDrive, NetworkShare, LocalDrive, Device, Medium, FavoriteShortcut
     };
     #endregion
 
@@ -29,6 +31,21 @@ namespace CalsaVel.RaldaVo.FileExplorer
         RESOURCETYPE_DISK = 0x00000001,
         RESOURCETYPE_PRINT = 0x00000002,
         RESOURCETYPE_RESERVED = 0x00000003,
+    }
+
+    public enum ResourceDisplayType
+    {
+        RESOURCEDISPLAYTYPE_GENERIC = 0x00000000,
+        RESOURCEDISPLAYTYPE_DOMAIN = 0x00000001,
+        RESOURCEDISPLAYTYPE_SERVER = 0x00000002,
+        RESOURCEDISPLAYTYPE_SHARE = 0x00000003,
+        RESOURCEDISPLAYTYPE_FILE = 0x00000004,
+        RESOURCEDISPLAYTYPE_GROUP = 0x00000005,
+        RESOURCEDISPLAYTYPE_NETWORK = 0x00000006,
+        /// <summary>
+        /// Not a Win32 value: asks EnumerateServers for every display type.
+        /// </summary>
+        RESOURCEDISPLAYTYPE_ALL = 0x0000FFFF,
     }
 
     public enum ResourceUsage

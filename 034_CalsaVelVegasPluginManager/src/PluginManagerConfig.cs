@@ -1,7 +1,6 @@
 using CalsaVel.Vegas.PluginManager.Details;
 using CalsaVel.Vegas.PluginManager.Model;
 using CalsaVel.Vegas.PluginManager.Wrapper;
-using VegasControls;
 
 namespace CalsaVel.Vegas.PluginManager
 {

@@ -8,7 +8,6 @@ using System.Diagnostics.Contracts;
 using System.Drawing;
 using System.Drawing.Design;
 using System.IO;
-using VegasControls;
 
 namespace CalsaVel.Vegas.PluginManager
 {
@@ -84,7 +83,7 @@ namespace CalsaVel.Vegas.PluginManager
         {
             if (!_disposedValue)
             {
-                if (disposing)
+                if (disposing && _config != null)
                 {
                     _config.Vegas.Dispose();
                     _config.DialogSettings.Save();

@@ -7,7 +7,6 @@ using CalsaVel.Vegas.PluginManager.Wrapper;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using VegasControls;
 
 namespace CalsaVel.Vegas.PluginManager
 {
@@ -20,9 +19,11 @@ namespace CalsaVel.Vegas.PluginManager
         private CustomCommand _openPluginManagerCommand = new CustomCommand(CommandCategory.Tools, "PluginManagerCommand");
 
         internal Vegas _vegas;
-        internal PluginManagerDockableView hdv;
+        // typed by its base so the module loads where WPF is missing (Mono): the view only fails when invoked
+        internal DockableControl hdv;
 
-        private static readonly string PluginManagerViewName = "PluginManager";
+        /// <summary>The dock view's instance name, which PluginManagerDockableView passes to its base.</summary>
+        private static readonly string PluginManagerViewName = CalsaVel.Vegas.PluginManager.Localization.PluginManager.Title;
 
         public void InitializeModule(Vegas vegas)
         {
@@ -44,6 +45,7 @@ namespace CalsaVel.Vegas.PluginManager
             // Each call adds another Invoked subscription, so calling this more than once makes
             // HandleInvoked run once per call.
             _openPluginManagerCommand.Invoked += HandleInvoked;
+            _openPluginManagerCommand.MenuPopup += HandleMenuPopup;
             _openPluginManagerCommand.CanAddToMenu = false;
             return new CustomCommand[]
             {

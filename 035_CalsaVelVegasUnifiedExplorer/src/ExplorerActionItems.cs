@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using VegasControls;
+using CalsaVel.Vegas.VegasControls;
 
 namespace CalsaVel.Vegas.UnifiedExplorer
 {

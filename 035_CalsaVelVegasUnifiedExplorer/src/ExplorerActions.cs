@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 
-using VegasControls;
+using CalsaVel.Vegas.VegasControls;
 
 using CalsaVel.RaldaVo.FileExplorer; // Win32.OpenInExplorer/OpenInPlayer()
 using CalsaVel.Vegas;

@@ -1,5 +1,4 @@
 using CalsaVel.RaldaVo.MediaInfo;
-using CalsaVel.Vegas.GUI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -160,9 +160,19 @@ namespace CalsaVel.Vegas.UnifiedExplorer
         }
 
         /// <summary>
-        /// The command id comes from the MenuItem Tag, or from the RoutedUICommand text when run
+        /// The command id comes from the MenuItem Tag, or from the RoutedUICommand (CommandTag) when run
         /// through a context menu or a keyboard shortcut.
         /// </summary>
+        /// <summary>
+        /// The menu tag a routed command stands for: its (culture-independent) name, except Open and Delete,
+        /// whose menu items are tagged OpenProject and Remove.
+        /// </summary>
+        private static string CommandTag(System.Windows.Input.RoutedUICommand command)
+        {
+            string name = command?.Name;
+            return name == "Open" ? "OpenProject" : name == "Delete" ? "Remove" : name;
+        }
+
         public void Click(object sender, RoutedEventArgs e)
         {
             string commandStr = string.Empty;
@@ -174,12 +184,12 @@ namespace CalsaVel.Vegas.UnifiedExplorer
             }
             else if (sender is ContextMenu)
             {
-                commandStr = ((e as System.Windows.Input.ExecutedRoutedEventArgs)?.Command as System.Windows.Input.RoutedUICommand)?.Text;
+                commandStr = CommandTag((e as System.Windows.Input.ExecutedRoutedEventArgs)?.Command as System.Windows.Input.RoutedUICommand);
             }
             else if(sender is ExplorerUserControl)
             {
                 // command executed via keyboard shortcut
-                commandStr = ((e as System.Windows.Input.ExecutedRoutedEventArgs)?.Command as System.Windows.Input.RoutedUICommand)?.Text;
+                commandStr = CommandTag((e as System.Windows.Input.ExecutedRoutedEventArgs)?.Command as System.Windows.Input.RoutedUICommand);
             }
 
             if (string.IsNullOrEmpty(commandStr))

@@ -576,7 +576,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer
 
             // Live sorting keeps the roots ordered as items change.
             LocalNaviListView.Items.IsLiveSorting = true;
-            LocalNaviListView.Items.Add(m_fileSystemWrapper.CreateRootItem());
+            LocalNaviListView.Items.Add(m_fileSystemWrapper.CreateRootItem(null));
             if (m_storyblocksWrapper != null) {
                 ExplorerSettings.Read(m_storyblocksWrapper.Config.ContentView);
                 LocalNaviListView.Items.Add(m_storyblocksWrapper.CreateRootItem());                

@@ -5,7 +5,6 @@ using System.Windows.Annotations;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using UnifiedExplorer.Extensions;
 
 using CalsaVel.Vegas;
 

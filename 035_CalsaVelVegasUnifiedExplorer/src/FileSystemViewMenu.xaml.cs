@@ -1,4 +1,4 @@
-using CalsaVel.Vegas.UnifiedExplorer.Windows;
+using static CalsaVel.Vegas.UnifiedExplorer.ExplorerUserControl.Windows;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -94,7 +94,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer
 
         public void BuildTreeAsync(ExplorerItem selectedItem, EnumerationWork.PathEnumerated callback)
         {
-            string[] pathParts = ExplorerNavigation.GetPathParts(selectedItem);
+            List<string> pathParts = ExplorerNavigation.GetPathParts(selectedItem);
             EnumerationWork.AddWorkItemPath(FileSystem, pathParts, callback);
         }
 

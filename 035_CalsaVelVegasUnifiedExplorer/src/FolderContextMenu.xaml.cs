@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CalsaVel.RaldaVo.FileExplorer;
-using CalsaVel.Vegas.UnifiedExplorer.Windows;
+using static CalsaVel.Vegas.UnifiedExplorer.ExplorerUserControl.Windows;
 
 namespace CalsaVel.Vegas.UnifiedExplorer
 {

@@ -119,7 +119,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer
 
                 // The host writes into the locked pixel buffer, so the format and size must match
                 // what is passed to it.
-                PixelFormat format = PixelFormat.Format32bppRgb;
+                System.Drawing.Imaging.PixelFormat format = System.Drawing.Imaging.PixelFormat.Format32bppRgb;
                 bitmap = new Bitmap(size.Width, size.Height, format);
                 Point empty = Point.Empty;
                 Rectangle rect = new Rectangle(empty, size);

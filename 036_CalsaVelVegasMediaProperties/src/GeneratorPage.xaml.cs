@@ -156,7 +156,7 @@ namespace CalsaVel.Vegas.MediaProperties
             base.Apply();
             // Both values are cast to UInt32, so they must not hold "multiselect" at this point.
             // Only pages without children are applied.
-            _properties.SetVideoResolution((UInt32)VisualWidth, (UInt32)VisualHeight, PixelAspectRatio);
+            _properties.SetVideoResolution((UInt32)VisualWidth, (UInt32)VisualHeight, (double)PixelAspectRatio);
         }
 
         public override string CopyToClipboard()

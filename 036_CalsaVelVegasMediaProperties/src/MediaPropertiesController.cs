@@ -16,6 +16,9 @@ namespace CalsaVel.Vegas.MediaProperties
 
         public MediaPropertiesSettings DialogSettings { get; }
         public IMediaProperties Properties { get; }
+
+        /// <summary>Path of the selected tab, as kept in the dialog settings.</summary>
+        public string SelectedTab => DialogSettings.SelectedTab;
         #endregion
 
         #region Events

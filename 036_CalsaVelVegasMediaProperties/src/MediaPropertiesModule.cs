@@ -63,6 +63,13 @@ namespace CalsaVel.Vegas.MediaProperties
         /// </summary>
         static MediaPropertiesModule()
         {
+            // There is no WPF off Windows (Mono): the module still registers its command there.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                OverrideLanguage();
+        }
+
+        private static void OverrideLanguage()
+        {
             FrameworkElement.LanguageProperty.OverrideMetadata(
                 typeof(FrameworkElement),
                 new FrameworkPropertyMetadata(

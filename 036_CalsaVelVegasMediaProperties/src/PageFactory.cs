@@ -120,9 +120,7 @@ namespace CalsaVel.Vegas.MediaProperties
             foreach (string file in mediaFiles)
             {
                 //// create timecode
-                bool showStream = true;
-                // The host may clear showStream; it starts true, so the default is to show.
-                _properties.ShowStreamInfo(file, ref showStream);
+                _properties.ShowStreamInfo(file, out bool showStream);
 
                 string mediaTitle;
                 _properties.GetFileDescription(file, out mediaTitle);
@@ -191,8 +189,7 @@ namespace CalsaVel.Vegas.MediaProperties
                     }
                 }
 
-                bool showInfo = true;
-                _properties.ShowMediaInfo(file, ref showInfo);
+                _properties.ShowMediaInfo(file, out bool showInfo);
 
                 if (showInfo)
                 {

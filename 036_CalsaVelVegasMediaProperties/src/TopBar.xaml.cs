@@ -102,7 +102,7 @@ namespace CalsaVel.Vegas.MediaProperties
             StreamInfo stream = page.StreamInfo;
 
             // The scan and alpha enums are passed as their integer values.
-            _controller.Properties.SaveProfile(stream.FileName, stream.RawIndex, page.PixelAspectRatio, (int)page.ScanType, (int)page.AlphaType);
+            _controller.Properties.SaveProfile(stream.FileName, stream.RawIndex, (double)page.PixelAspectRatio, (int)page.ScanType, (int)page.AlphaType);
         }
         
         /// <summary>

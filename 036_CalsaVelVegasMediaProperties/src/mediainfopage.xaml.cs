@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using static CalsaVel.Vegas.MediaProperties.Localization;
+using CalsaVel.Vegas.MediaProperties.Localization;
 
 namespace CalsaVel.Vegas.MediaProperties
 {
@@ -66,10 +66,7 @@ namespace CalsaVel.Vegas.MediaProperties
         }
         private void InitializeControls()
         {
-            bool debugInfo = false;
-            // ShowDebugInfo may flip the flag through ref; false is the default when it leaves it
-            // alone.
-            _properties.ShowDebugInfo(ref debugInfo);
+            _properties.ShowDebugInfo(out bool debugInfo);
             _properties.GetMediaInfo(StreamInfo.FileName, out string text, debugInfo);
 
             MediaInfoText = text + System.Environment.NewLine;

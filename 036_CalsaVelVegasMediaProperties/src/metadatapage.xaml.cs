@@ -5,7 +5,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using static CalsaVel.Vegas.MediaProperties.Localization;
+using CalsaVel.Vegas.MediaProperties.Localization;
 
 namespace CalsaVel.Vegas.MediaProperties
 {

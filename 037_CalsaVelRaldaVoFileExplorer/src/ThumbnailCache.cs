@@ -226,20 +226,18 @@ namespace CalsaVel.RaldaVo.FileExplorer
 		{
 			Entry entry = m_Entries[filename];
 
-			if (!String.IsNullOrEmpty(Directory))
-			{
-				// Remove the thumbnail file from disk
-				string thumbPath = Path.Combine(Directory, entry.ThumbnailFile);
-				// Deleting the JPEG before dropping the entry; an I/O error here propagates and
-				// keeps the entry.
-				File.Delete(thumbPath);
-			}
-
-			// Dispose of our resources.
+			// Dispose of our resources first: a bitmap loaded from the JPEG keeps the file open.
 			if (entry.Bitmap != null)
 			{
 				entry.Bitmap.Dispose();
 				entry.Bitmap = null;
+			}
+
+			if (!String.IsNullOrEmpty(Directory))
+			{
+				// Remove the thumbnail file from disk
+				string thumbPath = Path.Combine(Directory, entry.ThumbnailFile);
+				File.Delete(thumbPath);
 			}
 
 			m_Entries.Remove(filename);

@@ -16,6 +16,12 @@ using log4net;
 
 namespace CalsaVel.RaldaVo.XDCAMExp
 {
+    using Button = CalsaVel.RaldaVo.Skins.Button;
+    using ComboBox = CalsaVel.RaldaVo.Skins.ComboBox;
+    using Label = CalsaVel.RaldaVo.Skins.Label;
+    using RichTextBox = CalsaVel.RaldaVo.Skins.RichTextBox;
+    using TextBox = CalsaVel.RaldaVo.Skins.TextBox;
+
     public class UIPrintToDisc : Form
     {
         public enum MediaSource
@@ -322,6 +328,13 @@ namespace CalsaVel.RaldaVo.XDCAMExp
                             // and "e:\" match and the render is refused with a warning.
                             string deviceDrive = Path.GetPathRoot(m_controller.UIState.DeviceSettings.Path);
                             string renderDrive = Path.GetPathRoot(textBoxRenderFile.Text);
+                            // Off Windows every path has the root "/", so there the device's
+                            // folder stands for its drive.
+                            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                            {
+                                deviceDrive = Path.GetFullPath(m_controller.UIState.DeviceSettings.Path).TrimEnd('/') + "/";
+                                renderDrive = Path.GetFullPath(textBoxRenderFile.Text).StartsWith(deviceDrive) ? deviceDrive : renderDrive;
+                            }
 
                             if (String.Compare(deviceDrive, renderDrive, true) == 0)
                             {

@@ -79,7 +79,7 @@ namespace CalsaVel.Capture
 				if (NeedsBatchBeginning && StatusDialog != null)
 				{
 					StatusDialog.Worker = this;
-					StatusDialog.Show(myApp.GetOwnerWindow());
+					StatusDialog.Show(myApp.GetParentWindow());
 				}
 				mySkipped = StatusDialog != null && StatusDialog.Aborted;
 				if (StatusDialog != null)

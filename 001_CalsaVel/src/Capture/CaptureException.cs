@@ -32,7 +32,7 @@ namespace CalsaVel.Capture
 		public CaptureException(Exception inner)
 			: base(RC.LRZ("ExUnknown"), inner)
 		{
-			AddErrorDetails(inner.ToString()); //DBG
+			AddErrorDetails(inner.Message);
 		}
 
 		/// <summary>

@@ -64,11 +64,11 @@ namespace CalsaVel.Capture
 		}
 
 		/// <summary>
-		/// The file name without folder and extension, as the clip name box shows it.
+		/// The file name without its folder, as the clip name box shows it.
 		/// </summary>
 		public string ShortName
 		{
-			get { return Path.GetFileNameWithoutExtension(myFilePath); }
+			get { return Path.GetFileName(myFilePath); }
 		}
 
 		public ISMPTETimecode Length
@@ -271,15 +271,16 @@ namespace CalsaVel.Capture
 
 		/// <summary>
 		/// Gives the clip the next free name: the number at the end of the name goes up by one
-		/// ("Tape 01" to "Tape 02"; a name without one gets " 2") until no clip in the list, and with
+		/// ("Tape 01.avi" to "Tape 02.avi"; a name without one gets " 2") until no clip in the list, and with
 		/// checkFiles no file on disk, has it. Returns false when no free name was found.
 		/// </summary>
 		public bool IncrementName(ArrayList clips, bool checkFiles)
 		{
 			string ext = Path.GetExtension(myFilePath);
 			string dir = Dir;
-			Match m = Regex.Match(ShortName, @"^(.*?)(\d+)$");
-			string stem = m.Success ? m.Groups[1].Value : ShortName + " ";
+			string name = Path.GetFileNameWithoutExtension(myFilePath);
+			Match m = Regex.Match(name, @"^(.*?)(\d+)$");
+			string stem = m.Success ? m.Groups[1].Value : name + " ";
 			int width = m.Success ? m.Groups[2].Value.Length : 1;
 			long n = m.Success ? long.Parse(m.Groups[2].Value) : 1;
 			for (int tries = 0; tries < 10000; ++tries)

@@ -9,6 +9,8 @@ using System.Windows.Shapes;
 using System.Windows.Media;
 using CalsaVel.Vegas;
 using CalsaVel.RaldaVo.Skins;
+using Panel = System.Windows.Controls.Panel;
+using ContextMenu = System.Windows.Controls.ContextMenu;
 
 namespace ColorGradingWindow
 {

@@ -1,4 +1,5 @@
 using CalsaVel.RaldaVo.Skins;
+using TextBox = System.Windows.Controls.TextBox;
 using CalsaVel.Vegas;
 using System;
 using System.CodeDom.Compiler;

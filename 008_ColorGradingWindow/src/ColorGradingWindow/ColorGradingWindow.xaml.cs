@@ -74,7 +74,10 @@ namespace ColorGradingWindow
     {
         All,
         Selected,
-        Smooth
+        Smooth,
+        // the menus set All; the line and tangent controls read it under these names
+        Show = All,
+        Polyline = All
     }
 
     public enum Mode

@@ -6,11 +6,11 @@ namespace ColorGradingWindow
 {
 public partial class UserControl1 : System.Windows.Controls.UserControl
 {
-    public static FxLevels _fxLevels = FxLevels.Event;
-		public static VideoEvent _VideoEvent = null;
-		public static Track _Track = null;
-		public static Media _Media = null;
-		public static BusTrack _BusTrack = null;
+    public FxLevels _fxLevels = FxLevels.Event;
+		public VideoEvent _VideoEvent = null;
+		public Track _Track = null;
+		public Media _Media = null;
+		public BusTrack _BusTrack = null;
     private static bool isExtendedCurvesView = false;
     private static string scriptName = "Color Grading";
     /// <summary>

@@ -211,8 +211,7 @@ namespace ColorGradingWindow
             m_TabControl_Name_Label.Text = m_MenuItem_AttachToLevel_Project_Text.Text + ": ";
             m_TabControl_Name_Text.Text = "";
 
-            // The Project menu entry attaches at the bus track level and reads its bypass with the
-            // track method.
+            // The Project menu entry attaches at the bus track level.
             _fxLevels = FxLevels.BusTrack;
             TrackEventStateChangedIgnore();
             TrackEventCountChangedIgnore();
@@ -222,7 +221,7 @@ namespace ColorGradingWindow
             BinInformationChangedNotify();
 
             Add_BusTrackLevel();
-            GetBypass_Track();
+            GetBypass_BusTrack();
         }
         #endregion
 

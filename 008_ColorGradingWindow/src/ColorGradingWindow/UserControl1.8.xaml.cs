@@ -10,6 +10,11 @@ using Microsoft.Win32;
 
 using CalsaVel.Vegas;
 using CalsaVel.RaldaVo.Skins;
+using Label = System.Windows.Controls.Label;
+using Button = System.Windows.Controls.Button;
+using ComboBox = System.Windows.Controls.ComboBox;
+using TabControl = System.Windows.Controls.TabControl;
+using TextBox = System.Windows.Controls.TextBox;
 
 using HueVSHue;
 

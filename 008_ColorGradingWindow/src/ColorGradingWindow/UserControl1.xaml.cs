@@ -5,6 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using CalsaVel.RaldaVo.Skins;
+using Label = System.Windows.Controls.Label;
+using Button = System.Windows.Controls.Button;
+using ComboBox = System.Windows.Controls.ComboBox;
+using TabControl = System.Windows.Controls.TabControl;
+using TextBox = System.Windows.Controls.TextBox;
 using CalsaVel.Vegas;
 
 namespace ColorGradingWindow

@@ -26,8 +26,8 @@ namespace HueVSHue
             // Half the canvas width is used, so offset 0 puts the handle at the centre and 1 at
             // the right edge. On a 200-wide canvas, offset 0.5 places it at 150.
             double width = ViewFaderCanvas.ActualWidth / 2;
-            double offset = width + ColorGradingWindow.ColorGradingWindow.Current.ViewOffset * width;
-            ViewFaderValue.Text = Math.Round(ColorGradingWindow.ColorGradingWindow.Current.ViewOffset, 3).ToString();
+            double offset = width + ColorGradingWindow.Current.ViewOffset * width;
+            ViewFaderValue.Text = Math.Round(ColorGradingWindow.Current.ViewOffset, 3).ToString();
             Canvas.SetLeft(ViewFaderHandle, offset);
         }
 
@@ -64,7 +64,7 @@ namespace HueVSHue
 			lastDelta = 0;
 			// Capture keeps MouseMove arriving after the pointer leaves the handle.
 			// LostMouseCapture clears this drag state.
-			ColorGradingWindow.ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.ViewFader;
+			ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.ViewFader;
 			(sender as Grid).CaptureMouse();
 		}
 
@@ -80,7 +80,7 @@ namespace HueVSHue
         public void Move_Fader(MouseEventArgs e, double delta = 0, double newViewOffsetFader = 0)
         {
             // Acts only while a fader drag is active.
-            if (ColorGradingWindow.ColorGradingWindow.Current.currentDragObject == ColorGradingWindow.DragObject.ViewFader)
+            if (ColorGradingWindow.Current.currentDragObject == ColorGradingWindow.DragObject.ViewFader)
             {
                 // Delta is clamped to one turn either way.
                 if (delta < -1)
@@ -92,21 +92,21 @@ namespace HueVSHue
                     delta = 1;
                 }
                 double temp = delta - lastDelta;
-                ColorGradingWindow.ColorGradingWindow.Current.ViewOffset += temp;
+                ColorGradingWindow.Current.ViewOffset += temp;
                 // One correction per side brings ViewOffset back into 0..1 by a full turn.
-                if (ColorGradingWindow.ColorGradingWindow.Current.ViewOffset < 0)
+                if (ColorGradingWindow.Current.ViewOffset < 0)
                 {
-                    ColorGradingWindow.ColorGradingWindow.Current.ViewOffset++;
+                    ColorGradingWindow.Current.ViewOffset++;
                 }
-                if (ColorGradingWindow.ColorGradingWindow.Current.ViewOffset > 1)
+                if (ColorGradingWindow.Current.ViewOffset > 1)
                 {
-                    ColorGradingWindow.ColorGradingWindow.Current.ViewOffset--;
+                    ColorGradingWindow.Current.ViewOffset--;
                 }
 
                 // Points shift by the same step and wrap the same way, so the curve follows the
                 // view. Wrapping carries points across the ends, so the list is re-sorted by Left
                 // afterwards.
-                foreach (ColorGradingWindow.Dot d in ColorGradingWindow.ColorGradingWindow.DotsList.Items)
+                foreach (ColorGradingWindow.Dot d in ColorGradingWindow.DotsList.Items)
                 {
                     d.Left += temp;
                     if(d.Left < 0)
@@ -121,9 +121,9 @@ namespace HueVSHue
                 lastDelta = delta;
 
                 //sort the dots
-                ColorGradingWindow.ColorGradingWindow.DotsList.Items.Sort(CompareByStart);
+                ColorGradingWindow.DotsList.Items.Sort(CompareByStart);
 
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.ColorGradingWindow.Current.currentDragObject);
+                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
             }
         }
 
@@ -146,17 +146,17 @@ namespace HueVSHue
         /// </summary>
         private void ViewFaderHandle_LostMouseCapture(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            ColorGradingWindow.ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
+            ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
             ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
 
         public void ResetFader()
         {
-			foreach (ColorGradingWindow.Dot d in ColorGradingWindow.ColorGradingWindow.DotsList.Items)
+			foreach (ColorGradingWindow.Dot d in ColorGradingWindow.DotsList.Items)
 			{
 				// Subtracting the current offset undoes every drag shift, so it must run before
 				// ViewOffset is set to 0.
-				d.Left -= ColorGradingWindow.ColorGradingWindow.Current.ViewOffset;
+				d.Left -= ColorGradingWindow.Current.ViewOffset;
 				if (d.Left < 0)
 				{
 					d.Left = d.Left + 1;
@@ -167,8 +167,8 @@ namespace HueVSHue
 				}
 			}
 			//sort the dots
-			ColorGradingWindow.ColorGradingWindow.DotsList.Items.Sort(CompareByStart);
-			ColorGradingWindow.ColorGradingWindow.Current.ViewOffset = 0;
+			ColorGradingWindow.DotsList.Items.Sort(CompareByStart);
+			ColorGradingWindow.Current.ViewOffset = 0;
             ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
 

@@ -60,7 +60,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.PanasonicP2
 
             // Add metadata
             clip.AddAuxFile(metadatafilename,
-                    String.Format("{0}\\{1}\\{2}\\{3}",
+                    Path.Combine(
                     uniqueVideoFileName, BasePath, MetaDataDirectory, Path.GetFileName(metadatafilename)));
 
             // Add associated audio clips
@@ -73,7 +73,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.PanasonicP2
             while (File.Exists(audiofilename))
             {
                 clip.AddAuxFile(audiofilename,
-                        String.Format("{0}\\{1}\\{2}\\{3}",
+                        Path.Combine(
                         uniqueVideoFileName, BasePath, AudioDirectory, Path.GetFileName(audiofilename)));
                 ++i;
                 audiofilename = Path.Combine(audioPath, basename + String.Format("{0:00}{1}", i, AudioExtension));
@@ -90,7 +90,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.PanasonicP2
             clip.FileSize = fi.Length;
             // The local path repeats the card layout under the timestamp folder, matching the
             // metadata and audio side file targets.
-            clip.LocalFileName = String.Format("{0}\\{1}\\{2}\\{3}", uniqueVideoFileName, BasePath, VideoDirectory, Path.GetFileName(filename));
+            clip.LocalFileName = Path.Combine(uniqueVideoFileName, BasePath, VideoDirectory, Path.GetFileName(filename));
             clip.LocalFilePath = Path.Combine(storage.CapturePath, clip.LocalFileName);
             clip.Status = DeviceClip.StatusFlags.OnDevice;
             clip.AspectRatio = DeviceClip.AspectRatioEnum.AR16x9;

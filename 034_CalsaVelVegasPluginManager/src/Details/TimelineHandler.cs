@@ -11,13 +11,11 @@ namespace CalsaVel.Vegas.PluginManager.Details
     public class TimelineHandler
     {
         private PluginManagerConfig _config;
-        private IProject _project;
+        private IProject _project => _config.Vegas.Project;
 
         public TimelineHandler(PluginManagerConfig config)
         {
             _config = config;
-            // The project is taken once, here in the constructor.
-            _project = _config.Vegas.Project;
         }
 
         public TimecodeFactory TimecodeFactory => _project.TimecodeFactory;

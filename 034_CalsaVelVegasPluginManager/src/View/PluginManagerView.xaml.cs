@@ -2,7 +2,6 @@ using CalsaVel.Vegas.PluginManager.Model;
 using CalsaVel.Vegas.PluginManager.Wrapper;
 using System.Windows;
 using System.Windows.Controls;
-using VegasControls;
 
 namespace CalsaVel.Vegas.PluginManager.View
 {

@@ -40,7 +40,7 @@ namespace CalsaVel.Vegas.PluginManager.View
         {
             get
             {
-                if (_config.DialogSettings.PluginsViewStyle == PluginsViewStyle.List)
+                if (_config.DialogSettings.PluginsViewStyle == ViewStyle.List)
                 {
                     if (PluginListView.ActualWidth < _listViewStyleWidthThreshold)
                     {

@@ -30,10 +30,7 @@ namespace CalsaVel.Vegas.PluginManager.Wrapper
 
         public ITrack AddVideoTrack()
         {
-            _project.AddVideoTrack();
-            // Returns the first track in the project and assumes the newly added video track is
-            // placed first.
-            return Tracks.First();
+            return new Track(_project.AddVideoTrack());
         }
 
         public ITrackEvent CreateVideoEvent(Timecode start, Timecode length)

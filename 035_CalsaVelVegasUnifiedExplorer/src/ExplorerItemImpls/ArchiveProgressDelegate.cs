@@ -47,7 +47,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
 		{
 			dialog.Dispatcher.BeginInvoke(new Action(delegate
 			{
-				dialog.MarkFinished(success: true);
+				dialog.MarkFinished(succeeded: true);
 			}));
 		}
 
@@ -55,7 +55,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
 		{
 			dialog.Dispatcher.BeginInvoke(new Action(delegate
 			{
-				dialog.MarkFinished(success: false);
+				dialog.MarkFinished(succeeded: false);
 			}));
 		}
 	}

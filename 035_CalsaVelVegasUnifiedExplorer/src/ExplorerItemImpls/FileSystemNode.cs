@@ -4,8 +4,7 @@ using System;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows;
-using ExplorerUserControl;
-using static CalsaVel.Vegas.UnifiedExplorer.UnifiedExplorerModule;
+using static CalsaVel.Vegas.UnifiedExplorer.ExplorerUserControl;
 using CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls;
 
 namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls

@@ -1,4 +1,4 @@
-using ExplorerUserControl;
+using static CalsaVel.Vegas.UnifiedExplorer.ExplorerUserControl;
 using CalsaVel.RaldaVo.FileExplorer;
 using CalsaVel.RaldaVo.MediaInfo;
 using System;

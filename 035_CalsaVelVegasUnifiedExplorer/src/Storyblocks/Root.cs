@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using CalsaVel.RaldaVo.MediaInfo;
 using CalsaVel.Vegas.VegasControls;
 using Microsoft.WindowsAPICodePack.Shell;
-using CalsaVel.Vegas.Localization;
+using CalsaVel.Vegas.UnifiedExplorer.Localization;
 
 namespace CalsaVel.Vegas.UnifiedExplorer.Storyblocks
 {

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using CalsaVel.Vegas;
-using UnifiedExplorer;
-using UnifiedExplorer.Storyblocks;
 
 namespace CalsaVel.Vegas.UnifiedExplorer.Storyblocks
 {

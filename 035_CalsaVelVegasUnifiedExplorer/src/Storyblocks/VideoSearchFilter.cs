@@ -45,9 +45,9 @@ namespace CalsaVel.Vegas.UnifiedExplorer.Storyblocks
         }
 
         /// <summary>
-        /// True only when no release checkbox is set, UsageRights is None and Quality is All.
+        /// True only when no release checkbox is set, UsageRights is All and Quality is All.
         /// </summary>
-        public bool IsDefault => !ModelReleased && !PropertyReleased && UsageRights == UsageRights.None && Quality == Quality.All;
+        public bool IsDefault => !ModelReleased && !PropertyReleased && UsageRights == UsageRights.All && Quality == Quality.All;
 
         bool _modelReleased;
         public bool ModelReleased { get => _modelReleased; set => SetAndNotifyProperty(ref _modelReleased, value); }

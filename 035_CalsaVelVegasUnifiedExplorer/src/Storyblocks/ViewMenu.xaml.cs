@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using CalsaVel.Vegas;
-using ExplorerUserControl.Windows;
+using static CalsaVel.Vegas.UnifiedExplorer.ExplorerUserControl.Windows;
 
 namespace CalsaVel.Vegas.UnifiedExplorer.Storyblocks
 {
@@ -19,7 +19,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer.Storyblocks
             InitializeComponent();
             // The tooltip is assigned after InitializeComponent so it overrides anything the XAML
             // sets.
-            ToolTip = UnifiedExplorer.Vegas.LRZ("UnifiedExplorer.Navigation.ToolTip.View");
+            ToolTip = Vegas.LRZ("UnifiedExplorer.Navigation.ToolTip.View");
         }
 
         private void ListViewMenuItem_Click(object sender, RoutedEventArgs e)

@@ -10,7 +10,7 @@ using System.Windows.Data;
 using System.Collections.ObjectModel;
 using WpfToolkit.Controls;
 using System.Runtime.CompilerServices;
-using static ExplorerUserControl.Windows;
+using static CalsaVel.Vegas.UnifiedExplorer.ExplorerUserControl.Windows;
 using System.Windows.Threading;
 using CalsaVel.Vegas.UnifiedExplorer.Localization;
 

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using Vegas = CalsaVel.Vegas;
+using Request = CalsaVel.Vegas.Storyblocks.Request;
 using MediaInfoNet = CalsaVel.RaldaVo.MediaInfo;
 using CalsaVel.Vegas.Storyblocks;
 using Strings = CalsaVel.Vegas.UnifiedExplorer.Localization.Storyblocks;
-using static ExplorerUserControl.Windows;
+using static CalsaVel.Vegas.UnifiedExplorer.ExplorerUserControl.Windows;
 
 namespace CalsaVel.Vegas.UnifiedExplorer.Storyblocks {
     /// <summary>

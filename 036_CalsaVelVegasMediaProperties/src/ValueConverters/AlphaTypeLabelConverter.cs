@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using CalsaVel.Vegas.MediaProperties.Localization;
+using AlphaTypes = CalsaVel.Vegas.VideoAlphaType;
 using VisualPageLabels = CalsaVel.Vegas.MediaProperties.Localization.VisualPage;
 
 namespace CalsaVel.Vegas.MediaProperties.ValueConverters

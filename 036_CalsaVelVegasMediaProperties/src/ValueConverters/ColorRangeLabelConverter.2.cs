@@ -29,13 +29,13 @@ namespace CalsaVel.Vegas.MediaProperties.ValueConverters
             switch ((uint)value)
             {
                 case (uint)MediaColorRange.Undefined:
-                    return VideoPage.ColorRangeUndefined;
+                    return Localization.VideoPage.ColorRangeUndefined;
 
                 case (uint)MediaColorRange.Limited:
-                    return VideoPage.ColorRangeLimited;
+                    return Localization.VideoPage.ColorRangeLimited;
 
                 case (uint)MediaColorRange.Full:
-                    return VideoPage.ColorRangeFull;
+                    return Localization.VideoPage.ColorRangeFull;
 
                 // Unknown values give an empty label, which the multi-binding form uses to skip
                 // the detected suffix.

@@ -29,16 +29,16 @@ namespace CalsaVel.Vegas.MediaProperties.ValueConverters
             switch ((uint)value)
             {
                 case (uint)MediaStreamRotation.Rotate0:
-                    return VisualPage.Rotation0;
+                    return Localization.VisualPage.Rotation0;
 
                 case (uint)MediaStreamRotation.Rotate90:
-                    return VisualPage.Rotation90;
+                    return Localization.VisualPage.Rotation90;
 
                 case (uint)MediaStreamRotation.Rotate180:
-                    return VisualPage.Rotation180;
+                    return Localization.VisualPage.Rotation180;
 
                 case (uint)MediaStreamRotation.Rotate270:
-                    return VisualPage.Rotation270;
+                    return Localization.VisualPage.Rotation270;
 
                 // Values outside the four rotations give an empty label, so no detected suffix is
                 // added later.

@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using CalsaVel.Vegas.RenderAs.Properties;
 using CalsaVel.RaldaVo.Skins;
+using Button = System.Windows.Forms.Button;
+using ComboBox = System.Windows.Forms.ComboBox;
 
 namespace CalsaVel.Vegas.RenderAs.Controls
 {

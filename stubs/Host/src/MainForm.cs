@@ -63,7 +63,8 @@ namespace Host
         {
             try
             {
-                command.Invoke();
+                // the host hands a command the media properties of the project's media (used by "MediaProperties")
+                command.Invoke(new CustomCommand.CustomScriptArgs(new MediaPropertiesEngine(myEngine.Project)));
             }
             catch (Exception ex)
             {

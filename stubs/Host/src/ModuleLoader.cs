@@ -16,6 +16,8 @@ namespace Host
         public readonly List<ICustomCommandModule> Modules = new List<ICustomCommandModule>();
         public readonly List<CustomCommand> Commands = new List<CustomCommand>();
         public readonly List<string> Errors = new List<string>();
+        // the module folders, where the assemblies the modules use are found too
+        private readonly List<string> myFolders = new List<string>();
 
         public ModuleLoader(Vegas vegas)
         {
@@ -27,8 +29,20 @@ namespace Host
         {
             if (!Directory.Exists(folder))
                 return;
+            if (myFolders.Count == 0)
+                AppDomain.CurrentDomain.AssemblyResolve += ResolveFromModuleFolders;
+            myFolders.Add(folder);
             foreach (string path in Directory.GetFiles(folder, "*.dll").OrderBy(p => p, StringComparer.Ordinal))
                 LoadAssembly(path);
+        }
+
+        private Assembly ResolveFromModuleFolders(object sender, ResolveEventArgs args)
+        {
+            string file = new AssemblyName(args.Name).Name + ".dll";
+            foreach (string folder in myFolders)
+                if (File.Exists(Path.Combine(folder, file)))
+                    return Assembly.LoadFrom(Path.Combine(folder, file));
+            return null;
         }
 
         /// <summary>Loads one assembly and starts the modules it holds.</summary>

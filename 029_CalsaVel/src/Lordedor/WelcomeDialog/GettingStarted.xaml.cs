@@ -1,4 +1,4 @@
-using CalsaVel.Lordedor.WelcomeDialog.Localization;
+using CalsaVel.Vegas.WelcomeDialog.Localization;
 using System.Windows.Controls;
 
 namespace CalsaVel.Lordedor.WelcomeDialog

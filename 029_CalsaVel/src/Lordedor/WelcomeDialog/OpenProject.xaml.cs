@@ -1,4 +1,5 @@
-using CalsaVel.Lordedor.WelcomeDialog.Localization;
+using CalsaVel.Vegas.WelcomeDialog;
+using CalsaVel.Vegas.WelcomeDialog.Localization;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.ComponentModel;
 using System.Windows.Forms;
+using CalsaVel.Lordedor.WelcomeDialog;
 
 #pragma warning disable 649
 
@@ -814,7 +815,7 @@ namespace CalsaVel.Vegas.WelcomeDialog
         {
             try
             {
-                GettingStartedContent.WebLinks.VegasHomepage.OpenLink();
+                CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent.WebLinks.LordedorHomepage.OpenLink();
             }
             catch (Exception)
             {

@@ -242,6 +242,12 @@ namespace Host.Engine
         public void FileAction(string action, string path) { LogEvent(action + " " + path); }
         /// <summary>The picture types the host imports, comma-separated with dots.</summary>
         public void GetImageExtensions(out string extensions) { extensions = ".bmp,.gif,.jpg,.jpeg,.png,.tif,.tiff"; }
+        /// <summary>Every media type the host imports (pictures, video, audio), comma-separated with dots.</summary>
+        public void GetFileExtensions(out string extensions)
+        {
+            GetImageExtensions(out extensions);
+            extensions += ",.avi,.mov,.mp4,.m4v,.mxf,.mts,.m2ts,.wmv,.mpg,.mpeg,.wav,.mp3,.aac,.m4a,.flac,.ogg,.wma,.aif,.aiff";
+        }
 
         /// <summary>Asks for a file and opens it (a project, or media into the pool).</summary>
         public int ShowOpenFileDialog()

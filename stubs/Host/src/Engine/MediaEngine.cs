@@ -355,11 +355,29 @@ namespace Host.Engine
             string ext = Path.GetExtension(m.Path).ToLowerInvariant();
             bool audioOnly = ext == ".wav" || ext == ".mp3" || ext == ".aif" || ext == ".flac" || ext == ".ogg";
             bool image = ext == ".png" || ext == ".jpg" || ext == ".jpeg" || ext == ".bmp" || ext == ".gif" || ext == ".tif";
-            m.Length = 10 * ProjectEngine.UnitsPerSecond;
+            long waveLength = ext == ".wav" ? WaveLength(head, n) : 0;
+            m.Length = waveLength > 0 ? waveLength : 10 * ProjectEngine.UnitsPerSecond;
             if (!audioOnly)
                 m.Streams.Add(new StreamData { ID = m.ID * 16 + 1, Type = MediaType.Video, Length = m.Length, Width = 1920, Height = 1080, FrameRate = image ? 0 : 29.97002997 });
             if (!image)
                 m.Streams.Add(new StreamData { ID = m.ID * 16 + 2, Type = MediaType.Audio, Length = m.Length, Channels = 2, SampleRate = 48000 });
+        }
+
+        /// <summary>Length of a RIFF wave file (100 ns units) from its byte rate and data size; 0 if not found.</summary>
+        private static long WaveLength(byte[] head, int n)
+        {
+            int byteRate = 0;
+            for (int i = 12; i + 8 <= n && i >= 12;)
+            {
+                string id = System.Text.Encoding.ASCII.GetString(head, i, 4);
+                int size = BitConverter.ToInt32(head, i + 4);
+                if (id == "fmt " && i + 20 <= n)
+                    byteRate = BitConverter.ToInt32(head, i + 16);
+                else if (id == "data" && byteRate > 0)
+                    return size * ProjectEngine.UnitsPerSecond / byteRate;
+                i += 8 + size + (size & 1);
+            }
+            return 0;
         }
     }
 

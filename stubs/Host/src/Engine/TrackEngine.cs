@@ -101,6 +101,26 @@ namespace Host.Engine
             context = ComDispatch.Create<IEffectCOM>(new EffectEngine(myProject, "track:" + trackID));
         }
 
+        /// <summary>The compositing mode of a video track (or of its parent), Add until set.</summary>
+        public void GetCompositeMode(uint trackID, bool parentMode, out CompositeMode mode)
+        {
+            object value;
+            mode = Values.TryGetValue("CompositeMode|" + trackID + "|" + parentMode, out value) ? (CompositeMode)value : CompositeMode.Add;
+        }
+
+        public int SetCompositeMode(uint trackID, CompositeMode mode, bool warnAboutCompositeModeSwitch, bool parentMode)
+        {
+            Values["CompositeMode|" + trackID + "|" + parentMode] = mode;
+            myProject.Changed();
+            return 0;
+        }
+
+        /// <summary>The video track's compositor (compositing mode effect), a chain of at most one plug-in.</summary>
+        public void GetCompositeModeEffectCOM(uint trackID, out IEffectCOM context)
+        {
+            context = ComDispatch.Create<IEffectCOM>(new EffectEngine(myProject, "composite:" + trackID));
+        }
+
         public void GetEnvelopeCOM(uint trackID, out IEnvelopeCOM context)
         {
             context = ComDispatch.Create<IEnvelopeCOM>(new EnvelopeEngine(myProject, "track:" + trackID));

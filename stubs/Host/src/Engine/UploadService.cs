@@ -47,8 +47,10 @@ namespace Host.Engine
         {
             myCancel = true;
             Thread worker = myWorker;
+            // The window thread keeps handling messages while it waits: the worker's last events touch the dialog.
             if (worker != null && worker != Thread.CurrentThread)
-                worker.Join();
+                while (!worker.Join(20))
+                    System.Windows.Forms.Application.DoEvents();
         }
 
         public void Wait()

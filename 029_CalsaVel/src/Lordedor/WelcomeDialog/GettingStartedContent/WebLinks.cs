@@ -1,4 +1,5 @@
-using CalsaVel.Lordedor.WelcomeDialog.Localization;
+using CalsaVel.Vegas.WelcomeDialog;
+using CalsaVel.Vegas.WelcomeDialog.Localization;
 using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
@@ -85,7 +86,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
         {
             Thumb = "/WelcomeDialog;component/Images/start_tutorial_2.png",
             Title = GettingStartedPage.ProductTutorials,
-            Body  = GettingStartedPage.ByMeldeRa,
+            Body  = GettingStartedPage.ByBorisFX,
             Link  = GettingStartedPageURL.TutorialVideos
         };
 
@@ -102,7 +103,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
             Thumb = "/WelcomeDialog;component/Images/start_help_vegascom.png",
             Title = GettingStartedPage.ProductHomepage,
             Body  = GettingStartedPage.ProductHomepageSubText,
-            Link = GettingStartedPageURL.LordedorHomepage
+            Link = GettingStartedPageURL.VegasHomepage
         };
 
         public static WebLink Support { get; } = new WebLink()
@@ -110,7 +111,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
             Thumb = "/WelcomeDialog;component/Images/start_help_support.png",
             Title = GettingStartedPage.Support,
             Body  = GettingStartedPage.SupportSubText,
-            Link  = GettingStartedPageURL.LordedorSupport
+            Link  = GettingStartedPageURL.VegasSupport
         };
 
         public static WebLink CommunityForum { get; } = new WebLink()
@@ -118,7 +119,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
             Thumb = "/WelcomeDialog;component/Images/start_community_forum.png",
             Title = GettingStartedPage.CommunityForum,
             Body  = GettingStartedPage.CommunityForumSubText,
-            Link  = GettingStartedPageURL.LordedorCommunityForum
+            Link  = GettingStartedPageURL.VegasCommunityForum
         };
 
         /// <summary>
@@ -141,7 +142,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
             Thumb = "/WelcomeDialog;component/Images/start_social_facebook.png",
             Title = "Facebook",
             Body  = "Media Vendor",
-            Link  = GettingStartedPageURL.LordedorFacebook
+            Link  = GettingStartedPageURL.VegasFacebook
         };
 
         public static WebLink Youtube { get; } = new WebLink()
@@ -149,7 +150,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
             Thumb = "/WelcomeDialog;component/Images/start_social_youtube.png",
             Title = "YouTube",
             Body  = "Media Vendor",
-            Link  = GettingStartedPageURL.LordedorYoutube
+            Link  = GettingStartedPageURL.VegasYoutube
         };
 
         public static WebLink Twitter { get; } = new WebLink()
@@ -157,7 +158,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
             Thumb = "/WelcomeDialog;component/Images/start_social_twitter.png",
             Title = "X",
             Body  = "@mediavendor",
-            Link  = GettingStartedPageURL.LordedorTwitter
+            Link  = GettingStartedPageURL.VegasTwitter
         };
 
         public static WebLink Instagram { get; } = new WebLink()
@@ -165,7 +166,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
             Thumb = "/WelcomeDialog;component/Images/start_social_instagram.png",
             Title = "Instagram",
             Body  = "mediavendor",
-            Link  = GettingStartedPageURL.LordedorInstagram
+            Link  = GettingStartedPageURL.VegasInstagram
         };
 
         public static WebLink LinkedIn { get; } = new WebLink()
@@ -173,7 +174,7 @@ namespace CalsaVel.Lordedor.WelcomeDialog.GettingStartedContent
             Thumb = "/WelcomeDialog;component/Images/start_social_linkedin.png",
             Title = "LinkedIn",
             Body  = "Media Vendor",
-            Link  = GettingStartedPageURL.LordedorLinkedIn
+            Link  = GettingStartedPageURL.VegasLinkedIn
         };
     }
 }

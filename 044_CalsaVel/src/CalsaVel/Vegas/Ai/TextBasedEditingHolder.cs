@@ -63,8 +63,9 @@ namespace CalsaVel.Vegas.Ai
                 if (!_Vegas.ActivateDockView("TextBasedEditingView") )
                 {                    
                     // Queued on the WPF dispatcher so the login dialog and message boxes run on
-                    // the UI thread. The handler returns before the checks finish.
-                    System.Windows.Application.Current.Dispatcher.InvokeAsync(async () =>
+                    // the UI thread (the calling thread's one in a host without a WPF application).
+                    // The handler returns before the checks finish.
+                    (System.Windows.Application.Current?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher).InvokeAsync(async () =>
                     {
                         try
                         {
@@ -89,7 +90,7 @@ namespace CalsaVel.Vegas.Ai
         }
         private void HandleMenuPopup(object sender, EventArgs args)
         {
-            openTextBasedEditingGuiCommand.Checked = _Vegas.FindDockView("TextBasedEditing");
+            openTextBasedEditingGuiCommand.Checked = _Vegas.FindDockView("TextBasedEditingView");
         }
 
 

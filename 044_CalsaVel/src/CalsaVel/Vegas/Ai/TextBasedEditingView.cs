@@ -16,10 +16,10 @@ namespace CalsaVel.Vegas.Ai
         private IContainer components = null;
 
         /// <summary>
-        /// The title comes from a localized string. myVegas, used below, comes from
-        /// DockableControl.
+        /// The instance name is the one the holder activates and finds; the title comes from a
+        /// localized string. myVegas, used below, comes from DockableControl.
         /// </summary>
-        public TextBasedEditingView() : base(Vegas.LRZ("TextbasedEditing.ComboBoxItem.ScriptItem"))
+        public TextBasedEditingView() : base("TextBasedEditingView")
         {
             try
             {
@@ -54,6 +54,11 @@ namespace CalsaVel.Vegas.Ai
                 throw e;
             }
 
+        }
+
+        public override string DisplayName
+        {
+            get { return Vegas.LRZ("TextbasedEditing.ComboBoxItem.ScriptItem"); }
         }
 
         public override uint DockWindowID

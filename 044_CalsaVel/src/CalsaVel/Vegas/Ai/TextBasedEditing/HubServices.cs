@@ -16,10 +16,12 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing
         public Vegas vegas { get; set; }
         /// <summary>
         /// The order matters. A trial is rejected before any login dialog, and the plan is checked
-        /// only after login. On success, vegas is kept for later message boxes.
+        /// only after login. vegas is kept for the message boxes.
         /// </summary>
         public async Task<bool> HubAccessAllowed(Vegas vegas)
         {
+            // Set first: the error messages below use it as the dialog owner.
+            this.vegas = vegas;
             if (vegas.IsTrialMode)
             {
                 ShowErrorMessage(Vegas.LRZ("Text2Speech.Message.Requires365License.Description"), Vegas.LRZ("Text2Speech.Message.Note.Title"));
@@ -37,7 +39,6 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing
                 ShowErrorMessage(Vegas.LRZ("Text2Speech.Message.Requires365License.Description"), Vegas.LRZ("Text2Speech.Message.Note.Title"));
                 return false;
             }
-            this.vegas = vegas;
             return true;
         }
 

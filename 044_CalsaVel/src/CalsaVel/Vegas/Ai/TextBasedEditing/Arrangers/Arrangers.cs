@@ -4,13 +4,13 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Collections.ObjectModel;
 using System.Windows;
-using CalsaVel.Vegas.Ai.TextBasedEditing.Properties;
+using TextbasedEditing.Properties;
 using System.Security.Cryptography;
 
 namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
 {
 	[Serializable]
-	public class SubtitleEvent
+	public partial class SubtitleEvent
 	{
 		public class SubtitleWordItem
 		{
@@ -60,8 +60,8 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
 			// number of the subtitle track
 			public int TrackNr { get; set; }
 
-			// subtitle track color
-			public System.Windows.Media.SolidColorBrush TrackColor { get; set; }
+			// subtitle track color, a SolidColorBrush (object keeps the model free of WPF types)
+			public object TrackColor { get; set; }
 
 			// the vegas event id
 			public string EventID { get; set; }
@@ -104,6 +104,17 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
 	public class Arrangers
 	{
         public static Vegas vegas { get; set; }
+
+        /// <summary>
+        /// Strings of the panel; here rather than in the WPF control so the plain classes can use
+        /// them without loading WPF.
+        /// </summary>
+        public static string LRZ(string title)
+        {
+            // All localization keys for this panel share the "TextbasedEditing." prefix.
+            var translation = Vegas.LRZ("TextbasedEditing." + title);
+            return translation;
+        }
 
         /// <summary>
         /// Looks only at the first selected audio track, so a selected event on a later selected

@@ -24,7 +24,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
             if (item is SubtitleEvent.SubtitleWordItem subtitleWordItem)
                 switch (subtitleWordItem.WordType)
                 {
-                    case SubtitleEvent.Type.Subtitle:
+                    case SubtitleEvent.Type.Title:
                         return FindResource(container, "TitleItem");
                     case SubtitleEvent.Type.Divider:
                         return FindResource(container, "DividerItem");
@@ -279,7 +279,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
                     var newScriptEvent = new ScriptEvent.ScriptEventItem
                     {
                         AnalyzationState = wordList != null && wordList.Count > 0
-                            ? ScriptEvent.Analyzation.Analyzed
+                            ? ScriptEvent.Analyzation.IsAnalyzed
                             : ScriptEvent.Analyzation.NotAnalyzed,
                         IsFullAnalyzed = fullAnalyzed,
                         End = isAnalyzed ? global::TimeCode.FromTimecode(trackEvent.Length) : global::TimeCode.FromTimecode(activeTake.Length),
@@ -288,7 +288,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
                         Start = new global::TimeCode(),
                         TrackIndex = trackEvent.Index,
                         WordList = wordList ?? new ObservableCollection<ScriptEvent.WordItem>(),
-                        CurrentEventType = isAnalyzed ? ScriptEvent.EventType.BelrinorTranscriptbasedEditing : ScriptEvent.EventType.BelrinorSpeechToText,
+                        CurrentEventType = isAnalyzed ? ScriptEvent.EventType.TrackEvent : ScriptEvent.EventType.Media,
                         SortableStart = trackEvent.Start.Nanos
                     };
                     
@@ -543,9 +543,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
         
         public static string LRZ(string title)
         {
-            // All localization keys for this panel share the "TextbasedEditing." prefix.
-            var translation = Vegas.LRZ("TextbasedEditing." + title);
-            return translation;
+            return Arrangers.LRZ(title);
         }
 
         private void ArrangersUserControl_OnPreviewKeyUp(object sender, KeyEventArgs e)

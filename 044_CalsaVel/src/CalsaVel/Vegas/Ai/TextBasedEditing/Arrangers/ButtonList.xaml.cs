@@ -6,9 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using CalsaVel.Vegas.Ai.TextBasedEditing.GeneratedAudio;
-using CalsaVel.Vegas.Ai.TextBasedEditing.ScriptData;
-using Paragraph = CalsaVel.Vegas.Ai.TextBasedEditing.ScriptData.Paragraph;
 
 namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
 {
@@ -26,6 +23,8 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
             this.DataContext = this;
             InitializeComponent();
         }
+
+        public string AnalyzeAllText { get; } = ArrangersUserControl.LRZ("Button.AnalyzeAll");
 
         private ScriptEventControl ScriptEventControl => ArrangersUserControl.ArrangersUserControlInstance.ScriptEventControl;
 

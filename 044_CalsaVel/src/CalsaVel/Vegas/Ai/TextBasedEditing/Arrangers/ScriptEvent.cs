@@ -224,7 +224,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
         /// </summary>
         public static void  Reset_WordListAsCustomData(TrackEvent trackEvent)
         {
-            using (new UndoBlock(ArrangersUserControl.LRZ("Undo.Message.Reset")))
+            using (new UndoBlock(Arrangers.LRZ("Undo.Message.Reset")))
             {
                 CustomDataContainer cont = trackEvent?.CustomData;
                 cont?.DeleteData(guidCustomDataWordList);
@@ -258,7 +258,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
         }
         public static void Set_WordListAsCustomData(ObservableCollection<WordItemBase> scriptEventWordList, TrackEvent trackEvent)
         {
-            using (new UndoBlock(ArrangersUserControl.LRZ("Undo.Message.Set")))
+            using (new UndoBlock(Arrangers.LRZ("Undo.Message.Set")))
             {
                 CustomDataContainer cont = trackEvent.CustomData;
                 // Overwrites any list already stored on the clip; wrapped in an undo block so the
@@ -269,7 +269,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
         }
         public static void Set_WordListAsCustomData(ObservableCollection<WordItemBase> scriptEventWordList, Media media)
         {
-            using (new UndoBlock(ArrangersUserControl.LRZ("Undo.Message.Set")))
+            using (new UndoBlock(Arrangers.LRZ("Undo.Message.Set")))
             {
                 CustomDataContainer cont = media.CustomData;
                 cont.SetObject(guidCustomDataWordList, scriptEventWordList);

@@ -95,12 +95,12 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
             /// Menu captions are resolved once per word item through the localisation lookup, so a
             /// language change does not reach existing items.
             /// </summary>
-            public string MenuSplitText { get; } = ArrangersUserControl.LRZ("MenuItem.Split");
-            public string MenuDeleteText { get; } = ArrangersUserControl.LRZ("MenuItem.Delete");
-            public string MenuSelectAllText { get; } = ArrangersUserControl.LRZ("MenuItem.SelectParagraph");
-            public string MenuCutText { get; } = ArrangersUserControl.LRZ("MenuItem.Cut");
-            public string MenuCopyText { get; } = ArrangersUserControl.LRZ("MenuItem.Copy");
-            public string MenuPasteText { get; } = ArrangersUserControl.LRZ("MenuItem.Paste");
+            public string MenuSplitText { get; } = Arrangers.LRZ("MenuItem.Split");
+            public string MenuDeleteText { get; } = Arrangers.LRZ("MenuItem.Delete");
+            public string MenuSelectAllText { get; } = Arrangers.LRZ("MenuItem.SelectParagraph");
+            public string MenuCutText { get; } = Arrangers.LRZ("MenuItem.Cut");
+            public string MenuCopyText { get; } = Arrangers.LRZ("MenuItem.Copy");
+            public string MenuPasteText { get; } = Arrangers.LRZ("MenuItem.Paste");
         }
         /// <summary>
         /// Clipboard payload that PerformPaste reads back; the track numbers are track indexes and
@@ -142,7 +142,8 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
             public string FileName { get; set; }
             public string EventID { get; set; }
             public int TrackNr { get; set; }
-            public SolidColorBrush TrackColor { get; set; }
+            // a SolidColorBrush (object keeps the model free of WPF types)
+            public object TrackColor { get; set; }
             public TimeCode InPoint { get; set; }
             public TimeCode OutPoint { get; set; }
             public TimeCode Offset { get; set; }
@@ -276,7 +277,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
             {
 
                 Vegas vegas = DomainManager.VegasDomainManager.GetVegas();
-                using (new UndoBlock(vegas.Project, ArrangersUserControl.LRZ("Undo.Message.Paste")))
+                using (new UndoBlock(vegas.Project, Arrangers.LRZ("Undo.Message.Paste")))
                 {
                     try
                     {
@@ -438,7 +439,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
                     : null;
 
                 Vegas vegas = DomainManager.VegasDomainManager.GetVegas();
-                using (new UndoBlock(vegas.Project, ArrangersUserControl.LRZ("Undo.Message.Split")))
+                using (new UndoBlock(vegas.Project, Arrangers.LRZ("Undo.Message.Split")))
                 {
                     try
                     {

@@ -1,0 +1,8 @@
+// Row-interleaved stereo: even display rows show the left half of the frame, odd rows the right.
+uniform sampler2D tex;
+void main()
+{
+    vec2 uv = gl_TexCoord[0].st;
+    float right = mod(floor(gl_FragCoord.y), 2.0);
+    gl_FragColor = texture2D(tex, vec2(uv.x * 0.5 + right * 0.5, uv.y));
+}

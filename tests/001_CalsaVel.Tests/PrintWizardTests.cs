@@ -1,0 +1,91 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows.Forms;
+using CalsaVel.RaldaVo;
+using CalsaVel.RaldaVo.ExternalVideoDevice;
+using Devices;
+using Host.Engine;
+using Xunit;
+
+namespace Capture001.Tests
+{
+	public class PrintWizardTests
+	{
+		static object Field(object o, Type type, string name)
+		{
+			return type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+		}
+
+		/// <summary>
+		/// The user steps through the pages with Next, up to Finish; onPage runs on each page first.
+		/// Returns the indexes of the pages shown.
+		/// </summary>
+		static List<int> ClickThrough(CalsaVel.Capture.PrintWizard wizard, Action<int> onPage)
+		{
+			List<int> pages = new List<int>();
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				if (!wizard.Visible)
+					return;
+				int page = ((ArrayList)Field(wizard, typeof(CalsaVel.Capture.Wizard), "Pages")).IndexOf(Field(wizard, typeof(CalsaVel.Capture.Wizard), "ActivePage"));
+				pages.Add(page);
+				onPage(page);
+				Button next = (Button)Field(wizard, typeof(CalsaVel.Capture.Wizard), "myNextButton");
+				Assert.True(next.Enabled, "Next is disabled on page " + page);
+				next.PerformClick();
+			};
+			timer.Start();
+			wizard.FormClosed += delegate { timer.Stop(); };
+			return pages;
+		}
+
+		[Fact]
+		public void PrintToTapeWizardRunsToFinishAndRemembersTheStart()
+		{
+			HostEngine engine = new HostEngine();
+			new CalsaVel.Vegas.Vegas(engine.COM);
+			using (VideoDeviceLayer layer = new VideoDeviceLayer(new DeviceHost()))
+			{
+				// auto edit from 00:00:30;00, on a deck standing at 00:00:00;00
+				CalsaVel.Vegas.PrintWizard wizard = new CalsaVel.Vegas.PrintWizard();
+				wizard.SelectedDeviceID = DeckDevice.DeckClassID;
+				List<int> pages = ClickThrough(wizard, delegate(int page)
+				{
+					if (page != 3)
+						return;
+					((RadioButton)Field(wizard, typeof(CalsaVel.Capture.PrintWizard), "myAutoButton")).PerformClick();
+					CalsaVel.Capture.Controls.TimecodeControl start = (CalsaVel.Capture.Controls.TimecodeControl)Field(wizard, typeof(CalsaVel.Capture.PrintWizard), "myStartTimeBox");
+					ISMPTETimecode tc;
+					((ICreateSMPTETimecode)layer.Host).CreateReadOnlyFromTimecodeString(SMPTEType.NTSC, "00:00:30;00", out tc);
+					start.Value = tc;
+				});
+				IPrintUI ui = wizard;
+				ui.DoDialog(layer);
+
+				Assert.False(ui.Cancelled);
+				Assert.Equal(new int[] { 0, 1, 2, 3, 4 }, pages.ToArray());
+				Assert.Equal(DeckDevice.DeckClassID, ui.SelectedDeviceID);
+				Assert.Equal(PrintMode.AutoPlay, ui.PrintModeToUse);
+				Assert.Equal(0x00003000u, ui.BCDSeekTime);
+				Assert.Equal(SMPTEType.NTSC, ui.SmpteType);
+				Assert.Equal(AutoEditPresetFlags.AllChannels | AutoEditPresetFlags.Video, ui.AutoEditPresets & (AutoEditPresetFlags.AllChannels | AutoEditPresetFlags.Video));
+				wizard.Dispose();
+
+				// the next wizard offers that start again; manual record skips the channel page
+				wizard = new CalsaVel.Vegas.PrintWizard();
+				wizard.SelectedDeviceID = DeckDevice.DeckClassID;
+				pages = ClickThrough(wizard, delegate(int page) { });
+				ui = wizard;
+				ui.DoDialog(layer);
+				Assert.Equal(new int[] { 0, 1, 2, 3 }, pages.ToArray());
+				Assert.Equal(PrintMode.Endless, ui.PrintModeToUse);
+				Assert.Equal(0x00003000u, ui.BCDSeekTime);
+				wizard.Dispose();
+			}
+		}
+	}
+}

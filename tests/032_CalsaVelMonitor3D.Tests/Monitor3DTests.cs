@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using CalsaVel.Monitor3D;
+using CalsaVel.RaldaVo;
+using Devices;
+using Xunit;
+
+namespace Monitor3D.Tests
+{
+	class PageSite : IPropertyPageSite
+	{
+		public int DirtyCount;
+		public int OnStatusChange(PROPPAGESTATUS status) { if (status == PROPPAGESTATUS.DIRTY) ++DirtyCount; return 0; }
+		public int GetLocaleID(out IntPtr lcid) { lcid = new IntPtr(1033); return 0; }
+		public int GetPageContainer(out object unknown) { unknown = null; return -1; }
+		public int TranslateAccelerator(IntPtr msg) { return 0; }
+	}
+
+	public class Monitor3DTests
+	{
+		private static CalsaVel.Monitor3D.Monitor3D LoadMonitor(VideoDeviceLayer layer)
+		{
+			List<IVideoDevice> devices = layer.LoadModule(new DeviceModule());
+			return (CalsaVel.Monitor3D.Monitor3D)Assert.Single(devices);
+		}
+
+		[Fact]
+		public void ModulePublishesTheMonitorToTheHost()
+		{
+			using (VideoDeviceLayer layer = new VideoDeviceLayer(new DeviceHost()))
+			{
+				LoadMonitor(layer);
+				IVideoDeviceInfo info = layer.Devices.Last();
+				string description;
+				info.GetDeviceDescription(out description);
+				Assert.Equal("Stereoscopic 3D Monitor", description);
+				Assert.True(info.SupportsPreview());
+				Assert.Equal("NoSuchKey", DeviceModule.LRZ("NoSuchKey"));
+				string[] names = typeof(DeviceModule).Assembly.GetManifestResourceNames();
+				foreach (string shader in new[] { "LineAlternate", "Checkerboard", "Deinterlace", "AdjustLevels" })
+				{
+					Assert.Contains("CalsaVel.Monitor3D." + shader + "VertexShader.glsl", names);
+					Assert.Contains("CalsaVel.Monitor3D." + shader + "FragmentShader.glsl", names);
+				}
+			}
+		}
+
+		[Fact]
+		public void SettingsPageShowsTheDisplaysAndAppliesItsChanges()
+		{
+			DeviceHost host = new DeviceHost();
+			using (VideoDeviceLayer layer = new VideoDeviceLayer(host))
+			using (Form app = new Form())
+			{
+				host.AppWindow = app;
+				app.Show();
+				LoadMonitor(layer);
+				IVideoDeviceInfo info = layer.Devices.Last();
+				ObjectList pages = new ObjectList();
+				info.GetPropPages(DeviceMode.Preview, pages);
+				IPropertyPage page = (IPropertyPage)Assert.Single(pages);
+				ISettings settings;
+				info.GetProps(DeviceModeFlags.Preview, out settings);
+				((Monitor3DSettings)settings).LatencyBias = 3;
+
+				PageSite site = new PageSite();
+				page.SetPageSite(site);
+				IntPtr unknown = Marshal.GetComInterfaceForObject(settings, typeof(ISettings));
+				page.SetObjects(1, new[] { unknown });
+				RECT rect = new RECT();
+				rect.Rectangle = app.ClientRectangle;
+				page.Activate(app.Handle, ref rect, false);
+				Application.DoEvents();
+
+				Control control = (Control)page;
+				ComboBox displays = Find<ComboBox>(control).Single();
+				Assert.True(Screen.AllScreens.Length == displays.Items.Count, "display items " + displays.Items.Count);
+				Rectangle bounds = Screen.AllScreens[0].Bounds;
+				Assert.Equal(String.Format("1. {0} x {1} (0)", bounds.Width, bounds.Height), displays.Items[0].ToString());
+				Assert.NotNull(displays.SelectedItem);
+				NumericUpDown bias = Find<NumericUpDown>(control).Single();
+				Assert.Equal(3m, bias.Value);
+				Assert.Equal(WinError.S_FALSE, page.IsPageDirty());
+
+				CheckBox scaleToFit = Find<CheckBox>(control).First();
+				Assert.True(scaleToFit.Checked);
+				scaleToFit.Checked = false;
+				bias.Value = 5;
+				bias.Value = 6;
+				Assert.Equal(1, site.DirtyCount);
+				Assert.Equal(WinError.S_OK, page.IsPageDirty());
+
+				page.Apply();
+				Assert.Equal(WinError.S_FALSE, page.IsPageDirty());
+				Assert.False(((Monitor3DSettings)settings).ScaleToFit);
+				Assert.Equal(6u, ((Monitor3DSettings)settings).LatencyBias);
+				Assert.Equal(Screen.AllScreens[0].DeviceName, ((Monitor3DSettings)settings).DisplayID);
+				info.SetProps(DeviceModeFlags.Preview, settings);
+				ISettings stored;
+				info.GetProps(DeviceModeFlags.Preview, out stored);
+				Assert.False(((Monitor3DSettings)stored).ScaleToFit);
+
+				page.Deactivate();
+				page.SetObjects(0, null);
+				page.SetPageSite(null);
+			}
+		}
+
+		private static IEnumerable<T> Find<T>(Control parent) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c is T)
+					yield return (T)c;
+				foreach (T t in Find<T>(c))
+					yield return t;
+			}
+		}
+
+		[Fact]
+		public void PreviewOpensUpToTheNativeRenderer()
+		{
+			using (VideoDeviceLayer layer = new VideoDeviceLayer(new DeviceHost()))
+			{
+				CalsaVel.Monitor3D.Monitor3D monitor = LoadMonitor(layer);
+				long bias; uint preroll;
+				monitor.GetLatencyStats(out bias, out preroll);
+				Assert.Equal(0L, bias);
+
+				// The display is found the managed way; the renderer is native and absent here.
+				Assert.Throws<DllNotFoundException>(() => layer.StartPreview(monitor));
+				DeviceMode mode;
+				monitor.IsLoaded(out mode);
+				Assert.Equal(DeviceMode.Unloaded, mode);
+				ISettings settings;
+				monitor.GetProperties(DeviceModeFlags.Preview, out settings);
+				Assert.Equal(Screen.PrimaryScreen.DeviceName, ((Monitor3DSettings)settings).DisplayID);
+
+				// With the display chosen, the capabilities are still asked of the renderer.
+				MultiviewModes modes;
+				Assert.Throws<DllNotFoundException>(() => monitor.GetMultiviewCapabilities(DeviceMode.Preview, out modes));
+				Assert.Throws<ApplicationException>(() => monitor.SetMultiviewMode(DeviceMode.Preview, MultiviewModes.Even));
+
+				monitor.Unload();
+				monitor.PreviewFrame(layer.Deck.MakeFrame(0), OutputFrameFlags.None);
+			}
+		}
+	}
+}
