@@ -56,7 +56,7 @@ namespace CalsaVel.Vegas.RenderAs.Tests
         public void FormatsOfTheHostAreListedCheckedAndReported()
         {
             List<RenderItem> formats = Formats();
-            Assert.Equal(new[] { "MP4 (AVC/AAC)", "MP4 (HEVC/AAC)" }, formats.Select(f => f.Name));
+            Assert.Equal(new[] { "MP4 (AVC/AAC)", "MP4 (HEVC/AAC)", "MXF" }, formats.Select(f => f.Name));
             Assert.True(formats[0].SupportsVideo && formats[0].SupportsAudio && !formats[0].CanEditTemplates);
             Guid p720 = formats[0].Templates.First(t => t.Name == "Internet 720p").Guid;
             Assert.Same(formats[0].Templates.First(t => t.Name == "Internet 720p"), formats[0].FindPlate(p720));
@@ -77,7 +77,7 @@ namespace CalsaVel.Vegas.RenderAs.Tests
             combo.SelectionChanged += (s, e) => changes.Add(e);
             combo.SetItemCheckState(1, CheckState.Checked);
             Assert.Equal(1, changes.Single().Index);
-            Assert.Equal(formats, combo.GetSelectedItemsList().Cast<RenderItem>());
+            Assert.Equal(formats.Take(2), combo.GetSelectedItemsList().Cast<RenderItem>());
 
             combo.SetExpandStatus(false);
             Assert.False(List().Visible);

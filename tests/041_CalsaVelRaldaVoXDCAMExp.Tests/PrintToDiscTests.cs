@@ -27,7 +27,6 @@ namespace XDCAMExpTests
     /// </summary>
     public class PrintToDiscTests : IDisposable
     {
-        private static readonly Guid MxfRendererID = new Guid("F8B60F55-B934-43dd-AEDA-4ED67F17F6DB");
         private readonly string myRoot = Path.Combine(Path.GetTempPath(), "xdcam-" + Guid.NewGuid().ToString("N"));
         private readonly HostEngine myEngine = new HostEngine();
         private readonly Vegas myVegas;
@@ -42,13 +41,6 @@ namespace XDCAMExpTests
         public PrintToDiscTests()
         {
             myVegas = new Vegas(myEngine.COM);
-            RendererData mxf = new RendererData { ID = (uint)myEngine.Renderers.Renderers.Count + 1, ClassID = MxfRendererID,
-                Name = "MXF", Path = "host:mxf", Extensions = "*.mxf", Flags = 3 };
-            foreach (int channels in new[] { 2, 2, 4 })
-                mxf.Templates.Add(new TemplateData { RendererID = mxf.ID, TemplateID = mxf.ID * 100 + (uint)mxf.Templates.Count + 1,
-                    Guid = Guid.NewGuid(), Name = "HD422 " + (mxf.Templates.Count + 1), Description = channels + " channels",
-                    Width = 1920, Height = 1080, AudioChannels = channels, VideoDataRate = 50000000 });
-            myEngine.Renderers.Renderers.Add(mxf);
 
             myDisc = Path.Combine(myRoot, "disc");
             Directory.CreateDirectory(Path.Combine(myDisc, "Clip"));

@@ -100,7 +100,7 @@ namespace PublishOFA.Tests
         public void PublishToVimeo_CanceledUpload_AsksToKeepTheRender()
         {
             myEngine.Upload.StepDelayMilliseconds = 1000;
-            using (DialogDriver driver = new DialogDriver(FillMetaInfo("Clip", ""), DialogDriver.Click("Cancel"), DialogDriver.Click("No")))
+            using (DialogDriver driver = new DialogDriver(FillMetaInfo("Clip", ""), f => f is UploadProgressDialog && DialogDriver.Click("Cancel")(f), DialogDriver.Click("No")))
             {
                 myLoader.Find("PublishToVimeo").Invoke();
                 Assert.Equal(0, driver.Pending);

@@ -67,6 +67,7 @@ namespace Host.Engine
     {
         public static readonly Guid Mp4ClassID = new Guid("4C184F1E-4D99-4353-9DE0-E49DA388CB63");
         public static readonly Guid HevcClassID = new Guid("95a8fdac-31fc-4cf6-bd7d-6fae2b99de83");
+        public static readonly Guid MxfClassID = new Guid("F8B60F55-B934-43dd-AEDA-4ED67F17F6DB");
         // format flags of GetOptimizedTemplate, in the order of Renderer.GetOptimizedTemplate's parameters
         private const uint QualityHigh = 1, Wide = 2, HD = 4, Full1080 = 8, Portrait = 16, UHD = 32, HighFrameRate = 64, HDR = 128, HDR10 = 256;
 
@@ -99,6 +100,13 @@ namespace Host.Engine
             AddTemplate(hevc, "eaeeb1e6-f585-4342-83c5-a583b9e74a0a", "HEVC HLG 1080 59.94p", 1920, 1080, 20000000, 59.94);
             AddTemplate(hevc, "7e8aee6a-370a-4f32-8207-7c5caff08064", "HEVC HLG 2160 50p", 3840, 2160, 60000000, 50);
             AddTemplate(hevc, "bba60b72-9bf5-4db3-89c8-b36637753f9c", "HEVC HLG 2160 59.94p", 3840, 2160, 60000000, 59.94);
+
+            // the disc device's MXF renderer (print to XDCAM disc): HD422 with two, two and four audio channels
+            RendererData mxf = AddRenderer(MxfClassID, "MXF", "*.mxf");
+            AddTemplate(mxf, "3c0e6a52-5b0d-4f6e-9d0a-1b7f2c8e4a01", "HD422 1", 1920, 1080, 50000000);
+            AddTemplate(mxf, "3c0e6a52-5b0d-4f6e-9d0a-1b7f2c8e4a02", "HD422 2", 1920, 1080, 50000000);
+            AddTemplate(mxf, "3c0e6a52-5b0d-4f6e-9d0a-1b7f2c8e4a03", "HD422 3", 1920, 1080, 50000000);
+            mxf.Templates[2].AudioChannels = 4;
         }
 
         private RendererData AddRenderer(Guid classID, string name, string extensions)

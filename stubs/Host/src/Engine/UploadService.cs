@@ -91,7 +91,7 @@ namespace Host.Engine
                 {
                     Status("Uploading " + Path.GetFileName(file) + " to " + community + "...");
                     long total = Math.Max(1, source.Length);
-                    byte[] buffer = new byte[Math.Max(4096, (int)Math.Min(1 << 20, total / 20 + 1))];
+                    byte[] buffer = new byte[(int)Math.Min(1 << 20, total / 20 + 1)];
                     int read;
                     while ((read = source.Read(buffer, 0, buffer.Length)) > 0)
                     {
