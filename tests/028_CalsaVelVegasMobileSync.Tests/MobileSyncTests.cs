@@ -25,7 +25,7 @@ namespace MobileSync.Tests
 
         public MobileSyncTests()
         {
-            mySyncDir = Path.Combine(myDir, "VEGAS Pro Connect");
+            mySyncDir = Path.Combine(myDir, "sync");
             Directory.CreateDirectory(mySyncDir);
             myEngine.Vegas = new Vegas(myEngine.COM);
             myLoader = new ModuleLoader(myEngine.Vegas);
@@ -35,7 +35,7 @@ namespace MobileSync.Tests
             if (!mp4.Templates.Any(t => t.Guid == MobileTemplate))
                 mp4.Templates.Add(new TemplateData { RendererID = mp4.ID, TemplateID = mp4.ID * 100 + 99, Guid = MobileTemplate, Name = "iPad/iPhone 4 Video",
                                                      Description = "1280x720", Width = 1280, Height = 720, VideoDataRate = 5000000 });
-            // The sync folder is Documents (Mono: $HOME, read once per process) + "VEGAS Pro Connect";
+            // The sync folder is Documents (Mono: $HOME, read once per process) + the program's folder name;
             // the commands get this test's folder instead.
             foreach (CustomCommand c in myLoader.Commands)
                 c.GetType().GetField("defaultSyncPath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, mySyncDir);
