@@ -1,7 +1,5 @@
 using CalsaVel.RaldaVo.FileExplorer;
 using CalsaVel.Vegas;
-using CalsaVel.Vegas.BelrinorHubIntegration.Enum;
-using CalsaVel.Vegas.BelrinorHubIntegration.Model;
 using System;
 using System.CodeDom;
 using System.CodeDom.Compiler;
@@ -33,24 +31,24 @@ namespace CalsaVel.Vegas.UnifiedExplorer
 			this.m_xamlIcon = ExplorerUserControl.Windows.Explorer.Resources[xamlIconRessourceName] as System.Windows.DataTemplate;
 		}
 
-		System.Windows.Media.Imaging.BitmapSource CalsaVel.RaldaVo.FileExplorer.IExplorerItemIcon.GetDefaultIconLarge()
+		System.Windows.Media.Imaging.BitmapSource IExplorerItemIcon.GetDefaultIconLarge()
 		{
 			// A new BitmapImage is built on every call; the relative Uri is resolved against the
 			// application's base location.
 			return new System.Windows.Media.Imaging.BitmapImage(new System.Uri(this.m_iconFilePath, System.UriKind.Relative));
 		}
 
-		void CalsaVel.RaldaVo.FileExplorer.IExplorerItemIcon.LoadIconLarge(System.Action<System.Windows.Media.Imaging.BitmapSource> completed)
+		void IExplorerItemIcon.LoadIconLarge(System.Action<System.Windows.Media.Imaging.BitmapSource> completed)
 		{
 			lock (this)
 			{
 				// The callback runs synchronously on the caller's thread, while this instance is
 				// locked.
-				completed(((CalsaVel.RaldaVo.FileExplorer.IExplorerItemIcon)this).GetDefaultIconLarge());
+				completed(((IExplorerItemIcon)this).GetDefaultIconLarge());
 			}
 		}
 
-		void CalsaVel.RaldaVo.FileExplorer.IExplorerItemIcon.LoadIconSmall(System.Action<System.Windows.Media.Imaging.BitmapSource> completed)
+		void IExplorerItemIcon.LoadIconSmall(System.Action<System.Windows.Media.Imaging.BitmapSource> completed)
 		{
 			lock (this)
 			{
@@ -61,12 +59,12 @@ namespace CalsaVel.Vegas.UnifiedExplorer
 			}
 		}
 
-		System.Windows.DataTemplate CalsaVel.RaldaVo.FileExplorer.IExplorerItemIcon.GetXamlIcon()
+		System.Windows.DataTemplate IExplorerItemIcon.GetXamlIcon()
 		{
 			return this.m_xamlIcon;
 		}
 
-		void CalsaVel.RaldaVo.FileExplorer.IExplorerItemIcon.ClearPendingThumbnailJobs()
+		void IExplorerItemIcon.ClearPendingThumbnailJobs()
 		{
 		}
 	}

@@ -3,7 +3,7 @@ using CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls;
 
 namespace CalsaVel.Vegas.UnifiedExplorer
 {
-	public class VegasHubWrapper
+	public partial class VegasHubWrapper
 	{
 		/// <summary>
 		/// The hub root starts expanded so that its children are listed as soon as the tree shows

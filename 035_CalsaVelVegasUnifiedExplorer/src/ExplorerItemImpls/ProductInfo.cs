@@ -1,4 +1,3 @@
-using CalsaVel.Vegas.BelrinorHubIntegration.Settings;
 using System;
 
 namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls

@@ -88,9 +88,11 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
         /// Calls into the SDK despite IsRenamable being false; the Rename menu entry stays disabled
         /// for these items.
         /// </summary>
-        void IExplorerItemImpl.Rename(string value)
+        bool IExplorerItemImpl.Rename(string value, out string newName)
         {
             m_assetFile.Rename(value, true);
+            newName = value;
+            return true;
         }
 
         void IExplorerItemImpl.Populate(ExplorerItem item, Action<ExplorerItem> append)
@@ -107,6 +109,39 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
         void IExplorerItemImpl.Refresh()
         {
         }
+
+        bool IExplorerItemImpl.CanCreate => false;
+
+        System.Windows.FrameworkElement IExplorerItemImpl.ContentView => FileSystemWrapper.ContentView;
+
+        void IExplorerItemImpl.PrepareForContentView(ExplorerItem holder)
+        {
+            FileSystemWrapper.ContentView.CurrentItem = holder;
+        }
+
+        void IExplorerItemImpl.Delete(Action onFinished)
+        {
+            onFinished();
+        }
+
+        void IExplorerItemImpl.Create(string name, Action onFinished)
+        {
+            onFinished();
+        }
+
+        void IExplorerItemImpl.Copy(IExplorerItemImpl source, Action onFinished)
+        {
+            onFinished();
+        }
+
+        void IExplorerItemImpl.Move(IExplorerItemImpl source, Action onFinished)
+        {
+            onFinished();
+        }
+
+        System.Windows.Controls.ContextMenu IExplorerItemImpl.Menu => null;
+
+        System.Windows.DataTemplate IExplorerItemImpl.Buttons => null;
 
         bool IExplorerItemImpl.Represents(object item)
         {

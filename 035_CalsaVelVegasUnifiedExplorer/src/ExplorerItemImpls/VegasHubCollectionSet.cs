@@ -1,7 +1,4 @@
 using Belrinor.Hub.Sdk;
-using Belrinor.Hub.Sdk.Api.Grpc.Enums;
-using Belrinor.Hub.Sdk.Api.Mongo.Submitters;
-using Belrinor.Hub.Sdk.Api.Options;
 using Belrinor.Hub.Sdk.Common;
 using Belrinor.Hub.Sdk.Common.Exceptions;
 using Belrinor.Hub.Sdk.SdkInterface;
@@ -101,9 +98,11 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
             get => false;
         }
 
-        void IExplorerItemImpl.Rename(string value)
+        bool IExplorerItemImpl.Rename(string value, out string newName)
         {
             m_collectionSet.RenameTo(value);
+            newName = value;
+            return true;
         }
 
         /// <summary>
@@ -203,6 +202,39 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
         void IExplorerItemImpl.Refresh()
         {
         }
+
+        bool IExplorerItemImpl.CanCreate => false;
+
+        System.Windows.FrameworkElement IExplorerItemImpl.ContentView => FileSystemWrapper.ContentView;
+
+        void IExplorerItemImpl.PrepareForContentView(ExplorerItem holder)
+        {
+            FileSystemWrapper.ContentView.CurrentItem = holder;
+        }
+
+        void IExplorerItemImpl.Delete(Action onFinished)
+        {
+            onFinished();
+        }
+
+        void IExplorerItemImpl.Create(string name, Action onFinished)
+        {
+            onFinished();
+        }
+
+        void IExplorerItemImpl.Copy(IExplorerItemImpl source, Action onFinished)
+        {
+            onFinished();
+        }
+
+        void IExplorerItemImpl.Move(IExplorerItemImpl source, Action onFinished)
+        {
+            onFinished();
+        }
+
+        System.Windows.Controls.ContextMenu IExplorerItemImpl.Menu => null;
+
+        System.Windows.DataTemplate IExplorerItemImpl.Buttons => null;
 
         bool IExplorerItemImpl.Represents(object item)
         {
