@@ -186,13 +186,6 @@ namespace CalsaVel.Vegas.Slideshow
             OnMouseUp(e);
         }
 
-        protected override void DestroyHandle()
-        {
-            this.label.Dispose();
-            this.image.Dispose();
-            base.DestroyHandle();
-        }
-
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))

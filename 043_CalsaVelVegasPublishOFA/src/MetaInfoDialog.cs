@@ -106,6 +106,7 @@ namespace CalsaVel.Vegas.PublishOFA {
 
          //set initial values
          tbxTitle.Text = m_title;
+         handleTextChanged(tbxTitle, EventArgs.Empty);
          tbxDescription.Text = m_description;
          // add HDRType ComboBox items
          cbxHDRType.Items.Add("HDR10");

@@ -222,6 +222,10 @@ namespace CalsaVel.Vegas.Slideshow.Tests
                 run.WaitForThumbnails();
                 Control panel = Running.Field<Control>(run.Explorer, "picturePanel");
                 Assert.All(panel.Controls.Cast<PictureControl>(), t => Assert.Equal(96, t.Image.Width));
+                // selecting a tile changes its border, which recreates its handle: the tiles keep picture and name
+                run.ClickTile(0);
+                Application.DoEvents();
+                Assert.All(panel.Controls.Cast<PictureControl>(), t => Assert.False(Running.Field<Control>(t, "image").IsDisposed || Running.Field<Control>(t, "label").IsDisposed));
 
                 run.Click(IconID.Chronological);
                 Assert.Equal(new[] { "c.jpg", "b.jpg", "a.jpg" }, run.TileNames());

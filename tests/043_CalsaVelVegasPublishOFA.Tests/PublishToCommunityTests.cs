@@ -112,6 +112,25 @@ namespace PublishOFA.Tests
         }
 
         [Fact]
+        public void PublishToYouTube_UntitledProject_UploadWaitsForATitle()
+        {
+            myEngine.Project.Data.FilePath = "";
+            bool? uploadEnabled = null;
+            Func<Form, bool> look = form =>
+            {
+                if (!(form is MetaInfoDialog))
+                    return false;
+                uploadEnabled = DialogDriver.Find<Button>(form, "btnOK").Enabled;
+                return DialogDriver.Click("Cancel")(form);
+            };
+            using (DialogDriver driver = new DialogDriver(look))
+                myLoader.Find("PublishToYouTube").Invoke();
+
+            Assert.False(uploadEnabled);
+            Assert.Equal(RenderStatus.Unknown, myEngine.Upload.LastStatus);
+        }
+
+        [Fact]
         public void PublishToYouTube_ProjectLongerThanTwelveHours_IsRefused()
         {
             myEngine.Project.Data.Tracks[0].Events[0].Length = 13L * 3600 * ProjectEngine.UnitsPerSecond;

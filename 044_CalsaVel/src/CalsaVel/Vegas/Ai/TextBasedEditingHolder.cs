@@ -41,7 +41,7 @@ namespace CalsaVel.Vegas.Ai
         }
 
         internal string hubDBName = "VegasDMAM";
-        internal string hubDBPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"VEGAS\HubDB");
+        internal string hubDBPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "VEGAS", "HubDB");
 
         private readonly CustomCommand openTextBasedEditingGuiCommand = new CustomCommand(CommandCategory.Window, "TextbasedEditingPaneCommand");
         public ICollection GetCustomCommands()
