@@ -116,6 +116,31 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom.Tests
         }
 
         [Fact]
+        public void Start_25pClip_IsMuxedAt25p()
+        {
+            string path = Project(SampleStreams.Avc(dir, 30, 10));
+            var doc = new XmlDocument();
+            doc.Load(path);
+            doc.SelectSingleNode("//CLIPDescriptorFile//Stream_in_ps[stream_PID='4113']//frame_rate").InnerText = "3";
+            doc.Save(path);
+            ISfWBDMux mux = new CSfBdMux();
+            mux.Initialize(SfBdMuxReportMode.SFBDMUX_REPORTMODE_PULL, null);
+            mux.Start(path, AllEvents);
+
+            // the PTS of each video PES (first packet of PID 0x1011 in the 192-byte source packets)
+            byte[] d = File.ReadAllBytes(Path.Combine(dir, "disc", "BDMV", "STREAM", "00001.m2ts"));
+            var pts = new List<long>();
+            for (int i = 0; i + 192 <= d.Length; i += 192)
+            {
+                if ((d[i + 5] & 0x5F) != 0x50 || d[i + 6] != 0x11) continue;
+                int p = i + 8 + ((d[i + 7] & 0x20) != 0 ? d[i + 8] + 1 : 0);
+                pts.Add(((long)(d[p + 9] & 0x0E) << 29) | ((long)d[p + 10] << 22) | ((long)(d[p + 11] & 0xFE) << 14) | ((long)d[p + 12] << 7) | ((long)d[p + 13] >> 1));
+            }
+            Assert.Equal(30, pts.Count);
+            Assert.Equal(45000 + 29 * 3600, pts[29]);
+        }
+
+        [Fact]
         public void Start_CallbackMode_MissingStreamEndsWithAnErrorEvent()
         {
             var cb = new CallBack();

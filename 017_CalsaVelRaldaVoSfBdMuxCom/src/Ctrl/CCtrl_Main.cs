@@ -46,7 +46,8 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom.Ctrl
 
     /// <summary>
     /// The project file Start reads: the clips to mux (TS stage input), the playlists, the disc
-    /// folder, and a wdx element with the database description (DB stage input, see DBComp).
+    /// folder, and a wdx element with the database description (DB stage input, see DBComp; the
+    /// TS stage takes each stream's coding settings from its clip descriptors).
     /// </summary>
     [XmlRoot("SfBdMuxProject")]
     public class CCtrl_Project
@@ -58,6 +59,8 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom.Ctrl
         public string ImageFile;
         public CLPI[] Clips;
         public MPLSInfo[] PlayLists;
+        [XmlAnyElement("wdx")]
+        public System.Xml.XmlElement Wdx;
     }
 
     /// <summary>
@@ -218,7 +221,7 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom.Ctrl
                     if (i > 0) ts.AddStcSequence();
                     foreach (ESData es in clip.stcSequenceInfo[i].EsDataInfo)
                     {
-                        ts.AddEs(EsParam(clip, es));
+                        ts.AddEs(EsParam(project.Wdx, clip, es));
                     }
                 }
                 AttachM2TSParam attach = new AttachM2TSParam();
@@ -233,7 +236,7 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom.Ctrl
             Report(MessageType.MUX_TYPE_STATUS, MuxStatusCode.MUX_SN_S_DONE_TS, null, null, 100, MuxEvent.MUX_EL_TS_PROC_DONE, false);
         }
 
-        private static AddEsPram EsParam(CLPI clip, ESData es)
+        private static AddEsPram EsParam(System.Xml.XmlElement wdx, CLPI clip, ESData es)
         {
             StreamCodingType type = StreamCodingType.SCT_MPEG4_VIDEO;
             if (clip.programInfo != null && clip.programInfo.StreamInfo != null)
@@ -243,8 +246,16 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom.Ctrl
                     if (s.StreamPID == es.Stream_PID && s.StreamCodingInfo != null) type = s.StreamCodingInfo.Type;
                 }
             }
+            // the stream's frame rate, presentation type and sampling frequency codes in the clip
+            // descriptor (absent: 0, the muxer's defaults); it holds no LPCM sample size: 16 bits
+            System.Xml.XmlNode info = wdx == null ? null : wdx.SelectSingleNode("CLIPDescriptorFile[@name='" + clip.fileName
+                + "']//Stream_in_ps[stream_PID='" + es.Stream_PID + "']/streamCodingInfo");
+            Func<string, byte> code = name => Convert.ToByte(info?.SelectSingleNode(name)?.InnerText ?? "0");
             AddEsPram p = type == StreamCodingType.SCT_HDMV_LPCM_AUDIO
-                ? new AddEsPramLpcmAudio { ChannelAssignment = 3, SamplingFrequency = 1, BitsPerSample = 1 }
+                ? new AddEsPramLpcmAudio { ChannelAssignment = code("pAudio/audio_presentation_type"), SamplingFrequency = code("pAudio/sampling_frequency"), BitsPerSample = 1 }
+                : type == StreamCodingType.SCT_MPEG2_VIDEO ? new AddEsPramMpeg2Video { FrameRate = code("pVideo/frame_rate") }
+                : type == StreamCodingType.SCT_MPEG4_VIDEO || type == StreamCodingType.SCT_MPEG4_DEPENDENT_VIDEO
+                ? new AddEsPramMpeg4Video { FrameRate = code("pVideo/frame_rate") }
                 : new AddEsPram();
             p.StreamType = type;
             p.VesFileName = es.VES_InputFileName;
