@@ -1,3 +1,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("006_CalsaVelRaldaVoVideoEffectsUI.Tests")]
+[assembly: InternalsVisibleTo("Examples")]
