@@ -22,8 +22,10 @@ namespace CaptureHost
         private Form myCaptureWindow;
         private XmlDocument myProjectCaptureSettings;
         private Guid myPrintDeviceID = Guid.Empty;
+        /// <summary>The host's test-pattern generator in its plug-in catalogue (stubs/Host PlugInCatalog).</summary>
+        private static readonly Guid TestPatternGeneratorID = new Guid("c83cc3f4-59b2-4017-aa63-d9f4c572c22e");
 
-        /// <summary>The prints the host was asked for: mode, device, start timecode (BCD).</summary>
+        /// <summary>The prints the host was asked for: mode, device, start timecode (BCD), test pattern.</summary>
         public readonly ArrayList Prints = new ArrayList();
 
         public void InitializeModule(Vegas vegas)
@@ -96,6 +98,7 @@ namespace CaptureHost
             // The wizard opens on the device the last print used.
             CalsaVel.Vegas.PrintWizard printWizard = new CalsaVel.Vegas.PrintWizard();
             printWizard.SelectedDeviceID = myPrintDeviceID;
+            printWizard.PatternGeneratorID = TestPatternGeneratorID;
             IPrintUI wizard = printWizard;
             try
             {
@@ -103,8 +106,9 @@ namespace CaptureHost
                 if (wizard.Cancelled)
                     return;
                 myPrintDeviceID = wizard.SelectedDeviceID;
-                string print = String.Format("{0} on {1} from {2:X8}{3}", wizard.PrintModeToUse, wizard.SelectedDeviceID, wizard.BCDSeekTime,
-                    wizard.UseSelection ? " (loop region)" : String.Empty);
+                string print = String.Format("{0} on {1} from {2:X8}{3}{4}", wizard.PrintModeToUse, wizard.SelectedDeviceID, wizard.BCDSeekTime,
+                    wizard.UseSelection ? " (loop region)" : String.Empty,
+                    printWizard.AddTestPattern ? ", test pattern " + myVegas.Generators.GetChildByClassID(TestPatternGeneratorID).Presets[printWizard.PatternPresetID].Name : String.Empty);
                 Prints.Add(print);
                 Console.Error.WriteLine("Print to tape: " + print);
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CalsaVel.RaldaVo;
@@ -19,27 +20,29 @@ namespace Capture001.Tests
 		}
 
 		/// <summary>
-		/// The user steps through the pages with Next, up to Finish; onPage runs on each page first.
-		/// Returns the indexes of the pages shown.
+		/// The user steps through the pages of the wizard on screen with Next, up to Finish; onPage runs on each page
+		/// first. Returns the indexes of the pages shown.
 		/// </summary>
-		static List<int> ClickThrough(CalsaVel.Capture.PrintWizard wizard, Action<int> onPage)
+		static List<int> ClickThrough(Action<CalsaVel.Capture.PrintWizard, int> onPage)
 		{
 			List<int> pages = new List<int>();
 			Timer timer = new Timer();
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
-				if (!wizard.Visible)
+				CalsaVel.Capture.PrintWizard wizard = Application.OpenForms.OfType<CalsaVel.Capture.PrintWizard>().FirstOrDefault(w => w.Visible);
+				if (wizard == null)
 					return;
+				if (pages.Count == 0)
+					wizard.FormClosed += delegate { timer.Stop(); };
 				int page = ((ArrayList)Field(wizard, typeof(CalsaVel.Capture.Wizard), "Pages")).IndexOf(Field(wizard, typeof(CalsaVel.Capture.Wizard), "ActivePage"));
 				pages.Add(page);
-				onPage(page);
+				onPage(wizard, page);
 				Button next = (Button)Field(wizard, typeof(CalsaVel.Capture.Wizard), "myNextButton");
 				Assert.True(next.Enabled, "Next is disabled on page " + page);
 				next.PerformClick();
 			};
 			timer.Start();
-			wizard.FormClosed += delegate { timer.Stop(); };
 			return pages;
 		}
 
@@ -53,7 +56,7 @@ namespace Capture001.Tests
 				// auto edit from 00:00:30;00, on a deck standing at 00:00:00;00
 				CalsaVel.Vegas.PrintWizard wizard = new CalsaVel.Vegas.PrintWizard();
 				wizard.SelectedDeviceID = DeckDevice.DeckClassID;
-				List<int> pages = ClickThrough(wizard, delegate(int page)
+				List<int> pages = ClickThrough(delegate(CalsaVel.Capture.PrintWizard shown, int page)
 				{
 					if (page != 3)
 						return;
@@ -78,7 +81,7 @@ namespace Capture001.Tests
 				// the next wizard offers that start again; manual record skips the channel page
 				wizard = new CalsaVel.Vegas.PrintWizard();
 				wizard.SelectedDeviceID = DeckDevice.DeckClassID;
-				pages = ClickThrough(wizard, delegate(int page) { });
+				pages = ClickThrough(delegate(CalsaVel.Capture.PrintWizard shown, int page) { });
 				ui = wizard;
 				ui.DoDialog(layer);
 				Assert.Equal(new int[] { 0, 1, 2, 3 }, pages.ToArray());
@@ -86,6 +89,39 @@ namespace Capture001.Tests
 				Assert.Equal(0x00003000u, ui.BCDSeekTime);
 				wizard.Dispose();
 			}
+		}
+
+		[Fact]
+		public void HostHandsTheWizardItsTestPatternGeneratorAndRecordsTheChosenPreset()
+		{
+			HostEngine engine = new HostEngine();
+			CaptureHost.CaptureHostModule host = new CaptureHost.CaptureHostModule();
+			host.InitializeModule(new CalsaVel.Vegas.Vegas(engine.COM));
+			string[] offered = null;
+			ClickThrough(delegate(CalsaVel.Capture.PrintWizard wizard, int page)
+			{
+				if (page == 0)
+				{
+					// the user picks the deck
+					object selector = Field(wizard, typeof(CalsaVel.Capture.PrintWizard), "myDeviceSelector");
+					ComboBox devices = (ComboBox)Field(selector, selector.GetType(), "myDeviceComboBox");
+					devices.SelectedItem = devices.Items.OfType<DeviceInfo>().Single(d => d.DeviceID == DeckDevice.DeckClassID);
+				}
+				if (page != 2)
+					return;
+				// the leader page offers the generator's presets; the user adds the second as test pattern
+				CheckBox pattern = (CheckBox)Field(wizard, typeof(CalsaVel.Capture.PrintWizard), "myPatternCheckBox");
+				ComboBox presets = (ComboBox)Field(wizard, typeof(CalsaVel.Capture.PrintWizard), "myTestPatternCombo");
+				Assert.True(pattern.Enabled);
+				offered = presets.Items.Cast<string>().ToArray();
+				pattern.Checked = true;
+				presets.SelectedIndex = 1;
+			});
+
+			host.PrintVideoToTape();
+
+			Assert.Equal(new[] { "SMPTE Color Bars", "EBU Color Bars", "Grayscale Ramp", "Black" }, offered);
+			Assert.EndsWith(", test pattern EBU Color Bars", (string)Assert.Single(host.Prints));
 		}
 	}
 }

@@ -12,6 +12,8 @@ namespace Host.Engine
     {
         // node flags as the API reads them
         public const uint Container = 1, Disabled = 2, OFX = 4, Audio = 8, Video = 16;
+        // the test-pattern generator the host hands its print-to-tape wizard (stubs/CaptureHost)
+        private static readonly Guid TestPatternClassID = new Guid("c83cc3f4-59b2-4017-aa63-d9f4c572c22e");
 
         public class Node
         {
@@ -49,6 +51,8 @@ namespace Host.Engine
             PlugIn(transitions, "Push", "Move", Video | OFX, "Left", "Right");
             PlugIn(generators, "Solid Color", "Color", Video | OFX, "Black", "White");
             PlugIn(generators, "Titles and Text", "Text", Video | OFX, "Default");
+            Add(generators, new Node { Name = "Test Pattern", UniqueID = "host.videogenerator.testpattern", ClassID = TestPatternClassID, Group = "Test", Type = generators.Type, Flags = Video })
+                .Presets.AddRange(new[] { "SMPTE Color Bars", "EBU Color Bars", "Grayscale Ramp", "Black" });
             PlugIn(compositors, "Chroma Keyer", "Key", Video | OFX, "Green Screen", "Blue Screen");
         }
 
