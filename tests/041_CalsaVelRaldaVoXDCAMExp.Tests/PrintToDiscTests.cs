@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using CalsaVel.RaldaVo.DeviceExp;
 using CalsaVel.RaldaVo.Kernel;
@@ -10,6 +12,7 @@ using CalsaVel.RaldaVo.XDCAMExp;
 using CalsaVel.Vegas;
 using Host.Engine;
 using Xunit;
+using XDCAMFtpServer;
 using Controller = CalsaVel.RaldaVo.XDCAMExp.Controller;
 
 namespace XDCAMExpTests
@@ -123,6 +126,16 @@ namespace XDCAMExpTests
             };
         }
 
+        /// <summary>A port on this machine that nothing listens on.</summary>
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         [Fact]
         public void DialogFillsFromProjectAndSettingsAndExportsTheRenderToTheDevice()
         {
@@ -167,6 +180,7 @@ namespace XDCAMExpTests
             string existing = Path.Combine(myRoot, "ready.mxf");
             File.WriteAllText(existing, "ready");
             File.SetAttributes(Path.Combine(myDisc, "Clip"), FileAttributes.ReadOnly);
+            string address = "127.0.0.1:" + FreePort();
             Func<Form, bool> pressOK = form =>
             {
                 UIPrintToDisc dialog = form as UIPrintToDisc;
@@ -186,7 +200,7 @@ namespace XDCAMExpTests
                 if (!(form is UIPrintToDisc))
                     return false;
                 // now a device that does not answer
-                myController.UIState.DeviceSettings = new DeviceSettings { Mode = XDCAMDevice.AccessMode.FtpAccessMode, IpAddress = "127.0.0.1" };
+                myController.UIState.DeviceSettings = new DeviceSettings { Mode = XDCAMDevice.AccessMode.FtpAccessMode, IpAddress = address };
                 Click(form, "btnOK");
                 return true;
             });
@@ -204,8 +218,42 @@ namespace XDCAMExpTests
             Assert.Null(myFailure);
             Assert.Empty(mySteps);
             ResourceFactory rf = ResourceFactory.GetInstance();
-            Assert.Equal(new[] { rf.GetString("readOnlyDisc"), rf.GetString("ftpNoConnectWithAddressArg", "127.0.0.1") }, myMessages);
+            Assert.Equal(new[] { rf.GetString("readOnlyDisc"), rf.GetString("ftpNoConnectWithAddressArg", address) }, myMessages);
             Assert.Single(Directory.GetFiles(Path.Combine(myDisc, "Clip")));
+        }
+    
+        [Fact]
+        public void TwoExportsOverFtpPutTheClipsOnTheServedDisc()
+        {
+            string served = Path.Combine(myRoot, "served");
+            int port = FreePort();
+            string existing = Path.Combine(myRoot, "ready.mxf");
+            File.WriteAllText(existing, "ready");
+            myController.UIState.DeviceSettings = new DeviceSettings { Mode = XDCAMDevice.AccessMode.FtpAccessMode, IpAddress = "127.0.0.1:" + port };
+            Func<Form, bool> pressOK = form =>
+            {
+                UIPrintToDisc dialog = form as UIPrintToDisc;
+                if (dialog == null)
+                    return false;
+                Assert.Equal("FTP 127.0.0.1:" + port, Find<Label>(dialog, "labelDevice").Text);
+                Find<TextBox>(dialog, "textBoxExistingFile").Text = existing;
+                Click(dialog, "btnOK");
+                return true;
+            };
+
+            using (DiscFtpServer server = new DiscFtpServer(port, served))
+            {
+                server.Start();
+                mySteps.Enqueue(pressOK);
+                myController.ExportToDevice();
+                mySteps.Enqueue(pressOK);
+                myController.ExportToDevice();
+            }
+
+            Assert.Null(myFailure);
+            Assert.Empty(myMessages);
+            Assert.Equal(new[] { "C0001.MXF", "C0002.MXF" }, Directory.GetFiles(Path.Combine(served, "Clip")).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.Equal("ready", File.ReadAllText(Path.Combine(served, "Clip", "C0002.MXF")));
         }
     }
 }
