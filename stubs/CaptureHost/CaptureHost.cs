@@ -1,14 +1,20 @@
 // Stands in for: the host application's "Capture Video" window and its "Print Video to Tape" menu item. The window
 // creates the program's capture panel (020 CalsaVel.Vegas.Capture over part 001) on the host's video device layer
 // (stubs/Devices), loads its settings and the project's clip log, and drives it from the window's events; the menu
-// item shows the print-to-tape wizard through IPrintUI and records the print the host would then run.
+// item shows the print-to-tape wizard through IPrintUI and records the print the host would then run. The device
+// layer gets the device modules of the module folder (such as the 3D monitor); the host's "Preview Device" preference
+// lists the devices that preview with the chosen one's settings page, and OK previews on it.
 using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
+using CalsaVel.Capture.Controls;
 using CalsaVel.RaldaVo;
+using CalsaVel.RaldaVo.ExternalVideoDevice;
 using CalsaVel.Vegas;
 using Devices;
 
@@ -22,6 +28,7 @@ namespace CaptureHost
         private Form myCaptureWindow;
         private XmlDocument myProjectCaptureSettings;
         private Guid myPrintDeviceID = Guid.Empty;
+        private PreviewDevices myPreviewDevices;
 
         /// <summary>The prints the host was asked for: mode, device, start timecode (BCD).</summary>
         public readonly ArrayList Prints = new ArrayList();
@@ -37,7 +44,9 @@ namespace CaptureHost
             capture.Invoked += delegate { ShowCaptureWindow(); };
             CustomCommand print = new CustomCommand(CommandCategory.Tools, "PrintVideoToTape") { DisplayName = "Print Video to Tape..." };
             print.Invoked += delegate { PrintVideoToTape(); };
-            return new[] { capture, print };
+            CustomCommand preview = new CustomCommand(CommandCategory.Options, "PreviewDevice") { DisplayName = "Preferences: Preview Device..." };
+            preview.Invoked += delegate { ShowPreviewDevicePrefs(); };
+            return new[] { capture, print, preview };
         }
 
         private VideoDeviceLayer Devices
@@ -49,8 +58,81 @@ namespace CaptureHost
                     myDeviceHost = new DeviceHost();
                     myDeviceHost.AppWindow = Control.FromHandle(myVegas.MainWindow.Handle) ?? myCaptureWindow;
                     myDevices = new VideoDeviceLayer(myDeviceHost);
+                    LoadDeviceModules();
                 }
                 return myDevices;
+            }
+        }
+
+        /// <summary>The host loads the device modules (IVideoDeviceModule) of its module folder into the layer.</summary>
+        private void LoadDeviceModules()
+        {
+            string core = typeof(IVideoDeviceModule).Assembly.GetName().Name;
+            foreach (string path in Directory.GetFiles(Path.GetDirectoryName(typeof(CaptureHostModule).Assembly.Location), "*.dll"))
+            {
+                try
+                {
+                    Assembly assembly = Assembly.LoadFrom(path);
+                    if (!assembly.GetReferencedAssemblies().Any(a => a.Name == core))
+                        continue;
+                    Type[] types;
+                    try
+                    {
+                        types = assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException ex)
+                    {
+                        // types that need assemblies this runtime lacks (WPF on Mono) are no device modules here
+                        types = ex.Types;
+                    }
+                    foreach (Type type in types)
+                        if (type != null && type.IsClass && !type.IsAbstract && typeof(IVideoDeviceModule).IsAssignableFrom(type))
+                            myDevices.LoadModule(Activator.CreateInstance(type));
+                }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine("Device module " + path + ": " + ex.Message);
+                }
+            }
+        }
+
+        /// <summary>The preview outputs of the layer as the device selector shows them.</summary>
+        private class PreviewDevices : VideoDeviceCategory
+        {
+            public PreviewDevices(VideoDeviceLayer layer) : base(layer)
+            {
+                InitDeviceCategory(layer.Preview);
+            }
+        }
+
+        /// <summary>
+        /// The host's "Preview Device" preference: OK applies the chosen device's settings and previews on it.
+        /// </summary>
+        public void ShowPreviewDevicePrefs()
+        {
+            VideoDeviceLayer devices = Devices;
+            if (myPreviewDevices == null)
+                myPreviewDevices = new PreviewDevices(devices);
+            using (Form dialog = new Form { Text = "Preview Device", ClientSize = new Size(440, 360), FormBorderStyle = FormBorderStyle.FixedDialog,
+                MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent })
+            {
+                VideoDeviceSelector selector = new VideoDeviceSelector(DeviceMode.Preview, myPreviewDevices);
+                selector.SelectedDevice = myPreviewDevices.SelectedDevice;
+                selector.SetBounds(8, 8, 424, 308);
+                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+                ok.SetBounds(276, 326, 75, 24);
+                Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+                cancel.SetBounds(357, 326, 75, 24);
+                dialog.Controls.AddRange(new Control[] { selector, ok, cancel });
+                dialog.AcceptButton = ok;
+                dialog.CancelButton = cancel;
+                if (dialog.ShowDialog(myVegas.MainWindow) != DialogResult.OK)
+                    return;
+                selector.ApplyProperties();
+                devices.Preview.Unload();
+                myPreviewDevices.SelectDevice(selector.SelectedDevice);
+                if (selector.SelectedDevice != null)
+                    devices.Preview.Load();
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the host's video device controller (IVideoDeviceController): the device list, the
-// capture and print categories with their selection, locks and notifications, capture to files,
+// capture, print and preview categories with their selection, locks and notifications, capture to files,
 // and the preview output that receives the deck's frames.
 using System;
 using System.Collections.Generic;
@@ -17,6 +17,7 @@ namespace Devices
 		public readonly DeviceList Devices = new DeviceList();
 		public readonly CaptureCategory Capture;
 		public readonly PrintCategory Print;
+		public readonly PreviewCategory Preview;
 		private IVideoPreviewDevice myPreview;
 
 		/// <summary>The host creates one layer with its callback object and hands it to the capture panel and print wizard.</summary>
@@ -27,6 +28,7 @@ namespace Devices
 			Devices.Add(Deck);
 			Capture = new CaptureCategory(this);
 			Print = new PrintCategory(this);
+			Preview = new PreviewCategory(this);
 		}
 
 		public void GetCallback(out IVideoDeviceCallback callback) { callback = Host; }
@@ -53,13 +55,14 @@ namespace Devices
 		}
 
 		/// <summary>
-		/// Opens a preview output for the deck's format; the deck's frames then go to it.
+		/// Opens a preview output for the deck's format and shows the current frame; the deck's frames then go to it.
 		/// </summary>
 		public void StartPreview(IVideoPreviewDevice device)
 		{
 			VideoInfo deviceInfo = new VideoInfo(0, 0, 0, 0, 0, InterlaceType.Progressive);
 			device.LoadPreview(Deck.Format, deviceInfo);
 			myPreview = device;
+			device.PreviewFrame(Deck.MakeFrame(Deck.Position), OutputFrameFlags.None);
 		}
 
 		public void StopPreview()
@@ -114,7 +117,7 @@ namespace Devices
 
 		public void BeginNotifications(IVideoDeviceNotify notify) { lock (myNotifies) myNotifies.Add(notify); }
 		public void EndNotifications(IVideoDeviceNotify notify) { lock (myNotifies) myNotifies.Remove(notify); }
-		public void EnumDevices(out IEnumVideoDeviceInfo devices) { DeviceList list = new DeviceList(); list.AddRange(myLayer.Devices); devices = list; }
+		public virtual void EnumDevices(out IEnumVideoDeviceInfo devices) { DeviceList list = new DeviceList(); list.AddRange(myLayer.Devices); devices = list; }
 
 		public void FindDeviceByRuntimeID(uint runtimeID, out IVideoDeviceInfo info)
 		{
@@ -178,6 +181,37 @@ namespace Devices
 			if (selected == null)
 				throw new InvalidOperationException("No device is selected.");
 			caps = selected.SupportsPrint() ? requested & PrintModeFlags.All : PrintModeFlags.None;
+		}
+	}
+
+	/// <summary>
+	/// The preview outputs (devices of loaded modules that preview): loading previews on the selected one.
+	/// </summary>
+	public class PreviewCategory : Category
+	{
+		public PreviewCategory(VideoDeviceLayer layer) : base(layer) { }
+
+		public override void EnumDevices(out IEnumVideoDeviceInfo devices)
+		{
+			DeviceList list = new DeviceList();
+			list.AddRange(myLayer.Devices.FindAll(d => d.SupportsPreview()));
+			devices = list;
+		}
+
+		public void Load()
+		{
+			IVideoDeviceInfo selected;
+			GetSelectedDevice(out selected);
+			if (selected == null)
+				throw new InvalidOperationException("No device is selected.");
+			myLayer.StartPreview((IVideoPreviewDevice)((ModuleDeviceInfo)selected).Device);
+			LoadSelected();
+		}
+
+		public override void Unload()
+		{
+			myLayer.StopPreview();
+			base.Unload();
 		}
 	}
 
