@@ -71,8 +71,9 @@ namespace CalsaVel.Monitor3D
                 return false;
             }
 
-            // Create and set overlay buffer.
-            IVideoBuffer overlayBuffer = CreateOverlayBuffer();
+            // Create and set overlay buffer. With no overlay rendered (where WPF is absent) it is not called: that
+            // method cannot even be compiled there.
+            IVideoBuffer overlayBuffer = (myOverlayBitmap != null) ? CreateOverlayBuffer() : null;
             // The overlay buffer may be null when rendering the overlay failed earlier.
             myMonitor.SetOverlaySources(overlayBuffer);
 

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Forms;
 using CalsaVel.Monitor3D;
 using CalsaVel.RaldaVo;
@@ -122,7 +124,7 @@ namespace Monitor3D.Tests
 		}
 
 		[Fact]
-		public void PreviewOpensUpToTheNativeRenderer()
+		public void PreviewShowsTheDecksFramesOnTheDisplayInTheChosenStereoLayout()
 		{
 			using (VideoDeviceLayer layer = new VideoDeviceLayer(new DeviceHost()))
 			{
@@ -130,22 +132,36 @@ namespace Monitor3D.Tests
 				long bias; uint preroll;
 				monitor.GetLatencyStats(out bias, out preroll);
 				Assert.Equal(0L, bias);
-
-				// The display is found the managed way; the renderer is native and absent here.
-				Assert.Throws<DllNotFoundException>(() => layer.StartPreview(monitor));
-				DeviceMode mode;
-				monitor.IsLoaded(out mode);
-				Assert.Equal(DeviceMode.Unloaded, mode);
+				// A stereo layout is taken only once the display's capabilities are known.
+				Assert.Throws<ApplicationException>(() => monitor.SetMultiviewMode(DeviceMode.Preview, MultiviewModes.Even));
+				MultiviewModes modes;
+				monitor.GetMultiviewCapabilities(DeviceMode.Preview, out modes);
+				Assert.Equal(MultiviewModes.Even | MultiviewModes.Checkerboard, modes);
+				monitor.SetMultiviewMode(DeviceMode.Preview, MultiviewModes.Even);
 				ISettings settings;
 				monitor.GetProperties(DeviceModeFlags.Preview, out settings);
-				Assert.Equal(Screen.PrimaryScreen.DeviceName, ((Monitor3DSettings)settings).DisplayID);
+				string picture = Path.Combine(Path.GetTempPath(), "Monitor3D " + ((Monitor3DSettings)settings).DisplayID + ".ppm");
+				File.Delete(picture);
 
-				// With the display chosen, the capabilities are still asked of the renderer.
-				MultiviewModes modes;
-				Assert.Throws<DllNotFoundException>(() => monitor.GetMultiviewCapabilities(DeviceMode.Preview, out modes));
-				Assert.Throws<ApplicationException>(() => monitor.SetMultiviewMode(DeviceMode.Preview, MultiviewModes.Even));
+				// The host previews on the device chosen as its preview output.
+				layer.Preview.SelectDevice(layer.Devices.Last());
+				layer.Preview.Load();
+				DeviceMode mode;
+				monitor.IsLoaded(out mode);
+				Assert.Equal(DeviceMode.Preview, mode);
 
-				monitor.Unload();
+				// Frame 5 has the frame number in its even pixels (blue byte): even rows show the left half and odd
+				// rows the right half, each pixel widened to two.
+				layer.Deck.Jog(5);
+				byte[] ppm = File.ReadAllBytes(picture);
+				string header = String.Format("P6\n{0} {1}\n255\n", DeckDevice.FrameWidth, DeckDevice.FrameHeight);
+				Assert.Equal(header, Encoding.ASCII.GetString(ppm, 0, header.Length));
+				byte[] row = ppm.Skip(header.Length + DeckDevice.FrameWidth * 3).Take(12).ToArray();
+				Assert.Equal(new byte[] { 0, 0, 5, 0, 0, 5, 0, 0, 0, 0, 0, 0 }, row);
+
+				layer.Preview.Unload();
+				monitor.IsLoaded(out mode);
+				Assert.Equal(DeviceMode.Unloaded, mode);
 				monitor.PreviewFrame(layer.Deck.MakeFrame(0), OutputFrameFlags.None);
 			}
 		}

@@ -340,6 +340,7 @@ namespace CalsaVel.RaldaVo
 		int FindObject(string name, int index, out object value);
 	}
 
+	[Guid("8A0F2B51-6C3E-4D7A-9B12-3E54C8A1D003"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IMessenger
 	{
 		void CreateMessage(uint what, out IMessage msg);
@@ -467,12 +468,14 @@ namespace CalsaVel.RaldaVo
 		void CreateReadOnlyFromSettings(uint fourcc, int width, int height, double frameRate, double pixelAspectRatio, InterlaceType interlace, out IVideoInfo info);
 	}
 
+	[Guid("8A0F2B51-6C3E-4D7A-9B12-3E54C8A1D012"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IMediaBuffer
 	{
 		void SetDataSize(UIntPtr size);
 		void SetSampleCount(int count);
 	}
 
+	[Guid("8A0F2B51-6C3E-4D7A-9B12-3E54C8A1D013"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IVideoBuffer : IMediaBuffer
 	{
 		IntPtr WritableImageBits();
