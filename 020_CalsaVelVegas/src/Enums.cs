@@ -93,6 +93,7 @@ namespace CalsaVel.Vegas
         DisplayPrinterLightsShiftCoarseAdjustment,
         Features__UnifiedExplorerAdvancedLogg,
         MouseWheelDampFactor,
+        TextToSpeechServicePort,
         UIUpdateFrequency,
         WelcomeDialogNewProjectFrameRateIndex,
         WelcomeDialogNewProjectFrameRateTypeIndex,

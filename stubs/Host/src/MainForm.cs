@@ -28,6 +28,9 @@ namespace Host
             file.DropDownItems.Add("&Open...", null, delegate { OpenFile(); });
             file.DropDownItems.Add("E&xit", null, delegate { Close(); });
             myMenu.Items.Add(file);
+            ToolStripMenuItem view = new ToolStripMenuItem("&View");
+            view.DropDownItems.Add("&Text to Speech", null, delegate { OpenTextToSpeech(); });
+            myMenu.Items.Add(view);
             myMenu.Items.Add(myCommandsMenu);
             MainMenuStrip = myMenu;
 
@@ -71,6 +74,19 @@ namespace Host
                 ShowError(ex.Message, ex.ToString());
             }
             ProjectChanged();
+        }
+
+        // the WPF types are loaded only here, when the item is clicked: where they cannot load (Mono) it is an error
+        private void OpenTextToSpeech()
+        {
+            try
+            {
+                TextToSpeechWindow.Open(myEngine.Vegas);
+            }
+            catch (Exception ex)
+            {
+                ShowError(ex.Message, ex.ToString());
+            }
         }
 
         private void OpenFile()

@@ -53,6 +53,11 @@ namespace Host
             {
                 assembly = Assembly.LoadFrom(path);
             }
+            catch (BadImageFormatException)
+            {
+                // a native library (such as gRPC's beside the host) is no module
+                return;
+            }
             catch (Exception ex)
             {
                 Errors.Add(path + ": " + ex.Message);
