@@ -1,3 +1,4 @@
+// Stands in for: the guided video creator library (not in the repo): a placeholder that shows the pane's title.
 using System.Windows;
 using System.Windows.Controls;
 
