@@ -21,7 +21,6 @@ namespace MobileSync.Tests
         private readonly string mySyncDir;
         private readonly HostEngine myEngine = new HostEngine();
         private readonly ModuleLoader myLoader;
-        private static readonly Guid MobileTemplate = new Guid("5ccd6cd8-58e8-4dc7-987b-e2bd4d6993c7");
 
         public MobileSyncTests()
         {
@@ -30,11 +29,6 @@ namespace MobileSync.Tests
             myEngine.Vegas = new Vegas(myEngine.COM);
             myLoader = new ModuleLoader(myEngine.Vegas);
             myLoader.LoadModules(typeof(MobileSyncModule).Assembly);
-            // the MP4 template the command renders with
-            RendererData mp4 = myEngine.Renderers.Renderers.First(r => r.ClassID == RenderEngine.Mp4ClassID);
-            if (!mp4.Templates.Any(t => t.Guid == MobileTemplate))
-                mp4.Templates.Add(new TemplateData { RendererID = mp4.ID, TemplateID = mp4.ID * 100 + 99, Guid = MobileTemplate, Name = "iPad/iPhone 4 Video",
-                                                     Description = "1280x720", Width = 1280, Height = 720, VideoDataRate = 5000000 });
             // The sync folder is Documents (Mono: $HOME, read once per process) + the program's folder name;
             // the commands get this test's folder instead.
             foreach (CustomCommand c in myLoader.Commands)

@@ -90,6 +90,7 @@ namespace Host.Engine
             AddTemplate(mp4, "a481e9dd-d0a9-40d9-9a04-913307998340", "Internet 360p portrait", 360, 640, 1000000);
             AddTemplate(mp4, "abeef1f8-1683-4f63-878e-a609c3e97fe3", "Internet 480p 3:4 portrait", 480, 640, 2000000);
             AddTemplate(mp4, "81afaec6-e289-425e-b0ab-1854b762c3ef", "Internet 360p 3:4 portrait", 360, 480, 800000);
+            AddTemplate(mp4, "5ccd6cd8-58e8-4dc7-987b-e2bd4d6993c7", "iPad/iPhone 4 Video", 1280, 720, 5000000);
 
             RendererData hevc = AddRenderer(HevcClassID, "MP4 (HEVC/AAC)", "*.mp4");
             AddTemplate(hevc, "9b43b62f-40cc-428b-a332-42ddf7a0783f", "HEVC HDR10 1080 25p", 1920, 1080, 20000000, 25);
