@@ -16,7 +16,6 @@ namespace Relink.Tests
 {
     public class RelinkTests : IDisposable
     {
-        private static readonly Guid ProxyUMID = new Guid("a420cccb-1d01-4081-94b7-b585302df8ad");
         private readonly string myDir = Path.Combine(Path.GetTempPath(), "relink-" + Guid.NewGuid().ToString("N"));
         private readonly HostEngine myEngine = new HostEngine();
         private readonly ModuleLoader myLoader;
@@ -53,13 +52,14 @@ namespace Relink.Tests
             return path;
         }
 
-        /// <summary>A proxy on the timeline whose custom data names the UMID of its source.</summary>
+        /// <summary>A proxy file that carries the UMID of its source, imported onto the timeline.</summary>
         private string AddProxy(string name, byte sourceId)
         {
             string path = Path.Combine(myDir, name);
-            File.WriteAllBytes(path, new byte[50]);
+            byte[] file = new byte[100];
+            Umid(sourceId).CopyTo(file, 40);
+            File.WriteAllBytes(path, file);
             myEngine.ImportFile(path, true, false);
-            myEngine.Vegas.Project.MediaPool.Find(path).CustomData.SetBytes(ProxyUMID, Umid(sourceId));
             return path;
         }
 
@@ -87,24 +87,28 @@ namespace Relink.Tests
         [Fact]
         public void RelinkSonyWAMedia_ReplacesProxiesByTheFilesWithTheirUmid()
         {
-            string proxy = AddProxy("C0001S03.MP4", 1);
-            string hires = WriteMxf(Path.Combine(myDir, "card", "Clip", "C0001.mxf"), 1);
-            string other = WriteMxf(Path.Combine(myDir, "card", "Clip", "C0002.mxf"), 2);
+            string proxy1 = AddProxy("C0001S03.MP4", 1);
+            string proxy2 = AddProxy("C0002S03.MP4", 2);
+            string unmatched = AddProxy("C0003S03.MP4", 3);
+            string hires1 = WriteMxf(Path.Combine(myDir, "card", "Clip", "C0001.mxf"), 1);
+            string hires2 = WriteMxf(Path.Combine(myDir, "card", "Clip", "C0002.mxf"), 2);
+            WriteMxf(Path.Combine(myDir, "card", "Clip", "C0004.mxf"), 4);
 
-            using (DialogDriver driver = new DialogDriver(DialogDriver.Click("Yes"), ChooseFolder(Path.Combine(myDir, "card")), DialogDriver.Click("OK")))
+            using (DialogDriver driver = new DialogDriver(DialogDriver.Click("Yes"), ChooseFolder(Path.Combine(myDir, "card")),
+                                                          DialogDriver.Click("No"), DialogDriver.Click("OK")))
             {
                 myLoader.Find("RelinkSonyWAMedia").Invoke();
                 Assert.Equal(0, driver.Pending);
-                Assert.Contains("1 media were relinked", driver.Seen.Last());
+                Assert.Contains("2 media were relinked", driver.Seen.Last());
             }
 
-            Assert.Equal(new[] { hires }, TimelineMedia());
-            Assert.Equal(new[] { hires }, myEngine.Project.Data.Media.Select(m => m.Path).ToArray());
+            Assert.Equal(new[] { hires1, hires2, unmatched }, TimelineMedia());
+            Assert.Equal(new[] { unmatched, hires1, hires2 }, myEngine.Project.Data.Media.Select(m => m.Path).ToArray());
 
             // one undo step takes the whole relink back
             myEngine.Project.Undo();
-            Assert.Equal(new[] { proxy }, TimelineMedia());
-            Assert.Equal(new[] { proxy }, myEngine.Project.Data.Media.Select(m => m.Path).ToArray());
+            Assert.Equal(new[] { proxy1, proxy2, unmatched }, TimelineMedia());
+            Assert.Equal(new[] { proxy1, proxy2, unmatched }, myEngine.Project.Data.Media.Select(m => m.Path).ToArray());
         }
 
         [Fact]

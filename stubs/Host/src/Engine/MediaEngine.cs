@@ -327,9 +327,13 @@ namespace Host.Engine
 
         // ---- file probing
 
+        /// <summary>the custom data under which a proxy keeps the UMID of its original clip</summary>
+        public static readonly Guid ProxyUmidDataID = new Guid("a420cccb-1d01-4081-94b7-b585302df8ad");
+
         /// <summary>
-        /// Fills in what the engine reads from a media file: its UMID (the first SMPTE UMID label
-        /// 06 0A 2B 34 01 01 01 xx 01 01 .. .. in the file's header, 32 or 64 bytes) and its streams.
+        /// Fills in what the engine reads from a media file: the first SMPTE UMID label
+        /// 06 0A 2B 34 01 01 01 xx 01 01 .. .. in the file's header (32 or 64 bytes), an MXF's own UMID,
+        /// in any other file (a proxy) its original's, kept as custom data; and its streams.
         /// </summary>
         public static void ProbeFile(MediaData m)
         {
@@ -337,6 +341,7 @@ namespace Host.Engine
             int n;
             using (FileStream fs = File.OpenRead(m.Path))
                 n = fs.Read(head, 0, head.Length);
+            string ext = Path.GetExtension(m.Path).ToLowerInvariant();
             for (int i = 0; i + 13 <= n; i++)
             {
                 if (head[i] == 0x06 && head[i + 1] == 0x0A && head[i + 2] == 0x2B && head[i + 3] == 0x34 &&
@@ -345,14 +350,17 @@ namespace Host.Engine
                     int size = head[i + 12] == 0x33 ? 64 : 32;
                     if (i + size <= n)
                     {
-                        m.Umid = new byte[size];
-                        Array.Copy(head, i, m.Umid, 0, size);
+                        byte[] umid = new byte[size];
+                        Array.Copy(head, i, umid, 0, size);
+                        if (ext == ".mxf")
+                            m.Umid = umid;
+                        else
+                            m.Metadata[ProxyUmidDataID] = umid;
                     }
                     break;
                 }
             }
 
-            string ext = Path.GetExtension(m.Path).ToLowerInvariant();
             bool audioOnly = ext == ".wav" || ext == ".mp3" || ext == ".aif" || ext == ".flac" || ext == ".ogg";
             bool image = ext == ".png" || ext == ".jpg" || ext == ".jpeg" || ext == ".bmp" || ext == ".gif" || ext == ".tif";
             long waveLength = ext == ".wav" ? WaveLength(head, n) : 0;
