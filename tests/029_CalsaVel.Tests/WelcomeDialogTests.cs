@@ -105,9 +105,9 @@ namespace WelcomeDialogTests
             Assert.True(vegas.Project.SaveProject(first));
             Assert.True(vegas.Project.SaveProject(second));
             engine.RecentProjects.Clear();
-            engine.RecentProjects.AddRange(new[] { second, Path.Combine(folder, "gone.veg"), first, Path.Combine(folder, "beyond.veg") });
+            // the host's list holds four files
+            engine.RecentProjects.AddRange(new[] { second, Path.Combine(folder, "gone.veg"), first, Path.Combine(folder, "moved.veg"), Path.Combine(folder, "beyond.veg") });
             File.WriteAllText(Path.Combine(folder, "beyond.veg"), "");
-            vegas.SetPreference(TPreferenceUnsignedIntType.QuickfileMaxFiles, 3u);
 
             var controller = new OpenProjectController(wrapper);
             Assert.Equal(new[] { "second.veg", "first.veg" }, controller.RecentProjects.Select(p => p.Name));

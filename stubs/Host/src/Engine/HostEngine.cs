@@ -37,6 +37,8 @@ namespace Host.Engine
             Renderers = new RenderEngine(this);
             Upload = new UploadService(this);
             LoadStrings(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Strings.txt"));
+            // the host's default length of its recent-files list
+            COM.SetPreferenceUInt(TPreferenceUnsignedIntType.QuickfileMaxFiles, 4);
         }
 
         /// <summary>The IVegasCOM object to hand to the Vegas constructor.</summary>
