@@ -76,8 +76,8 @@ namespace Host
             {
                 try
                 {
-                    // a type whose fields need assemblies this runtime lacks (e.g. WPF on Mono) is no module here
-                    if (!type.IsClass || type.IsAbstract || !typeof(ICustomCommandModule).IsAssignableFrom(type) ||
+                    // a module is known by its interfaces, which load even where its fields cannot (WPF on Mono)
+                    if (!type.IsClass || type.IsAbstract || type.GetInterface(typeof(ICustomCommandModule).FullName) == null ||
                         type.GetConstructor(Type.EmptyTypes) == null || Modules.Any(m => m.GetType() == type))
                         continue;
                     ICustomCommandModule module = (ICustomCommandModule)Activator.CreateInstance(type);
@@ -88,9 +88,6 @@ namespace Host
                         foreach (object command in commands)
                             if (command is CustomCommand)
                                 Commands.Add((CustomCommand)command);
-                }
-                catch (TypeLoadException)
-                {
                 }
                 catch (Exception ex)
                 {
