@@ -235,7 +235,8 @@ namespace Host.Engine
         public void WaitForIdle() { Application.DoEvents(); }
         public void PostFrameCommand(uint commandID) { LogEvent("Frame command " + commandID); }
         public void SuppressUndoBlockCheck(bool suppress) { Values["SuppressUndoBlockCheck"] = suppress; }
-        public void CancelProgMan() { LogEvent("Progress canceled"); }
+        /// <summary>The progress manager's cancel: stops the running render.</summary>
+        public void CancelProgMan() { LogEvent("Progress canceled"); Renderers.Cancel(); }
         public void SignalNewListOfSyncFiles() { LogEvent("New list of sync files"); }
         public void VATrack(string category, string action, string label, string value) { LogEvent("Track: " + category + "/" + action + "/" + label + "/" + value); }
         public void TutorNotify(uint tutorID) { LogEvent("Tutor " + tutorID); }

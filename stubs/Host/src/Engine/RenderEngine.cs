@@ -73,6 +73,8 @@ namespace Host.Engine
 
         private readonly HostEngine myHost;
         public readonly List<RendererData> Renderers = new List<RendererData>();
+        // set by Cancel: the running render stops at its next frame
+        private volatile bool myCancel;
 
         public RenderEngine(HostEngine host)
         {
@@ -218,6 +220,7 @@ namespace Host.Engine
         /// <summary>Renders synchronously; status tells how it ended.</summary>
         public int Render(IRenderArgs args, out RenderStatus status)
         {
+            myCancel = false;
             string error;
             status = RenderFile(args, out error);
             return 0;
@@ -225,11 +228,15 @@ namespace Host.Engine
 
         public int BeginRender(IRenderArgs args)
         {
+            myCancel = false;
             Thread worker = new Thread(() => { string error; RenderFile(args, out error); });
             worker.IsBackground = true;
             worker.Start();
             return 0;
         }
+
+        /// <summary>Stops the running render; its unfinished file is deleted.</summary>
+        public void Cancel() { myCancel = true; }
 
         private RenderStatus RenderFile(IRenderArgs args, out string error)
         {
@@ -301,14 +308,17 @@ namespace Host.Engine
             using (StreamWriter w = new StreamWriter(output, false, Encoding.UTF8))
             {
                 w.Write(list.ToString());
-                for (long f = 0; f < frames; f++)
+                for (long f = 0; f < frames && !myCancel; f++)
                 {
                     w.WriteLine("Frame " + f);
                     if (f % Math.Max(1, frames / 20) == 0)
                         myHost.Fire(VegasEventID.RenderProgress, new RenderStatusArgs(RenderStatus.Rendering, (int)(100 * f / frames), null));
                 }
             }
-            return RenderStatus.Complete;
+            if (!myCancel)
+                return RenderStatus.Complete;
+            File.Delete(output);
+            return RenderStatus.Canceled;
         }
     }
 }
