@@ -5,8 +5,10 @@
 //   Host.exe [--module <assembly.dll>]... [<file>]... [<CommandName>]
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Windows.Forms;
+using CalsaVel.RaldaVo.Skins;
 using CalsaVel.Vegas;
 using Host.Engine;
 
@@ -19,6 +21,9 @@ namespace Host
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // the host's colour scheme preference (Host.exe.config) picks the scheme of the skinned screens
+            bool customColors;
+            Skins.UsingCustomColors = bool.TryParse(ConfigurationManager.AppSettings["UseCustomColors"], out customColors) && customColors;
 
             HostEngine engine = new HostEngine();
             Vegas vegas = new Vegas(engine.COM);
