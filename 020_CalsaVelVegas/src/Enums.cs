@@ -93,7 +93,6 @@ namespace CalsaVel.Vegas
         DisplayPrinterLightsShiftCoarseAdjustment,
         Features__UnifiedExplorerAdvancedLogg,
         MouseWheelDampFactor,
-        TextToSpeechServicePort,
         UIUpdateFrequency,
         WelcomeDialogNewProjectFrameRateIndex,
         WelcomeDialogNewProjectFrameRateTypeIndex,

@@ -73,6 +73,8 @@ namespace Host.Engine
 
         private readonly HostEngine myHost;
         public readonly List<RendererData> Renderers = new List<RendererData>();
+        // set by Cancel: the running render stops at its next frame
+        private volatile bool myCancel;
 
         public RenderEngine(HostEngine host)
         {
@@ -90,6 +92,7 @@ namespace Host.Engine
             AddTemplate(mp4, "a481e9dd-d0a9-40d9-9a04-913307998340", "Internet 360p portrait", 360, 640, 1000000);
             AddTemplate(mp4, "abeef1f8-1683-4f63-878e-a609c3e97fe3", "Internet 480p 3:4 portrait", 480, 640, 2000000);
             AddTemplate(mp4, "81afaec6-e289-425e-b0ab-1854b762c3ef", "Internet 360p 3:4 portrait", 360, 480, 800000);
+            AddTemplate(mp4, "5ccd6cd8-58e8-4dc7-987b-e2bd4d6993c7", "iPad/iPhone 4 Video", 1280, 720, 5000000);
 
             RendererData hevc = AddRenderer(HevcClassID, "MP4 (HEVC/AAC)", "*.mp4");
             AddTemplate(hevc, "9b43b62f-40cc-428b-a332-42ddf7a0783f", "HEVC HDR10 1080 25p", 1920, 1080, 20000000, 25);
@@ -217,6 +220,7 @@ namespace Host.Engine
         /// <summary>Renders synchronously; status tells how it ended.</summary>
         public int Render(IRenderArgs args, out RenderStatus status)
         {
+            myCancel = false;
             string error;
             status = RenderFile(args, out error);
             return 0;
@@ -224,11 +228,15 @@ namespace Host.Engine
 
         public int BeginRender(IRenderArgs args)
         {
+            myCancel = false;
             Thread worker = new Thread(() => { string error; RenderFile(args, out error); });
             worker.IsBackground = true;
             worker.Start();
             return 0;
         }
+
+        /// <summary>Stops the running render; its unfinished file is deleted.</summary>
+        public void Cancel() { myCancel = true; }
 
         private RenderStatus RenderFile(IRenderArgs args, out string error)
         {
@@ -300,14 +308,17 @@ namespace Host.Engine
             using (StreamWriter w = new StreamWriter(output, false, Encoding.UTF8))
             {
                 w.Write(list.ToString());
-                for (long f = 0; f < frames; f++)
+                for (long f = 0; f < frames && !myCancel; f++)
                 {
                     w.WriteLine("Frame " + f);
                     if (f % Math.Max(1, frames / 20) == 0)
                         myHost.Fire(VegasEventID.RenderProgress, new RenderStatusArgs(RenderStatus.Rendering, (int)(100 * f / frames), null));
                 }
             }
-            return RenderStatus.Complete;
+            if (!myCancel)
+                return RenderStatus.Complete;
+            File.Delete(output);
+            return RenderStatus.Canceled;
         }
     }
 }
