@@ -102,6 +102,10 @@ namespace CalsaVel.Vegas.RenderAs.Tests
             combo.EnableItem(1);
             combo.SetItemCheckState(1, CheckState.Checked);
             Assert.Equal(new[] { 1 }, combo.GetSelectedIndexList().Cast<int>());
+
+            combo.ClearAllItems();
+            Assert.Empty(combo.Items);
+            Assert.Equal(23, List().Height);
         }
 
         [Fact]

@@ -89,6 +89,8 @@ namespace CalsaVel.Vegas.RenderAs.Controls
 
         public void ClearAllItems()
         {
+            this.m_checkListBox.Items.Clear();
+            this.AdjustControlSize();
         }
 
         public void SetTitle(string title)
