@@ -167,6 +167,13 @@ namespace Devices
 	{
 		public PrintCategory(VideoDeviceLayer layer) : base(layer) { }
 
+		public override void EnumDevices(out IEnumVideoDeviceInfo devices)
+		{
+			DeviceList list = new DeviceList();
+			list.AddRange(myLayer.Devices.FindAll(d => d.SupportsPrint()));
+			devices = list;
+		}
+
 		public void Load(out IVideoInfo videoFormat, out IAudioInfo audioFormat)
 		{
 			LoadSelected();
@@ -227,6 +234,13 @@ namespace Devices
 		private long myIn, myOut = -1, myLast;
 
 		public CaptureCategory(VideoDeviceLayer layer) : base(layer) { }
+
+		public override void EnumDevices(out IEnumVideoDeviceInfo devices)
+		{
+			DeviceList list = new DeviceList();
+			list.AddRange(myLayer.Devices.FindAll(d => d.SupportsCapture()));
+			devices = list;
+		}
 
 		/// <summary>The capture handler preferences as merged so far.</summary>
 		public Message Prefs { get { return myPrefs; } }

@@ -41,6 +41,12 @@ namespace Monitor3D.Tests
 				info.GetDeviceDescription(out description);
 				Assert.Equal("Stereoscopic 3D Monitor", description);
 				Assert.True(info.SupportsPreview());
+				// a preview output only: the host's print and capture lists leave it out
+				IEnumVideoDeviceInfo print, capture;
+				layer.Print.EnumDevices(out print);
+				layer.Capture.EnumDevices(out capture);
+				Assert.DoesNotContain(info, (DeviceList)print);
+				Assert.DoesNotContain(info, (DeviceList)capture);
 				Assert.Equal("NoSuchKey", DeviceModule.LRZ("NoSuchKey"));
 				string[] names = typeof(DeviceModule).Assembly.GetManifestResourceNames();
 				foreach (string shader in new[] { "LineAlternate", "Checkerboard", "Deinterlace", "AdjustLevels" })
