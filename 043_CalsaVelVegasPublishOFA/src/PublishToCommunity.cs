@@ -224,13 +224,14 @@ namespace CalsaVel.Vegas.PublishOFA
 
         private bool DoProjectAndCommunitySupportS3D()
         {
-            // Only YouTube reports stereo 3D support. Among YouTube projects, the three listed
-            // half-resolution and anaglyph modes return false, and every other mode, including
-            // those that are not 3D, returns true.
+            // Only YouTube reports stereo 3D support. Among YouTube projects, a project that is not
+            // 3D (Off) and the three listed half-resolution and anaglyph modes return false, and
+            // every other 3D mode returns true.
             if (m_communityInfo.IsYouTube)
             {
                 switch (m_Vegas.Project.Video.Stereo3DMode)
                 {
+                    case Stereo3DOutputMode.Off:
                     case Stereo3DOutputMode.Anaglyph:
                     case Stereo3DOutputMode.SideBySideHalf:
                     case Stereo3DOutputMode.TopAndBottomHalf:

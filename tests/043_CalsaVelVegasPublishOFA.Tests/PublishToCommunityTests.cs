@@ -90,7 +90,9 @@ namespace PublishOFA.Tests
             string[] render = File.ReadAllLines(uploaded);
             Assert.Equal("HOST RENDER", render[0]);
             Assert.Contains("Internet 1080p", render[1]);
+            Assert.Contains("Stereo 3D: Off", render);
             Assert.Contains("Tags: holiday,sea,b,beach", File.ReadAllText(Path.ChangeExtension(uploaded, ".txt")));
+            Assert.DoesNotContain("yt3d", File.ReadAllText(Path.ChangeExtension(uploaded, ".txt")));
             Assert.Contains("Private: True", File.ReadAllText(Path.ChangeExtension(uploaded, ".txt")));
             Assert.Equal(RenderStatus.Complete, myEngine.Upload.LastStatus);
             Assert.Empty(RenderedFiles());
