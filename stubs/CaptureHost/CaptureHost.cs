@@ -3,7 +3,8 @@
 // (stubs/Devices), loads its settings and the project's clip log, and drives it from the window's events; the menu
 // item shows the print-to-tape wizard through IPrintUI and records the print the host would then run. The device
 // layer gets the device modules of the module folder (such as the 3D monitor); the host's "Preview Device" preference
-// lists the devices that preview with the chosen one's settings page, and OK previews on it.
+// lists the devices that preview with the chosen one's settings page (and its stereoscopic 3D modes, for a device that
+// shows stereo), and OK previews on it.
 using System;
 using System.Collections;
 using System.Drawing;
@@ -108,24 +109,46 @@ namespace CaptureHost
         }
 
         /// <summary>
-        /// The host's "Preview Device" preference: OK applies the chosen device's settings and previews on it.
+        /// The host's "Preview Device" preference: OK applies the chosen device's settings and stereo mode and previews on it.
         /// </summary>
         public void ShowPreviewDevicePrefs()
         {
             VideoDeviceLayer devices = Devices;
             if (myPreviewDevices == null)
                 myPreviewDevices = new PreviewDevices(devices);
-            using (Form dialog = new Form { Text = "Preview Device", ClientSize = new Size(440, 360), FormBorderStyle = FormBorderStyle.FixedDialog,
+            using (Form dialog = new Form { Text = "Preview Device", ClientSize = new Size(440, 420), FormBorderStyle = FormBorderStyle.FixedDialog,
                 MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent })
             {
                 VideoDeviceSelector selector = new VideoDeviceSelector(DeviceMode.Preview, myPreviewDevices);
                 selector.SelectedDevice = myPreviewDevices.SelectedDevice;
-                selector.SetBounds(8, 8, 424, 308);
+                selector.SetBounds(8, 8, 424, 336);
+                // A device that shows stereo (IMultiviewDevice) previews in the layout chosen here.
+                Label modeLabel = new Label { Text = "Stereoscopic 3D mode:", TextAlign = ContentAlignment.MiddleLeft };
+                modeLabel.SetBounds(14, 354, 136, 21);
+                ComboBox modes = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+                modes.SetBounds(150, 354, 276, 21);
+                EventHandler showModes = delegate
+                {
+                    IMultiviewDevice multiview = MultiviewDevice(selector.SelectedDevice);
+                    modes.Items.Clear();
+                    modeLabel.Visible = modes.Visible = multiview != null;
+                    if (multiview == null)
+                        return;
+                    MultiviewModes caps, current;
+                    multiview.GetMultiviewCapabilities(DeviceMode.Preview, out caps);
+                    multiview.GetMultiviewMode(DeviceMode.Preview, out current);
+                    foreach (MultiviewModes mode in Enum.GetValues(typeof(MultiviewModes)))
+                        if ((caps & mode) == mode)
+                            modes.Items.Add(mode);
+                    modes.SelectedItem = current;
+                };
+                selector.SelectedDeviceChanged += showModes;
+                showModes(selector, EventArgs.Empty);
                 Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
-                ok.SetBounds(276, 326, 75, 24);
+                ok.SetBounds(276, 386, 75, 24);
                 Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-                cancel.SetBounds(357, 326, 75, 24);
-                dialog.Controls.AddRange(new Control[] { selector, ok, cancel });
+                cancel.SetBounds(357, 386, 75, 24);
+                dialog.Controls.AddRange(new Control[] { selector, modeLabel, modes, ok, cancel });
                 dialog.AcceptButton = ok;
                 dialog.CancelButton = cancel;
                 if (dialog.ShowDialog(myVegas.MainWindow) != DialogResult.OK)
@@ -133,9 +156,18 @@ namespace CaptureHost
                 selector.ApplyProperties();
                 devices.Preview.Unload();
                 myPreviewDevices.SelectDevice(selector.SelectedDevice);
+                if (modes.SelectedItem != null)
+                    MultiviewDevice(selector.SelectedDevice).SetMultiviewMode(DeviceMode.Preview, (MultiviewModes)modes.SelectedItem);
                 if (selector.SelectedDevice != null)
                     devices.Preview.Load();
             }
+        }
+
+        /// <summary>The device behind a listed preview output when it shows stereo, else null.</summary>
+        private static IMultiviewDevice MultiviewDevice(DeviceInfo device)
+        {
+            ModuleDeviceInfo info = (device != null) ? device.device as ModuleDeviceInfo : null;
+            return (info != null) ? info.Device as IMultiviewDevice : null;
         }
 
         public Form CaptureWindow

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
@@ -164,6 +165,55 @@ namespace Monitor3D.Tests
 				Assert.Equal(DeviceMode.Unloaded, mode);
 				monitor.PreviewFrame(layer.Deck.MakeFrame(0), OutputFrameFlags.None);
 			}
+		}
+
+		[Fact]
+		public void HostPreviewDevicePreferencePreviewsInTheStereoModeChosenThere()
+		{
+			CaptureHost.CaptureHostModule host = new CaptureHost.CaptureHostModule();
+			host.InitializeModule(new CalsaVel.Vegas.Vegas(new Host.Engine.HostEngine().COM));
+			object[] offered = null;
+			Timer timer = new Timer { Interval = 50 };
+			timer.Tick += delegate
+			{
+				Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Preview Device");
+				if (dialog == null)
+					return;
+				timer.Stop();
+				// the user picks the monitor, then line alternate in the list its choice shows
+				Control selector = dialog.Controls[0];
+				((ComboBox)selector.GetType().GetField("myDeviceComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(selector)).SelectedIndex = 1;
+				foreach (ComboBox modes in dialog.Controls.OfType<ComboBox>())
+				{
+					offered = modes.Items.Cast<object>().ToArray();
+					modes.SelectedItem = MultiviewModes.Even;
+				}
+				((Button)dialog.AcceptButton).PerformClick();
+			};
+			timer.Start();
+			host.ShowPreviewDevicePrefs();
+
+			byte[] ppm;
+			using (VideoDeviceLayer layer = (VideoDeviceLayer)typeof(CaptureHost.CaptureHostModule).GetField("myDevices", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(host))
+			using (VideoBuffer frame = new VideoBuffer(layer.Deck.Format))
+			{
+				CalsaVel.Monitor3D.Monitor3D monitor = (CalsaVel.Monitor3D.Monitor3D)((ModuleDeviceInfo)layer.Devices.Last()).Device;
+				ISettings settings;
+				monitor.GetProperties(DeviceModeFlags.Preview, out settings);
+				// a stereo frame: blue 10 in its left half, 20 in its right half
+				byte[] pixels = new byte[DeckDevice.FrameWidth * DeckDevice.FrameHeight * 4];
+				for (int i = 0; i < pixels.Length; i += 4)
+					pixels[i] = (byte)(i / 4 % DeckDevice.FrameWidth < DeckDevice.FrameWidth / 2 ? 10 : 20);
+				Marshal.Copy(pixels, 0, frame.WritableImageBits(), pixels.Length);
+				monitor.PreviewFrame(frame, OutputFrameFlags.None);
+				ppm = File.ReadAllBytes(Path.Combine(Path.GetTempPath(), "Monitor3D " + ((Monitor3DSettings)settings).DisplayID + ".ppm"));
+				layer.Preview.Unload();
+			}
+
+			Assert.Equal(new object[] { MultiviewModes.Normal, MultiviewModes.Even, MultiviewModes.Checkerboard }, offered);
+			// even rows show the left half, odd rows the right: the first and last pixel of rows 0 and 1
+			int start = ppm.Length - DeckDevice.FrameWidth * DeckDevice.FrameHeight * 3, row = 3 * DeckDevice.FrameWidth;
+			Assert.Equal(new byte[] { 10, 10, 20, 20 }, new[] { ppm[start + 2], ppm[start + row - 1], ppm[start + row + 2], ppm[start + 2 * row - 1] });
 		}
 	}
 }
