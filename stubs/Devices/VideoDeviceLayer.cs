@@ -97,14 +97,17 @@ namespace Devices
 	public class Category : IVideoDeviceCategory
 	{
 		protected readonly VideoDeviceLayer myLayer;
+		private readonly Predicate<IVideoDeviceInfo> myLists;
 		private readonly List<IVideoDeviceNotify> myNotifies = new List<IVideoDeviceNotify>();
 		private IVideoDeviceInfo mySelected;
 		protected bool myLoaded, myDisabled;
 		private int myLocks, myModifyLocks;
 
-		public Category(VideoDeviceLayer layer)
+		/// <param name="lists">Which of the layer's devices the category lists (those that print, preview or capture).</param>
+		public Category(VideoDeviceLayer layer, Predicate<IVideoDeviceInfo> lists)
 		{
 			myLayer = layer;
+			myLists = lists;
 		}
 
 		public void Notify(IMessage msg)
@@ -117,7 +120,7 @@ namespace Devices
 
 		public void BeginNotifications(IVideoDeviceNotify notify) { lock (myNotifies) myNotifies.Add(notify); }
 		public void EndNotifications(IVideoDeviceNotify notify) { lock (myNotifies) myNotifies.Remove(notify); }
-		public virtual void EnumDevices(out IEnumVideoDeviceInfo devices) { DeviceList list = new DeviceList(); list.AddRange(myLayer.Devices); devices = list; }
+		public void EnumDevices(out IEnumVideoDeviceInfo devices) { DeviceList list = new DeviceList(); list.AddRange(myLayer.Devices.FindAll(myLists)); devices = list; }
 
 		public void FindDeviceByRuntimeID(uint runtimeID, out IVideoDeviceInfo info)
 		{
@@ -165,14 +168,7 @@ namespace Devices
 
 	public class PrintCategory : Category, IPrintController
 	{
-		public PrintCategory(VideoDeviceLayer layer) : base(layer) { }
-
-		public override void EnumDevices(out IEnumVideoDeviceInfo devices)
-		{
-			DeviceList list = new DeviceList();
-			list.AddRange(myLayer.Devices.FindAll(d => d.SupportsPrint()));
-			devices = list;
-		}
+		public PrintCategory(VideoDeviceLayer layer) : base(layer, d => d.SupportsPrint()) { }
 
 		public void Load(out IVideoInfo videoFormat, out IAudioInfo audioFormat)
 		{
@@ -196,14 +192,7 @@ namespace Devices
 	/// </summary>
 	public class PreviewCategory : Category
 	{
-		public PreviewCategory(VideoDeviceLayer layer) : base(layer) { }
-
-		public override void EnumDevices(out IEnumVideoDeviceInfo devices)
-		{
-			DeviceList list = new DeviceList();
-			list.AddRange(myLayer.Devices.FindAll(d => d.SupportsPreview()));
-			devices = list;
-		}
+		public PreviewCategory(VideoDeviceLayer layer) : base(layer, d => d.SupportsPreview()) { }
 
 		public void Load()
 		{
@@ -233,14 +222,7 @@ namespace Devices
 		private string myFileName;
 		private long myIn, myOut = -1, myLast;
 
-		public CaptureCategory(VideoDeviceLayer layer) : base(layer) { }
-
-		public override void EnumDevices(out IEnumVideoDeviceInfo devices)
-		{
-			DeviceList list = new DeviceList();
-			list.AddRange(myLayer.Devices.FindAll(d => d.SupportsCapture()));
-			devices = list;
-		}
+		public CaptureCategory(VideoDeviceLayer layer) : base(layer, d => d.SupportsCapture()) { }
 
 		/// <summary>The capture handler preferences as merged so far.</summary>
 		public Message Prefs { get { return myPrefs; } }
