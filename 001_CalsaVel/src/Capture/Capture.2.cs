@@ -147,6 +147,7 @@ namespace CalsaVel.Capture
 		/// </summary>
 		protected override void OnHandleDestroyed(EventArgs e)
 		{
+			base.OnHandleDestroyed(e);
 			if (myController == null)
 				return;
 
