@@ -305,6 +305,8 @@ namespace CalsaVel.Capture.Controls {
       }
 
       if(message!=null) {
+        myDevicePropertyPageIsActive=false;
+        this.DeactivatePropertyPage();
         myDevicePropertyPagePanel.Controls.Clear();
 
         Label label=new Label();
