@@ -189,10 +189,11 @@ namespace CalsaVel.RaldaVo
           break;
         }
       }
+      Bitmap alphaCopy=hasAlpha?new Bitmap(bmp2):null;
       bmp.UnlockBits(bitmapData);
 
       if(hasAlpha) {
-        return new Bitmap(bmp2);
+        return alphaCopy;
       } else {
         return new Bitmap(ico.ToBitmap());
       }
