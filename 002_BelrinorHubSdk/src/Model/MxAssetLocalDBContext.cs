@@ -231,8 +231,11 @@ namespace Belrinor.Hub.Sdk.Model
         {
             // Creating the folder first lets SQLite create the file on first use; an already
             // existing folder is not an error for CreateDirectory.
-            Directory.CreateDirectory(dbPath);
-            options.UseSqlite("Data Source=" + Path.Combine(dbPath, dbName));
+            if (!options.IsConfigured)
+            {
+                Directory.CreateDirectory(dbPath);
+                options.UseSqlite("Data Source=" + Path.Combine(dbPath, dbName));
+            }
 
         }
 
