@@ -51,6 +51,7 @@ namespace CalsaVel.Vegas.DetailedRender.Tests
             DateTime now = new DateTime(2024, 5, 10, 18, 0, 0);
             Assert.Equal(new DateTime(2024, 5, 10, 9, 30, 5).ToString("T"), FormatUtilities.FormatDateTime(new DateTime(2024, 5, 10, 9, 30, 5), now));
             Assert.Equal(new DateTime(2024, 5, 9, 9, 30, 0).ToString("g"), FormatUtilities.FormatDateTime(new DateTime(2024, 5, 9, 9, 30, 0), now));
+            Assert.Equal(new DateTime(2024, 4, 10, 9, 30, 0).ToString("g"), FormatUtilities.FormatDateTime(new DateTime(2024, 4, 10, 9, 30, 0), now));
         }
     }
 }

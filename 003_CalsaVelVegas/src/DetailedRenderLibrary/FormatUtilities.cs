@@ -33,9 +33,9 @@ namespace CalsaVel.Vegas.DetailedRenderLibrary
         {
             try
             {
-                // Only the day of the month is compared. A matching day shows the long time ("T");
+                // The full calendar date is compared. A matching date shows the long time ("T");
                 // any other day shows the short date and time ("g").
-                string format = (time.Day == curTime.Day) ? "T" : "g";
+                string format = (time.Date == curTime.Date) ? "T" : "g";
                 return time.ToString(format);
             }
             catch (Exception)
