@@ -36,6 +36,7 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 			Color.LightGray
 		};
 
+		private const int EM_GETCHARFORMAT = 1082;
 		private const int EM_SETCHARFORMAT = 1092;
 		private const int SCF_SELECTION = 0x0001;
 		private const uint CFM_BACKCOLOR = 0x04000000;
@@ -369,9 +370,11 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 			}
 
 			Color selectionBackColor = targetRichTextBox.SelectionBackColor;
-			// RichTextBox gives an empty back colour for automatic background, so that state shows
-			// as "no fill".
-			if (!selectionBackColor.IsEmpty) {
+			Nullable<bool> backIsAutomatic = GetSelectionBackColorAutomatic(targetRichTextBox);
+			// RichTextBox gives the control's back colour for automatic background, so the
+			// automatic state is read from the control and shows as "no fill". Mixed backgrounds
+			// keep the previous state.
+			if (backIsAutomatic == false && !selectionBackColor.IsEmpty) {
 				backgroundIsAutomatic = false;
 				backgroundColor = MakeOpaque(selectionBackColor);
 				backgroundAlpha = GetCommonBackgroundAlpha(
@@ -379,13 +382,28 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 					targetRichTextBox.SelectionLength);
 				insertionBackgroundAlpha = backgroundAlpha;
 				insertionBackgroundHasAlpha = true;
-			} else {
+			} else if (backIsAutomatic == true) {
 				backgroundIsAutomatic = true;
 				backgroundAlpha = 1.0;
 				insertionBackgroundHasAlpha = false;
 			}
 
 			UpdateColorButtons();
+		}
+
+		/// <summary>
+		/// Returns true for automatic background, false for a set colour, or null when the
+		/// selection has mixed backgrounds.
+		/// </summary>
+		private static Nullable<bool> GetSelectionBackColorAutomatic(RichTextBox richTextBox)
+		{
+			if (!richTextBox.IsHandleCreated || Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return richTextBox.SelectionBackColor.IsEmpty;
+			CHARFORMAT2 fmt = new CHARFORMAT2();
+			fmt.cbSize = Marshal.SizeOf(typeof(CHARFORMAT2));
+			SendMessage(richTextBox.Handle, EM_GETCHARFORMAT, (IntPtr)SCF_SELECTION, ref fmt);
+			if ((fmt.dwMask & CFM_BACKCOLOR) == 0) return null;
+			return (fmt.dwEffects & CFE_AUTOBACKCOLOR) != 0;
 		}
 
 		public void UpdateStyle(StyleManager manager)
