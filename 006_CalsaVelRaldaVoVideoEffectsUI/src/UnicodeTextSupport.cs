@@ -112,15 +112,15 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
                 int currentCodePoint = CodePointAt(text, i, out currentCharLength);
 
                 // A mark, selector, skin-tone modifier, virama or ZWJ extends the cluster, and so
-                // does any code point right after a ZWJ or virama; this is what keeps joined emoji
-                // and conjuncts as one element.
+                // does any code point right after a ZWJ or a virama other than the visible Tamil
+                // and Malayalam signs; this is what keeps joined emoji and conjuncts as one element.
                 if (IsCombiningMark(currentCodePoint) ||
                     IsVariationSelector(currentCodePoint) ||
                     IsEmojiModifier(currentCodePoint) ||
                     IsVirama(currentCodePoint) ||
                     currentCodePoint == 0x200D ||
                     previousCodePoint == 0x200D ||
-                    IsVirama(previousCodePoint))
+                    (IsVirama(previousCodePoint) && previousCodePoint != 0x0BCD && previousCodePoint != 0x0D4D))
                 {
                     i += currentCharLength;
                     continue;
@@ -350,7 +350,7 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 
         /// <summary>
         /// Virama and similar killer signs for Indic, Sinhala, Myanmar and Khmer; the next
-        /// consonant joins the same element.
+        /// consonant joins the same element, except after the visible Tamil and Malayalam signs.
         /// </summary>
         private static bool IsVirama(int codePoint)
         {

@@ -140,6 +140,8 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI.Tests
 			Assert.Equal(6, UnicodeTextSupport.NextTextElementIndex(text, 2));
 			Assert.Equal(2, UnicodeTextSupport.TextElementStartIndex(text, 4));
 			Assert.Equal(6, UnicodeTextSupport.TextElementEndIndex(text, 3));
+			// A Tamil word ending in a visible virama: the space after it is an element of its own.
+			Assert.Equal(2, UnicodeTextSupport.NextTextElementIndex("\u0B95\u0BCD \u0B95", 0));
 			int length;
 			Assert.Contains("Meiryo", UnicodeTextSupport.GetFallbackFontsForTextElement("\u3042", 0, out length));
 		}
