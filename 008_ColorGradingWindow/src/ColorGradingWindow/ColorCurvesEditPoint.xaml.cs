@@ -166,7 +166,7 @@ namespace ColorGradingWindow
                     rightPoint = pointsList[index + 1];
 
                     // Left Clamped with LeftPoint
-                    if (editPoint.m_CenterPointTranslation.X <= leftPoint.CenterPoint_X + 4 && position.X < leftPoint.CenterPoint_X + 4)
+                    if (editPoint.m_CenterPointTranslation.X + offset.X <= leftPoint.CenterPoint_X + 4)
                     {
                         double centerPoint_X = editPoint.m_CenterPointTranslation.X;
                         double centerPoint_Y = editPoint.m_CenterPointTranslation.Y;
@@ -207,7 +207,7 @@ namespace ColorGradingWindow
                     }
 
                     // Right Clamped with RightPoint
-                    if (editPoint.m_CenterPointTranslation.X >= rightPoint.CenterPoint_X - 4 && position.X > rightPoint.CenterPoint_X - 4)
+                    if (editPoint.m_CenterPointTranslation.X + offset.X >= rightPoint.CenterPoint_X - 4)
                     {
                         double leftTangent_X0 = editPoint.m_LeftTangentPointTranslation.X;
                         double leftTangent_Y0 = editPoint.m_LeftTangentPointTranslation.Y;
