@@ -63,6 +63,25 @@ namespace ColorGradingWindow
             points_R.CollectionChanged += OnRChanged;
             points_G.CollectionChanged += OnGChanged;
             points_B.CollectionChanged += OnBChanged;
+            Loaded += (s, e) => AttachPointHandlers();
+            Unloaded += (s, e) => DetachPointHandlers();
+        }
+
+        private void AttachPointHandlers()
+        {
+            DetachPointHandlers();
+            points_RGB.CollectionChanged += OnRGBChanged;
+            points_R.CollectionChanged += OnRChanged;
+            points_G.CollectionChanged += OnGChanged;
+            points_B.CollectionChanged += OnBChanged;
+        }
+
+        private void DetachPointHandlers()
+        {
+            points_RGB.CollectionChanged -= OnRGBChanged;
+            points_R.CollectionChanged -= OnRChanged;
+            points_G.CollectionChanged -= OnGChanged;
+            points_B.CollectionChanged -= OnBChanged;
         }
 
         public Brush ColorBG { get; set; } // ControlDarkDark
