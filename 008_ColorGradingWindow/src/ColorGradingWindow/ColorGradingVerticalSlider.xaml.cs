@@ -414,6 +414,12 @@ namespace ColorGradingWindow
 
         private void Thumb_LostMouseCapture(object sender, MouseEventArgs e)
         {
+            if (leftMouseKeyStillHolding)
+            {
+                leftMouseKeyStillHolding = false;
+                SetMouseSpeed(_defaultMouseSpeed);
+                Thumb.Cursor = Cursors.Arrow;
+            }
             EndUndoBlock();
             _lastPoint = null;
         }
