@@ -86,14 +86,16 @@ namespace ColorGradingWindow
 
             // A block that is already open, for example from a drag or a reset, is joined rather
             // than nested. This keeps one undo entry per gesture.
-            if (_undoBlock == null)
+            bool ownBlock = _undoBlock == null;
+            if (ownBlock)
                 StartUndoBlock(LRZ(strTypeResStr) + LRZ(strChanneleResStr));
 
             SetPValue(nameC, valNew);
             SetPValue(nameU, valNewWheelU);
             SetPValue(nameV, valNewWheelV);
 
-            EndUndoBlock(closeIfFail: false);
+            if (ownBlock)
+                EndUndoBlock(closeIfFail: false);
         }
 
         private void m_LiftRed_ValueChanged(object sender, System.Windows.RoutedEventArgs e)
@@ -321,10 +323,12 @@ namespace ColorGradingWindow
             if (fBlockExtrainiousUpdateEvents) return;
 
             Validation();
-            StartUndoBlock(LRZ("ColorWheel.CheckBox"));
+            if (useUndoBlock)
+                StartUndoBlock(LRZ("ColorWheel.CheckBox"));
             var m_CameraLUT_mode_param = (OFXBooleanParameter)_effectOfx.FindParameterByName("LUTEnable_0");
             m_CameraLUT_mode_param.Value = ConcreteBool(m_CameraLUT_CheckBox.IsChecked);
-            EndUndoBlock(closeIfFail: false);
+            if (useUndoBlock)
+                EndUndoBlock(closeIfFail: false);
         }
 
         private void m_CameraLUT_BrowseButton_Click(object sender, System.EventArgs e)
