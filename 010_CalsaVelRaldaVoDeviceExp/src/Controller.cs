@@ -361,12 +361,12 @@ namespace CalsaVel.RaldaVo.DeviceExp
 			{
                 if (!m_devicesInitialized)
                 {
-                    // Existing drives are scanned on a background thread so the UI can be created
-                    // straight away. m_devicesInitialized is set only after a scan finishes
-                    // without an exception, so a later CreateUI starts the scan again after a
-                    // failure or while one is still running.
-                    System.Threading.Thread thread = new System.Threading.Thread(InitDeviceThread);
-                    thread.Start();
+                    // Existing drives are scanned from a message posted to the hidden NullForm, so
+                    // the UI can be created straight away and the scan runs on the UI thread.
+                    // m_devicesInitialized is set only after a scan finishes without an exception,
+                    // so a later CreateUI starts the scan again after a failure or while one is
+                    // still pending.
+                    m_nullForm.BeginInvoke(new MethodInvoker(InitDeviceThread));
                 }
 
 				using (new XPThemeActivationContext(true))
@@ -856,9 +856,9 @@ namespace CalsaVel.RaldaVo.DeviceExp
 					string wildCard = Path.GetFileNameWithoutExtension(clip.LocalFileName) + '*' + Path.GetExtension(clip.LocalFileName);
 					string folder = Path.GetDirectoryName(clip.LocalFilePath);
 			
-					// The .m2t case lists the clip's folder without first checking that it exists.
-					// GetFiles throws if the capture folder is missing.
-					string[] files = Directory.GetFiles(folder, wildCard);
+					// The .m2t case lists the clip's folder only if it exists. A missing capture
+					// folder counts as no matching parts.
+					string[] files = Directory.Exists(folder) ? Directory.GetFiles(folder, wildCard) : new string[0];
 					if (0 < files.Length)
 					{
 						// at least one M2T file has been found
