@@ -87,7 +87,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
                     for (int i = 0; i < listOfFiles.Length; )
                     {
                         FileInfo fileInfo = new FileInfo(listOfFiles[i]);
-                        if (0 > fileInfo.Length)
+                        if (0 >= fileInfo.Length)
                         {
                             ++i;
                             continue;
@@ -146,7 +146,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
                     foreach (string file in possClpFiles)
                     {
                         FileInfo fileInfo = new FileInfo(file);
-                        if (0 > fileInfo.Length)
+                        if (0 >= fileInfo.Length)
                             continue;
 
                         BuildClip(fileInfo, Path.GetFileNameWithoutExtension(file), ref sTime, storage);
@@ -187,7 +187,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
                     foreach (string file in possClpFiles)
                     {
                         FileInfo fileInfo = new FileInfo(file);
-                        if (0 > fileInfo.Length)
+                        if (0 >= fileInfo.Length)
                             continue;
 
                         BuildClip(fileInfo, Path.GetFileNameWithoutExtension(file), ref sTime, storage);
