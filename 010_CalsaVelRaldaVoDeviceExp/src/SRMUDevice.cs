@@ -120,8 +120,8 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
                         // The record time as yyyyMMdd_HHmmss, then the first 7 name characters,
                         // then the extension, e.g. yyyyMMdd_HHmmss + 10_0916 + .M2T. Names
-                        // matching the patterns are 25 characters long, so Substring(0, 7) stays
-                        // in range.
+                        // matching the patterns are at least 25 characters long, so Substring(0, 7)
+                        // stays in range.
                         videoFile.LocalFileName = recordDt + videoFile.Name.Substring(0, 7) + Path.GetExtension(files2[i]);
 
                         videoFile.LocalFilePath = Path.Combine(storage.CapturePath, videoFile.LocalFileName);
@@ -210,8 +210,8 @@ namespace CalsaVel.RaldaVo.DeviceExp
             return storage;
         }
 
-        private const string M2TNamePattern = "??_????_????-??-??_??????.M2T";
-        private const string AVINamePattern = "??_????_????-??-??_??????.AVI";
+        private const string M2TNamePattern = "??_????_????-??-??_??????*.M2T";
+        private const string AVINamePattern = "??_????_????-??-??_??????*.AVI";
 
         private string rootDirectory = Path.Combine("VIDEO", "HVR");
         private string[] fileIdentifiers = new string[] { "*.M2T", "*.AVI", "*.DV" };

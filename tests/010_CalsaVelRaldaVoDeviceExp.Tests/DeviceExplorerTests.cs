@@ -168,6 +168,14 @@ namespace DeviceExpTests
         }
 
         [Fact]
+        public void RecordingOverTheSizeLimitIsOneClipWithItsContinuationPart()
+        {
+            string card = Card(root => { Cards.Srmu(root); Cards.File(root, "VIDEO/HVR/10_0916_2020-01-02_030405_DISC_001.M2T"); });
+            DeviceClip clip = myController.AddDevice(card, myCapture).Single().ClipList.Single();
+            Assert.Equal(2, clip.VideoFilesOnDevice.Count);
+        }
+
+        [Fact]
         public void FolderWithoutACardLayoutIsNoDevice()
         {
             string folder = Card(root => Cards.File(root, "DCIM/100/IMG_0001.JPG"));
