@@ -262,6 +262,11 @@ namespace CalsaVel.RaldaVo.DeviceExp
                 m_controller.ActiveDeviceChanged   -= this.Controller_ActiveDeviceChange;
 				m_controller.DeviceAdded           -= this.Controller_DeviceAdded;
                 m_controller.DeviceDeleted         -= this.Controller_DeviceDeleted;
+                if (m_controller.PreviewMgr != null)
+                {
+                    m_controller.PreviewMgr.OnPreviewStart -= this.PreviewMgr_OnPreviewStart;
+                    m_controller.PreviewMgr.OnPreviewStop  -= this.PreviewMgr_OnPreviewStop;
+                }
                 m_workerManager.Dispose();
                 m_workerManager = null;
 
