@@ -334,6 +334,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
                     }
                     // The list is dropped so the next ShowPlexiglass builds a new set of panels.
                     m_glassObjects = null;
+                    m_plexiglassUp = false;
                 }
                 m_insidePlexyDisposing--;
             }
