@@ -200,6 +200,8 @@ namespace CalsaVel.RaldaVo.DeviceExp
                         {
                             // Only IOException skips a clip. Any other exception, such as an
                             // unexpected fps value, leaves this method and stops the scan.
+                            int materialLine = reader.LineNumber;
+                            int materialPosition = reader.LinePosition;
                             try
                             {
                                 // The element reader leaves the reader on the first node past the
@@ -210,6 +212,10 @@ namespace CalsaVel.RaldaVo.DeviceExp
                             catch (System.IO.IOException)
                             {
                                 // Continue with the next clip.
+                                if (reader.LineNumber == materialLine && reader.LinePosition == materialPosition)
+                                {
+                                    reader.Skip();
+                                }
                             }
 
                             shouldRead = false;
