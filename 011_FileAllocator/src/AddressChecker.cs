@@ -185,7 +185,7 @@ namespace FileAllocator
 				uint sec = extent.ExtentLength / 2048;
 				if(extent.ExtentLength % 2048 != 0 ) sec++;  //端数繰り上げ
 
-				result = extent.LBN + sec - 1;
+				if(sec != 0)	result = extent.LBN + sec - 1;
 			}
 			return result;
 		}
