@@ -106,6 +106,7 @@ namespace FileAllocator
 					if (ext.LBN + ext.ExtentSector == ext2.LBN)
 					{	// まだ連続している場合
 						// 先頭がみつかれば処理を継続。
+						ext2 = ext;
 						continue;
 					}
 
