@@ -199,8 +199,8 @@ namespace FileAllocator {
         }
 
         /// <summary>
-        /// Resets the file, path and last SPN, but keeps m_firstData, m_lastData, m_lastAU and
-        /// m_coarseList, so those still hold values from the previous file after a reopen.
+        /// Resets the file, path, last SPN and coarse list, but keeps m_firstData, m_lastData and
+        /// m_lastAU, so those still hold values from the previous file after a reopen.
         /// </summary>
         public void Close()
         {
@@ -211,6 +211,7 @@ namespace FileAllocator {
             m_file = null;
             m_path = "";
             m_lastSPN = -1;
+            m_coarseList = null;
             m_data.uiStartATC = 0;
             m_data.uiEndATC = 0;
         }
@@ -330,7 +331,7 @@ namespace FileAllocator {
                 SetErrorMsg(MuxCommon.MuxStatusCode.E_FILE, msg);
                 return (-1);
             }
-            // The coarse list is built once per instance and then reused for every later lookup.
+            // The coarse list is built once per open file and then reused for every later lookup.
             if (!CreateCoarseList())
             {
                 msg = String.Format("Because extent size reached minimum extent size, Interleave cannot be done any further. File={0}", m_path);
