@@ -119,14 +119,14 @@ namespace FileAllocator {
             nLBN = m_nLBN;
             nMaxExtent = GetMaxExtentCount();
 
-            // Rounds run to the longest extent list. Once one file has no extent at this index,
-            // the remaining files are not placed in this round.
+            // Rounds run to the longest extent list. A file with no extent at this index is
+            // skipped in this round, and the remaining files are still placed.
             for (i = 0; i < nMaxExtent; i++) {
                 for (j = 0; j < length; j++) {
                     pExtent = GetExtent(j, i);
                     pFile = GetFile(j);
 
-                    if (null == pExtent || null == pFile) break;
+                    if (null == pExtent || null == pFile) continue;
                     
                     // The size is widened to long before multiplying, so a large 32-bit count
                     // times 192 cannot wrap.

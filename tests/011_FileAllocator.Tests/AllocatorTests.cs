@@ -85,6 +85,35 @@ namespace FileAllocator.Tests
         }
 
         [Fact]
+        public void Allocate_MultiAngleFilesWithUnequalExtentCounts_PlacesEveryExtent()
+        {
+            vm.AddDirectory(0, 1, "BDMV");
+            vm.AddDirectory(1, 2, "STREAM");
+            vm.AddFile(2, 11, "00001.m2ts", RealFile("00001.m2ts", 6144), ExtentIfo("a", 32));
+            vm.AddFile(2, 12, "00002.m2ts", RealFile("00002.m2ts", 6144 * 2), ExtentIfo("b", 32, 32));
+            Assert.True(vm.AddPhysicalFileGroup((byte)enumPhysicalGroup.MultiAngle, 2, new uint[] { 11, 12 }));
+
+            Assert.True(Allocator().Allocate(), string.Join("|", err.GetErrorList()));
+
+            // extent 1 of the second angle follows the first round (3 + 3 sectors)
+            CAllocationFile b = vm.SearchFile(12);
+            Assert.Equal(2, b.NumOfExtents);
+            Assert.Equal(vm.SearchFile(11).GetTopLBN() + 6, b.GetExtent(1).LBN);
+        }
+
+        /// <summary>extent.ifo of the TS stage: a 10-byte header, then big-endian start and size (packets).</summary>
+        string ExtentIfo(string name, params uint[] sizes)
+        {
+            string imf = Directory.CreateDirectory(Path.Combine(dir, name)).FullName;
+            var b = new List<byte>(new byte[10]);
+            foreach (uint size in sizes)
+                foreach (uint v in new uint[] { 0, size })
+                    b.AddRange(new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v });
+            File.WriteAllBytes(Path.Combine(imf, "extent.ifo"), b.ToArray());
+            return imf;
+        }
+
+        [Fact]
         public void Allocate_LayerOneLargerThanLayerZero_Fails()
         {
             vm.AddFile(0, 10, "a.bin", RealFile("a.bin", 2048), null);
