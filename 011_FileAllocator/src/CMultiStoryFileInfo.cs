@@ -206,9 +206,9 @@ namespace FileAllocator
 		        } else {
 		            calcLen2 = calcLen;
 		        }
-		        // Sector counts truncate. The last extent's unaligned tail bytes are counted in
-		        // ExtentLength but not in ExtentSector.
-		        extSector = (uint)(calcLen2 / 2048);
+		        // Sector counts round up. The last extent's unaligned tail bytes occupy a final
+		        // partial sector, which is counted in ExtentSector.
+		        extSector = (uint)((calcLen2 + 2047) / 2048);
 		        pExtent = new CExtent(m_nLayer, 0, 0, 0);
 		        pExtent.ExtentLength  = (uint)calcLen2;
 		        pExtent.ExtentSector = extSector;
