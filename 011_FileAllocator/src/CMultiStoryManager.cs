@@ -153,7 +153,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                     // num2 tracks the largest file span in sectors, and num3 the total span in
                     // bytes. The span is last minus top, so each file counts one sector short.
                     uint num2 = last.GetLastLBN() - last.GetTopLBN();
-                    ulong num3 = 0uL + num2 * 2048u;
+                    ulong num3 = 0uL + (ulong)num2 * 2048uL;
                     for (int i = 1; i < this.GetFileCount(); i++) {
                         CMultiStoryFileInfo info = this.GetFile(i);
                         sb.Append("-");
@@ -182,7 +182,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                             return false;
                         }
                         uint num4 = last.GetLastLBN() - last.GetTopLBN();
-                        num3 += num4 * 2048u;
+                        num3 += (ulong)num4 * 2048uL;
                         if (num4 > num2) {
                             num2 = num4;
                         }
