@@ -1828,7 +1828,7 @@ ulong 	GetMinSizeExt2ByC3(ulong nExt1iSize, ulong nExt2iBitRate)
             while (lookingAt >= 0)
             {
                 stmp1 = 6144u * ((uint)candidateInfo.CandidateAuList[lookingAt].uiAuIndex -
-                        (uint)(candidateInfo.FirstAuIndex + 1));
+                        (uint)candidateInfo.FirstAuIndex + 1u);
                 dtmp2 = stmp1 / 192;
                 ATCCeiled = (uint)candidateInfo.CandidateAuList[lookingAt + 1].uiStartATC -
                     (uint)candidateInfo.FirstAuStartATC;
