@@ -774,8 +774,14 @@ namespace RemoteTS
             try{
                 mut.WaitOne();
 
-                // GetProgress does not check ownership, so it reads whichever session currently
-                // holds the wrapper.
+                // GetProgress reads the wrapper only while this instance owns the server.
+                if (upToOne != this || inTSWrapper == null)
+                {
+                    ExecuteStatusInfo = default(StatusInfo);
+                    ErrorThrow.ThrowErr(MuxStatusCode.EECode_RTS_UnknownError/*125*/, "server time out");
+                    return default(ProgressRetCode);
+                }
+
                 ProgressRetCode ret = inTSWrapper.GetProgress(out ExecuteStatusInfo);
 
                 // The percentage is cached for the pause event raised by Pause.

@@ -61,6 +61,8 @@ namespace RemoteTS.Tests
                 while ((ret = owner.GetProgress(out info)) == ProgressRetCode.PRC_EXECUTE) Thread.Sleep(20);
                 Assert.Equal(ProgressRetCode.PRC_DONE, ret);
                 Assert.True(File.Exists(m2ts.TSPathName));
+                // nor does it read the owner's progress
+                Assert.Throws<MuxApplicationException>(() => other.GetProgress(out _));
 
                 Assert.True(owner.Termination(1000));
                 Assert.True(other.Initialize());          // the slot is free again
