@@ -496,6 +496,7 @@ namespace DBComp.dBparse
 
             // M2TSのCPIテーブルを作成する
             m_pCPIData = new ArrayList();
+            m_pCPIDataPair = null;
 
             // EntryPointのCoarseエントリ、Fineエントリの情報を収集する
             if (m_ApplicationType == 3)
@@ -552,7 +553,7 @@ namespace DBComp.dBparse
             if (isBDPuls == bTrue)
             {
                 DbInformation_SeenFromClip p = m_pClip;
-                if((p.PairClip != null) && (p.MyClipType == MVC_Type.FULL_EXTENT))
+                if((p.PairClip != null) && (p.MyClipType == MVC_Type.FULL_EXTENT) && (m_pCPIDataPair != null))
                 {
                     ArrayList pTmpCPIDataPair = new ArrayList();
                     // FULL_EXTENT clips apply marks and culling to the first pair view, then trim
@@ -933,6 +934,11 @@ namespace DBComp.dBparse
                         }
 						p1 = (CPIData)pCPIData1[idx1];
                     } while(p0.uiPTS > p1.uiPTS);
+
+                    if (idx1 >= pCPIData1.Count)
+                    {
+                        break;
+                    }
                 }
 
                 if (p0.uiPTS < p1.uiPTS)
@@ -1298,7 +1304,7 @@ namespace DBComp.dBparse
 					setPriority(cpiPrev, (byte)2);
 				}
 			}
-			else
+			else if (cpiNext != null)
 			{
 				// 最後
 				setPriority(cpiNext, (byte)2);
