@@ -1134,11 +1134,12 @@ namespace DBComp.dBparse
                 for (int streamIndex = 0; streamIndex < sequence.number_of_streams_in_ps; streamIndex++)
                 {
                     Stream_in_ps stream = sequence.loop_stream_in_ps[streamIndex] as Stream_in_ps;
+                    codingInfoBits = 0u;
                     if (stream.streamCodingInfo.MVC_Dependent_view_video_stream_coding_info != null)
                     {
                         // The 160 bits are the MVC coding info body: 32 bits of packed fields, 12
-                        // bytes of ISRC and 4 more bytes. A stream without that info keeps the
-                        // previous stream's value, which starts at 0 for the first stream.
+                        // bytes of ISRC and 4 more bytes. A stream without that info has no body
+                        // bits.
                         codingInfoBits = 160u;
                     }
                     size += codingInfoBits >> 3;
@@ -1500,8 +1501,7 @@ namespace DBComp.dBparse
                     CPISS cpiSS = block as CPISS;
                     uint length = getCPISSLength(cpiSS);
                     cpiSS.length = length;
-                    // When the CPI length is zero, neither totalLength nor blockLength is updated,
-                    // so blockLength still holds the previous block's value.
+                    // When the CPI length is zero, only the 4-byte length field is counted.
                     if (length != 0u)
                     {
                         uint remainder = length & 3u;
@@ -1509,9 +1509,9 @@ namespace DBComp.dBparse
                         {
                             cpiSS.length = length - remainder + 4u;
                         }
-                        totalLength += cpiSS.length + 4u;
-                        blockLength = cpiSS.length + 4u;
                     }
+                    totalLength += cpiSS.length + 4u;
+                    blockLength = cpiSS.length + 4u;
                 }
 
                 // This records where the block ends before alignment. Generate subtracts it from
@@ -1854,7 +1854,7 @@ namespace DBComp.dBparse
             SelectIsCPISSData selectData = pCPI_SS.Select_is_CPI_SS_data;
             if (selectData.CPI_SS_data != null)
             {
-                // calcSize_EPmap returns bits. The 2-byte CPI_type word is not added here.
+                // calcSize_EPmap returns bits and already counts the 2-byte CPI_type word.
                 length = CCreateEPMap.calcSize_EPmap(selectData.CPI_SS_data.EP_map_SS) >> 3;
             }
             return (getLoopPaddingWordSize(pCPI_SS.loop_Padding_word) >> 3) + length;
