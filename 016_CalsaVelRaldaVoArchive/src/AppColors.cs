@@ -123,7 +123,7 @@ namespace CalsaVel.RaldaVo.Archive
 		{
 			get
 			{
-				return B(mySkinColors.GrayText);
+				return B(mySkinColors.WindowBackground);
 			}
 		}
 
