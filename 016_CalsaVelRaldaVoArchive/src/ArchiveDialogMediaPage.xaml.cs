@@ -92,7 +92,7 @@ namespace CalsaVel.RaldaVo.Archive
 
         private void nextButton_Click(object sender, RoutedEventArgs e)
         {
-            Forward();
+            GoForward();
         }
 
         private void cancelButton_Click(object sender, RoutedEventArgs e)
