@@ -264,9 +264,12 @@ namespace CalsaVel.RaldaVo.Archive {
                 }  else {
                     Stage curStage = m_stages.Dequeue(); 
 
-                    // The stage is already dequeued; returning dispatches nothing more, so the
-                    // stage chain stops here.
-                    if (IsCancelled())  return;  // Avoid excess parallel processing 
+                    // The stage is already dequeued; when cancelled, the remaining stages are
+                    // skipped the same way until the empty queue reaches Done().
+                    if (IsCancelled()) {  // Avoid excess parallel processing 
+                        m_progress.Dispatch(NextStage);
+                        return;
+                    }
 
                     // State for this stage; reset global progress state. 
                     m_numSteps = 0;
