@@ -47,7 +47,12 @@ namespace CalsaVel.RaldaVo.Archive
 			hasViolationsChangeHandler = new EventHandler(HasViolationsPropertyChanged);
 			// HasViolations is a dependency property, so this re-raises its changes through
 			// INotifyPropertyChanged as well.
-			hasViolationsPropertyDescriptor.AddValueChanged(this, hasViolationsChangeHandler);
+			this.Loaded += (s, e) =>
+			{
+				hasViolationsPropertyDescriptor.RemoveValueChanged(this, hasViolationsChangeHandler);
+				hasViolationsPropertyDescriptor.AddValueChanged(this, hasViolationsChangeHandler);
+			};
+			this.Unloaded += (s, e) => hasViolationsPropertyDescriptor.RemoveValueChanged(this, hasViolationsChangeHandler);
 		}
 
 		~WizardBase()
