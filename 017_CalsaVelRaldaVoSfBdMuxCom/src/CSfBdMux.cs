@@ -111,6 +111,7 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom
             catch (Exception ex)
             {
                 Console.WriteLine("exception occurred {0}.", ex.Message);
+                return (int)SfBdMuxStatusCode.SFBDMUX_SN_E_EXCEPTION;
             }
 
             return (int)SfBdMuxStatusCode.SFBDMUX_SN_S_SUCCESS;
