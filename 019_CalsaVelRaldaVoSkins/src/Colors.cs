@@ -39,7 +39,7 @@ namespace CalsaVel.RaldaVo.Skins
     public class Skins
     {
         static bool m_CustomColors = false;
-        static SkinColors m_Colors = new SkinColors();
+        static SkinColors m_Colors = null;
 
         /// <summary>
         /// Rebuilt lazily only when m_Colors is null: UsingCustomColors true picks the Sony scheme,
@@ -569,13 +569,14 @@ namespace CalsaVel.RaldaVo.Skins
                     Color middlecolor = ScaleColor(top, bottom, 0.5);
 
                     Rectangle up = r;
+                    up.X = 0;
                     up.Y = 0;
                     // Example: height 21 gives an upper band of 12 rows. The lower band starts at
                     // row 10 and is drawn from row 11, overlapping so no seam row is left
                     // unfilled.
                     up.Height = ((r.Height + 1) / 2)+1;
 
-                    Rectangle down = r;
+                    Rectangle down = up;
                     down.Y = up.Height - 2;
                     down.Height = up.Height + 4;
 
