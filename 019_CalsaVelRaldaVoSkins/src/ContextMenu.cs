@@ -205,7 +205,7 @@ namespace CalsaVel.RaldaVo.Skins
                 
                 // Check icon
 
-                if (item.RadioCheck)
+                if (item.RadioCheck && item.Checked)
                 {
                     g.DrawImage(GlyphDot, rButton.X, rButton.Y);                    
                 }
