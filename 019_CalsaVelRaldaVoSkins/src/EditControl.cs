@@ -33,7 +33,7 @@ namespace CalsaVel.RaldaVo.Skins
 						{
 							Win32.PAINTSTRUCT ps;
 							Win32.BeginPaint(Handle, out ps);
-							Graphics g=Graphics.FromHwnd(Handle);
+							using (Graphics g=Graphics.FromHwnd(Handle))
 							{
 								// The parent's client rectangle is used as the fill area; painting
 								// is limited to this edit window anyway.
