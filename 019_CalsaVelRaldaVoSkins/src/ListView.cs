@@ -250,7 +250,8 @@ namespace CalsaVel.RaldaVo.Skins
                     extra_w += 20;
                     // The image is scaled to 16 by 16 so it fits the fixed icon slot and the 20
                     // pixels kept for it.
-                    icon = new Bitmap(header.ImageList.Images[header.ImageIndex], 16, 16);
+                    using (Image source = header.ImageList.Images[header.ImageIndex])
+                        icon = new Bitmap(source, 16, 16);
                 }
             }
 
@@ -335,6 +336,9 @@ namespace CalsaVel.RaldaVo.Skins
                 if (icon != null)
                     g.DrawImage(icon, ri);
             }
+
+            if (icon != null)
+                icon.Dispose();
         }
 
         /// <summary>
