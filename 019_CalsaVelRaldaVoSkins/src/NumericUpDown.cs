@@ -105,7 +105,7 @@ namespace CalsaVel.RaldaVo.Skins
 
         /// <summary>
         /// GDI brushes handed back for WM_CTLCOLOR* messages. They have to live as long as the
-        /// control, so they are only deleted in the finalizer.
+        /// control, so they are deleted when the control is disposed or finalized.
         /// </summary>
         private IntPtr m_disabledBrush = (IntPtr)0;
         private IntPtr m_enabledBrush = (IntPtr)0;
@@ -264,7 +264,7 @@ namespace CalsaVel.RaldaVo.Skins
                     case (int)Win32.Msgs.WM_CTLCOLORSTATIC:
                         IntPtr handle = m.WParam;
                         
-                        Win32.COLORREF dummy = new Win32.COLORREF(Color.Blue);
+                        Win32.COLORREF dummy = new Win32.COLORREF(Skins.Colors.ButtonText);
                         Win32.SetTextColor(handle, (int)dummy.ColorDWORD);
                         Win32.SetBkMode(handle, 1);
                         m.Result = this.m_disabledBrush;
@@ -283,7 +283,7 @@ namespace CalsaVel.RaldaVo.Skins
                         else
                         {
                             m.Result = this.m_disabledBrush;
-                            foreRef = new Win32.COLORREF(Color.Blue);
+                            foreRef = new Win32.COLORREF(Skins.Colors.GrayText);
                         }
                         Win32.SetTextColor(handle2, (int)foreRef.ColorDWORD);
                         Win32.SetBkMode(handle2, 1);
@@ -304,10 +304,26 @@ namespace CalsaVel.RaldaVo.Skins
         /// </summary>
         ~NumericUpDown()
         {
-            // Releases the GDI brushes made in the constructor; this is done here because the
-            // class has no Dispose override.
+            // Releases the GDI brushes made in the constructor; this is done here when the
+            // control was never disposed.
             Win32.DeleteObject(this.m_disabledBrush);
             Win32.DeleteObject(this.m_enabledBrush);
+        }
+
+        /// <summary>
+        /// Releases the resources used by the control, including the GDI brushes.
+        /// </summary>
+        /// <param name="disposing">true when called from Dispose; false when called from a finalizer.</param>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (disposing)
+            {
+                Win32.DeleteObject(this.m_disabledBrush);
+                Win32.DeleteObject(this.m_enabledBrush);
+                this.m_disabledBrush = IntPtr.Zero;
+                this.m_enabledBrush = IntPtr.Zero;
+            }
         }
 
         /// <summary>

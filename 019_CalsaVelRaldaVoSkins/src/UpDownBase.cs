@@ -52,7 +52,7 @@ namespace CalsaVel.RaldaVo.Skins
 			
 			Win32.COLORREF colorref=new Win32.COLORREF(Skins.Colors.ButtonFace);
 			// These GDI brushes are returned from the WM_CTLCOLOR handlers, so they must live as
-			// long as the control; the finalizer frees them.
+			// long as the control; Dispose or the finalizer frees them.
 			m_disabledBrush = Win32.CreateSolidBrush(colorref.ColorDWORD);
 			colorref=new Win32.COLORREF(Skins.Colors.ButtonHighlight);
 			m_enabledBrush = Win32.CreateSolidBrush(colorref.ColorDWORD);
@@ -74,6 +74,18 @@ namespace CalsaVel.RaldaVo.Skins
 		{
 			Win32.DeleteObject(m_disabledBrush);
 			Win32.DeleteObject(m_enabledBrush);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			base.Dispose(disposing);
+			if (disposing)
+			{
+				Win32.DeleteObject(m_disabledBrush);
+				Win32.DeleteObject(m_enabledBrush);
+				m_disabledBrush = IntPtr.Zero;
+				m_enabledBrush = IntPtr.Zero;
+			}
 		}
 
 		public bool UsingCustomColors
@@ -225,7 +237,7 @@ namespace CalsaVel.RaldaVo.Skins
 					case WM_CTLCOLORSTATIC:
 					{
 						IntPtr pDC = m.WParam;
-						Win32.COLORREF colorref = new Win32.COLORREF(Color.Blue);
+						Win32.COLORREF colorref = new Win32.COLORREF(Skins.Colors.ButtonText);
 						Win32.SetTextColor(pDC, (Int32)colorref.ColorDWORD);
 						Win32.SetBkMode(pDC, Win32.BkMode.Transparent);
 						// The brush returned here paints the static child's background.
@@ -244,7 +256,7 @@ namespace CalsaVel.RaldaVo.Skins
 						else
 						{
 							m.Result = m_disabledBrush;
-							colorref = new Win32.COLORREF(Color.Blue);
+							colorref = new Win32.COLORREF(Skins.Colors.GrayText);
 						}
 						Win32.SetTextColor(pDC, (Int32)colorref.ColorDWORD);
 						Win32.SetBkMode(pDC, Win32.BkMode.Transparent);
