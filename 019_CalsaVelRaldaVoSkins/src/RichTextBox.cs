@@ -206,10 +206,10 @@ public class RichTextBox : System.Windows.Forms.RichTextBox
           else
             base.WndProc(ref m);
           break;
-          // Handle hit testing myself
+          // Hit testing is left to base
         case Win32.WM_NCHITTEST:
-          // Returns a fixed code without calling base, so base hit testing never runs.
-          m.Result = new IntPtr(4);
+          // Base hit testing reports client and scrollbar areas as usual.
+          base.WndProc(ref m);
           break;
           // Swallow the release of the context menu key
         case WM_KEYUP:
