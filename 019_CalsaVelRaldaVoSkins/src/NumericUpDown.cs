@@ -171,7 +171,7 @@ namespace CalsaVel.RaldaVo.Skins
         {
             // The frame is redrawn when the enabled state changes, before the base handler, so the
             // disabled fill shows at once.
-            if (this.IsHandleCreated) this.DoNCDraw();
+            if (this.IsHandleCreated && this.UsingCustomColors) this.DoNCDraw();
             base.OnEnabledChanged(e);
         }
 

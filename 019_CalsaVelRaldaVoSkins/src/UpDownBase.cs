@@ -156,7 +156,7 @@ namespace CalsaVel.RaldaVo.Skins
 		//make sure background gets updated!
 		protected override void OnEnabledChanged(EventArgs e)
 		{
-			if (IsHandleCreated)
+			if (IsHandleCreated && UsingCustomColors)
 				DoNCDraw();
 			base.OnEnabledChanged (e);
 		}
