@@ -96,8 +96,8 @@ namespace CalsaVel.Vegas
 			if (path == null) // in memory log, grab text from the txtWriter StringWriter
 				return (txtWriter == null) ? string.Empty : txtWriter.ToString();
 
-			// A second stream opens the file while the writer still holds it open.
-			using (TextReader txtReader = new StreamReader(path))
+			// The writer may still hold the file open, so the reader shares it for writing.
+			using (TextReader txtReader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 			{
 				return txtReader.ReadToEnd();
 			}
@@ -150,7 +150,7 @@ namespace CalsaVel.Vegas
 			if (path == null) // in-memory log, so grab the text from the txtWriter StringWriter object
 				text = txtWriter.ToString();
 			else
-				using (TextReader txtReader = new StreamReader(path))
+				using (TextReader txtReader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 				{
 					text = txtReader.ReadToEnd();
 				}
