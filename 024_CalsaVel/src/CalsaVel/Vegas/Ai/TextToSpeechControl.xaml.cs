@@ -1278,7 +1278,7 @@ if (TryFindResource("VoiceComboBoxItemStyle") is Style vStyle)
         {
             HideError();
             // Retry using the last input if available
-            if (!string.IsNullOrEmpty(InputTextBox.Text))
+            if (!string.IsNullOrEmpty(InputTextBox.Text) && !_isGeneratingSpeech && InputTextBox.Text.Length <= MaxInputChars)
             {
                 // This calls the click handler directly, so it runs the same null, empty-text and
                 // validation checks as the Generate button.
