@@ -70,7 +70,7 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics
             get
             {
                 int harmonyClrs = radialOffsets.Length;
-                int totalColors = harmonyClrs + (harmonyClrs * hueSteps);
+                int totalColors = harmonyClrs + (Math.Max(0, harmonyClrs - 1) * hueSteps);
                 XmlColorFloat[][] schemeRows = new XmlColorFloat[totalColors][];
                 
                 float tl, tc, th;
