@@ -99,6 +99,17 @@ namespace CoreGraphicsTests
         }
 
         [Fact]
+        public void HslRotateTurnsHueAndKeepsColour()
+        {
+            using (var image = Filled(2, 2, Color.FromArgb(255, 200, 100, 50)))
+            {
+                ImageLock result = new HslAdjust { Mode = HslAdjust.AdjustmentMode.Rotate, Rotation = 120 }.Process(image, 1.0);
+                byte green = Marshal.ReadByte(result.Scan0, 1);
+                Assert.True(green > Blue(result, 0, 0) && green > Marshal.ReadByte(result.Scan0, 2));
+            }
+        }
+
+        [Fact]
         public void StarShapeBuildsClosedPath()
         {
             var star = new StarShape();

@@ -136,7 +136,7 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.FilterLibrary
 				{
 					// Degrees are turned into radians for HueRotate.
 					myColor.HueRotate( (float)( rotation * Math.PI / 180.0 ), true );
-					myColor.Saturation( 0.0f );
+					myColor.Saturation( 1.0f );
 				} break;
 
 				case AdjustmentMode.Tint:
