@@ -66,7 +66,11 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics
             if (ProcessCore != null)
                 image = ProcessCore(image, pixelAspect);
             if (image.PixelFormat != format)
-                image = ImageManager.Instance.Convert(image, format);
+            {
+                ImageLock converted = ImageManager.Instance.Convert(image, format);
+                image.Dispose();
+                image = converted;
+            }
             return image;
         }
 

@@ -133,7 +133,11 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.FilterLibrary
 
         // The mask is converted back so both compositing inputs share the float format.
         if (imgBase.PixelFormat == PixelFormat.PArgbFloat)
-          mask = ImageManager.Instance.Convert(mask, PixelFormat.PArgbFloat);
+        {
+          var maskFloat = ImageManager.Instance.Convert(mask, PixelFormat.PArgbFloat);
+          mask.Dispose();
+          mask = maskFloat;
+        }
 
         if (MaskOnly)
         {
