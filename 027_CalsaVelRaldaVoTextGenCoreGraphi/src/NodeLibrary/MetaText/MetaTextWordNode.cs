@@ -113,8 +113,8 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.NodeLibrary.MetaText
         {
             Range res = new Range();
             int count = characters.Count;
-            // When trailing white space is excluded, count drops by one for every character whose
-            // text trims to empty, and only the first count characters are measured.
+            // When trailing white space is excluded, count drops by one for every trailing character
+            // whose text trims to empty, and only the first count characters are measured.
             if (!includeTrailingWhiteSpace)
             {
                 for (int i = characters.Count - 1; i >= 0; i--)
@@ -122,6 +122,8 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.NodeLibrary.MetaText
                     MetaTextCharacterNode node = characters[i];
                     if (node.ToString().Trim() == String.Empty)
                         count--;
+                    else
+                        break;
                 }
             }
 
