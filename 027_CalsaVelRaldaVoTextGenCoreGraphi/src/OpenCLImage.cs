@@ -92,7 +92,7 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics
 
         public void CopyToMemory(IntPtr scan0, int stride)
         {
-            CopyOpenCLImageToMemory(OpenCLContext.Instance.CommandQueue, m_clImage, scan0, stride, m_width, m_height);
+            CopyOpenCLImageToMemory(OpenCLContext.Instance.Context, m_clImage, scan0, stride, m_width, m_height);
         }
 
         /// <summary>
