@@ -122,7 +122,7 @@ internal partial class Module1
 	public static extern void __security_init_cookie();
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("C:/WINDOWS/system32/KERNEL32.dll", EntryPoint = "LocalAlloc", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("C:/WINDOWS/system32/KERNEL32.dll", EntryPoint = "Sleep", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	public static extern void Sleep(uint p0);
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[DllImport("msvcr80.dll", EntryPoint = "?wd@?<auto>@@YAXPBDABVException@System@@@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
