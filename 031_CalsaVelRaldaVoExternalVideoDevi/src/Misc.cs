@@ -384,6 +384,7 @@ namespace CalsaVel.RaldaVo.ExternalVideoDevice
 
 		public VideoInfoEventArgs( IVideoInfo videoInfo )
 		{
+			FormatCode = videoInfo.FormatCode();
 			Width = videoInfo.Width();
 			Height = videoInfo.Height();
 			FrameRate = videoInfo.FrameRate ( );
