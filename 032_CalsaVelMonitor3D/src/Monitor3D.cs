@@ -416,6 +416,7 @@ namespace CalsaVel.Monitor3D
             // Any posted reply message counts as failure; success is signalled by no message.
             if (replyCB != null && replyCB.ResultMessage != null)
             {
+                Unload();
                 throw new ApplicationException("Failed to load device.");
             }
         }
