@@ -195,11 +195,13 @@ namespace CalsaVel.RaldaVo.FileExplorer
             {
                 if (value != m_AppDataSubDir)
                 {
-                    // The new folder only affects the path if set before Initialize computes it;
-                    // afterwards the file location stays unchanged.
+                    // The file path is recomputed for the new folder; items already loaded stay
+                    // as they are.
                     if (m_FavoritesInstance?.m_Items.Count == 0) // logging wrong initialization order
                          Logger.Log(value, "Favorites were loaded before appdata folder was set: %s vs. %s", m_AppDataSubDir, value);
                     m_AppDataSubDir = value;
+                    m_favoritesFullFilePath = null;
+                    Initialize();
                 }
             }
         }
