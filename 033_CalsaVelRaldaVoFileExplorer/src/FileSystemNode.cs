@@ -301,6 +301,10 @@ namespace CalsaVel.RaldaVo.FileExplorer
                     // Exceptions are only printed to debug output. If Enumerate throws, none of
                     // the item's callbacks run.
                     Debug.Print(ex.ToString());
+                    lock (CurrentlyWorking)
+                        CurrentlyWorking.Remove(workItem as WorkItem);
+                    lock (CurrentlyWorkingPaths)
+                        CurrentlyWorkingPaths.Remove(workItem as WorkItemPath);
                 }
             }
         }
@@ -374,9 +378,11 @@ namespace CalsaVel.RaldaVo.FileExplorer
 
             WorkItemPath wi = new WorkItemPath(fs, path, callback);
             // The pool is used directly here, so Initialize must have run first.
-            EnumWorkerThreadPool.AddWorkItem(() => DoWorkItem(wi));
             lock (CurrentlyWorkingPaths)
+            {
+                EnumWorkerThreadPool.AddWorkItem(() => DoWorkItem(wi));
                 CurrentlyWorkingPaths.Add(wi);
+            }
         }
 
         public static void AddWorkItemPath(FileSystem fs, List<String> pathparts, PathEnumerated callback)
@@ -388,9 +394,11 @@ namespace CalsaVel.RaldaVo.FileExplorer
                 return;
 
             WorkItemPath wi = new WorkItemPath(fs, pathparts, callback);
-            EnumWorkerThreadPool.AddWorkItem(() => DoWorkItem(wi));
             lock (CurrentlyWorkingPaths)
+            {
+                EnumWorkerThreadPool.AddWorkItem(() => DoWorkItem(wi));
                 CurrentlyWorkingPaths.Add(wi);
+            }
         }
 
         private class WorkItemPath : WorkItemBase
