@@ -37,7 +37,7 @@ namespace CalsaVel.RaldaVo.FileExplorer
 		[DllImport("Netapi32", CharSet = CharSet.Auto, ExactSpelling = true, SetLastError = true)]
 		private static extern int NetApiBufferFree(IntPtr Buffer);
 
-		[DllImport("netapi32.dll", SetLastError = true)]
+		[DllImport("netapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
 		private static extern int NetWkstaGetInfo(string servername, int level, out IntPtr bufptr);
 
 		[DllImport("netapi32.dll", SetLastError = true)]
@@ -163,9 +163,9 @@ namespace CalsaVel.RaldaVo.FileExplorer
 
 				if (ret == NERR_Success)
 				{ 
-					// Loops over totalEntries, which can exceed the entries actually returned in
-					// the buffer.
-					for (int i = 0; i < totalEntries; i++)
+					// Loops over entriesRead, the number of entries actually returned in the
+					// buffer.
+					for (int i = 0; i < entriesRead; i++)
 					{
 						// Each entry sits at bufPtr plus i times the entry size, for example the
 						// third entry at bufPtr + 2 * sizeofINFO.
