@@ -45,7 +45,11 @@ namespace CalsaVel.RaldaVo.FileExplorer {
                     WorkerEvent.Reset();
 
                     for (var workItem = GetNextItem(); workItem != null; workItem = GetNextItem()) {
-                        workItem();
+                        try {
+                            workItem();
+                        } catch (Exception) {
+                            // A failing item does not stop the worker; continue with the next one
+                        }
 
                         lock (QuitLock) {
                             if (QuitThread) {
@@ -83,12 +87,14 @@ namespace CalsaVel.RaldaVo.FileExplorer {
             lock (NamedWorkItems) {
                 if (!NamedWorkItems.ContainsKey(id)) {
                     // The wrapper removes the id only after the work runs, so the same id cannot
-                    // be queued again while it is still waiting or running; if workitem throws,
-                    // the id stays registered and the worker loop ends.
+                    // be queued again while it is still waiting or running.
                     Action work = () => { 
-                        workitem();
-                        lock (NamedWorkItems) {
-                            NamedWorkItems.Remove(id);
+                        try {
+                            workitem();
+                        } finally {
+                            lock (NamedWorkItems) {
+                                NamedWorkItems.Remove(id);
+                            }
                         }
                     };
                     NamedWorkItems.Add(id, work);
