@@ -94,12 +94,18 @@ namespace CalsaVel.RaldaVo.FileExplorer
                 {
                     Action item = () =>
                     {
-                        workitem();
-                        // The id is released only after the work returns normally; if it throws,
-                        // the id stays registered and later adds with that id are ignored.
-                        lock (StateLock)
+                        try
                         {
-                            NamedWorkItems.Remove(id);
+                            workitem();
+                        }
+                        finally
+                        {
+                            // The id is released once the work finishes, whether it returns
+                            // normally or throws.
+                            lock (StateLock)
+                            {
+                                NamedWorkItems.Remove(id);
+                            }
                         }
                     };
                     NamedWorkItems.Add(id, item);

@@ -135,6 +135,19 @@ namespace CalsaVel.RaldaVo.FileExplorer.Tests
         }
 
         [Fact]
+        public void NamedWorkRunsAgainAfterItFailedOnce()
+        {
+            using (SimpleWorkerThreadPool pool = new SimpleWorkerThreadPool(1, "test"))
+            {
+                System.Threading.ManualResetEvent ran = new System.Threading.ManualResetEvent(false);
+                pool.AddWorkItem("clip.mp4", () => { throw new IOException(); });
+                for (int i = 0; i < 50 && !ran.WaitOne(100); i++)
+                    pool.AddWorkItem("clip.mp4", () => ran.Set());
+                Assert.True(ran.WaitOne(0));
+            }
+        }
+
+        [Fact]
         public void NavigationHistoryGoesBackAndForwardAndDropsTheFutureOnANewPlace()
         {
             NavigationHistory<string> history = new NavigationHistory<string>();
