@@ -344,8 +344,13 @@ namespace CalsaVel.Vegas.UnifiedExplorer
                     e.Handled = true;
                     break;
                 case Key.Escape:
-                    // Escape takes the same path as Return, so the typed text is committed either
-                    // way.
+                    // Escape puts the current title back before closing, so the typed text is
+                    // discarded.
+                    var escapeItem = tb?.DataContext as ExplorerItem;
+                    if (escapeItem != null)
+                    {
+                        tb.Text = escapeItem.Title;
+                    }
                     this.NameEditor_Refresh(sender);
                     e.Handled = true;
                     break;
