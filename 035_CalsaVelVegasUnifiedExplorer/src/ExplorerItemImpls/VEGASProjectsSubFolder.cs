@@ -86,9 +86,8 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
             string result = null;
             try
             {
-                // Matches by substring, so a container whose name merely contains the project name
-                // can be picked; the first match wins.
-                var fileContainer = m_fileContainers?.FirstOrDefault(x => x.Name.Contains(m_container.Name));
+                // Matches the container whose file name (without extension) equals the folder name.
+                var fileContainer = m_fileContainers?.FirstOrDefault(x => Path.GetFileNameWithoutExtension(x.Name) == m_container.Name);
                 if (fileContainer != null)
                 {
                     //Local or Merged can be true, so accept both.
@@ -118,6 +117,8 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
         /// </summary>
         public async void ArchiveProject()
         {
+            try
+            {
             if (m_fileContainers == null)
             {
                 // Get all file containers in the VEGAS Projects folder = likely VEGAS Pro projects
@@ -128,6 +129,11 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
             // or it has no file content entry.
             var archiveProject = new ArchiveProject(GetProjectFilePath());
             archiveProject.Apply();
+            }
+            catch (Exception e)
+            {
+                AdvancedDebugOutput.DebugLog(AdvancedDebugOutput.DebugType.VegasHub, e.Message);
+            }
         }
     }
 }
