@@ -149,11 +149,17 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
                 m_isEnumerating = true;
                 m_hubWrapper.HubWorker.Enqueue(async () =>
                 {
-                    await EnumerateAssetFilesAsync();
-                    m_isEnumerating = false;
-                    m_enumerationHasCompleted = true;
-                    // Invoke finished on main thread
-                    await Application.Current.Dispatcher.BeginInvoke(onFinished);
+                    try
+                    {
+                        await EnumerateAssetFilesAsync();
+                        m_enumerationHasCompleted = true;
+                    }
+                    finally
+                    {
+                        m_isEnumerating = false;
+                        // Invoke finished on main thread
+                        await Application.Current.Dispatcher.BeginInvoke(onFinished);
+                    }
                 });
             }
             else

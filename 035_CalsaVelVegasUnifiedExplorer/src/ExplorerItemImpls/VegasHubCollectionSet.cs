@@ -179,14 +179,20 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
                 m_isEnumerating = true;
                 m_hubWrapper.HubWorker.Enqueue(async () =>
                 {
-                    await EnumerateCollectionsAsync();
-                    // Runs sequentially after the collections query. If the first query throws,
-                    // this one is skipped and the completion flags stay unset.
-                    await EnumerateCollectionSetsAsync();
-                    m_isEnumerating = false;
-                    m_enumerationHasCompleted = true;
-                    // Invoke finished on main thread
-                    await Application.Current.Dispatcher.BeginInvoke(onFinished);
+                    try
+                    {
+                        await EnumerateCollectionsAsync();
+                        // Runs sequentially after the collections query. If the first query
+                        // throws, this one is skipped and the set is not marked completed.
+                        await EnumerateCollectionSetsAsync();
+                        m_enumerationHasCompleted = true;
+                    }
+                    finally
+                    {
+                        m_isEnumerating = false;
+                        // Invoke finished on main thread
+                        await Application.Current.Dispatcher.BeginInvoke(onFinished);
+                    }
                 });
             }
             else
