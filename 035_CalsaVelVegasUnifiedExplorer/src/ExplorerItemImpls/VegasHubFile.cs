@@ -249,8 +249,8 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
                 var syncDirection = Enum.SyncDirection.Undefined;
 
                 var firstOrDefault = m_container.ContentInfo.Where(info => info.ContentType == Enum.ContentType.Silver).FirstOrDefault();
-                // Assumes a Silver entry exists; without one this dereference throws.
-                switch (firstOrDefault.ContentLocation)
+                // Without a Silver entry no case matches and the direction stays Undefined.
+                switch (firstOrDefault?.ContentLocation)
                 {
                     case Enum.Location.Local:
                         syncDirection = Enum.SyncDirection.Upload;
