@@ -195,12 +195,10 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
 
         void IExplorerItemImpl.Populate(ExplorerItem item, Action<ExplorerItem> append)
         {
-            // The view callback is attached only once, the first time the folder is populated.
-            // Later Populate calls with other items do not add further handlers.
-            if (UpdateViewEvent == null)
-            {
-                UpdateViewEvent += item.UpdateViewAction;
-            }
+            // Removing the view callback first keeps exactly one subscription per item across
+            // repeated populates, also after a refresh dropped the subscribers.
+            UpdateViewEvent -= item.UpdateViewAction;
+            UpdateViewEvent += item.UpdateViewAction;
 
             m_folderContainers?.ForEach(container =>
             {
@@ -496,9 +494,8 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
                     {
                         foreach (var localPath in localFiles)
                         {
-                            // The first local path containing the name is used. This is a
-                            // substring test on the whole path, not an exact file-name match.
-                            if (localPath.Contains(fileName))
+                            // The first local path whose file name matches exactly is used.
+                            if (Path.GetFileName(localPath).Equals(fileName))
                             {
                                 var content = await BelrinorHubIntegration.HubIntegration.Container.Create(fileName, Guid.NewGuid(), ((IExplorerItemImpl)this).Id, localPath);
                                 if (content != null)
