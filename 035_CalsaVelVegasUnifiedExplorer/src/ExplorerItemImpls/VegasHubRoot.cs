@@ -61,7 +61,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
                 // Trailing separators are trimmed on both sides so "C:\Hub\" and "C:\Hub" compare
                 // equal.
                 string appSettingsHubFolder = Vegas.GetPreference(TPreferenceStringType.ts138_HubTransferDir).TrimEnd(Path.DirectorySeparatorChar);
-                string hubSettingsHubFolder = (await HubIntegration.Settings?.GetHubSettingsAsync())?.GetConfigurationValue("TransferConfiguration", "DefaultDownloadFolder").TrimEnd(Path.DirectorySeparatorChar);
+                string hubSettingsHubFolder = ((await HubIntegration.Settings?.GetHubSettingsAsync())?.GetConfigurationValue("TransferConfiguration", "DefaultDownloadFolder") ?? string.Empty).TrimEnd(Path.DirectorySeparatorChar);
                 // The hub value can contain environment variables and forward slashes, so it is
                 // expanded and normalized before the comparison below.
                 hubSettingsHubFolder = Environment.ExpandEnvironmentVariables(hubSettingsHubFolder).Replace('/', Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar);
@@ -509,12 +509,19 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
             if (!m_enumerationHasCompleted && !m_isEnumerating)
             {
                 m_isEnumerating = true;
-                await RetrieveChildren();
-                await MergeDefaultContainer();
+                try
+                {
+                    await RetrieveChildren();
+                    await MergeDefaultContainer();
+                    m_enumerationHasCompleted = true;
+                }
+                catch (Exception e)
+                {
+                    AdvancedDebugOutput.DebugLog(AdvancedDebugOutput.DebugType.VegasHub, e.Message);
+                }
 
                 m_isEnumerating = false;
 
-                m_enumerationHasCompleted = true;
                 onFinished();
             }
             else if (m_enumerationHasCompleted)
