@@ -134,7 +134,10 @@ namespace CalsaVel.Vegas.UnifiedExplorer
                     {
                         explorerItem = FileSystemWrapper.ContentView.CurrentItem;
                     }
-                    explorerItem.Menu.DataContext = explorerItem;
+                    if (explorerItem != null)
+                    {
+                        explorerItem.Menu.DataContext = explorerItem;
+                    }
                 }
             }
 
