@@ -415,7 +415,11 @@ namespace CalsaVel.Vegas.UnifiedExplorer
 
                 DriveInfo[] drives = DriveInfo.GetDrives();
                 foreach (var drive in drives) {
-                    FileSystemWatchers.Add(RegisterFileSystemWatcher(drive.Name));
+                    try {
+                        FileSystemWatchers.Add(RegisterFileSystemWatcher(drive.Name));
+                    } catch (Exception driveEx) {
+                        AdvancedDebugOutput.DebugLog(AdvancedDebugOutput.DebugType.FileSystemWatcher, driveEx.ToString());
+                    }
                 }
             } catch (Exception ex) {
                 AdvancedDebugOutput.DebugLog(AdvancedDebugOutput.DebugType.FileSystemWatcher, ex.ToString());
