@@ -1126,7 +1126,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer
             }
 
             // Get used media collections
-            var itemList = GetMediaPoolLinkedList(app);
+            var itemList = GetMediaPoolLinkedList(app) ?? new List<UsedMedia>();
             var contentList = GetContentList(ContentList);
 
             // Collect the media pool entries to compare with
