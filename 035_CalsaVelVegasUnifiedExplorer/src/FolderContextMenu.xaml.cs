@@ -177,6 +177,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer
                         {
                             // Reset
                             explorerItem.Items.Clear();
+                            ExplorerUserControl.Windows.Navigation.RefreshTreeView(explorerItem);
                             if (explorerItem.Items.Count > 0)
                             {
                                 // The new folder is located by its localized default title. If an
