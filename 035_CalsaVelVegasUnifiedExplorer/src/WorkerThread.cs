@@ -21,6 +21,8 @@ namespace CalsaVel.Vegas.UnifiedExplorer
         {
             thread = new Thread(Loop);
             thread.Priority = ThreadPriority.Normal;
+            // The loop lives until Stop, so it must not keep the process from exiting.
+            thread.IsBackground = true;
             finished = new TaskCompletionSource<bool>();
             hasPendingJobs = new TaskCompletionSource<bool>();
             thread.Start();
@@ -83,17 +85,24 @@ namespace CalsaVel.Vegas.UnifiedExplorer
         /// still queued, WaitForJobs returns at once, so the loop drains the queue one job per
         /// pass.
         /// </summary>
-        private async void Loop()
+        private void Loop()
         {
             while (!finished.Task.IsCompleted)
             {
                 if (HasPendingJobs())
                 {
-                    // Awaiting here keeps jobs strictly sequential. Continuations after the first
-                    // await may run on thread-pool threads rather than this thread.
-                    await Dequeue()();
+                    // Waiting here keeps jobs strictly sequential and keeps this thread alive
+                    // until the job completes.
+                    try
+                    {
+                        Dequeue()().Wait();
+                    }
+                    catch (Exception)
+                    {
+                        // A failing job does not stop the loop.
+                    }
                 }
-                await Task.WhenAny(finished.Task, WaitForJobs());
+                Task.WaitAny(finished.Task, WaitForJobs());
             }
         }
     }

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using CalsaVel.RaldaVo.FileExplorer;
 using Host.Engine;
 using Xunit;
@@ -22,6 +25,19 @@ namespace CalsaVel.Vegas.UnifiedExplorer.Tests
             Assert.Equal(computer + @"\C:\\Clips\Day1", ExplorerNavigation.GetNavigationPath(fs.TranslatePathToSystem(@"C:\Clips\Day1")));
             Assert.Equal(new[] { network, "srv", "share", "a" }, ExplorerNavigation.GetPathParts(fs.TranslatePathToSystem(@"\\srv\share\a")));
             Assert.Equal(new[] { network, "srv" }, ExplorerNavigation.GetPathParts(fs.TranslatePathToSystem(@"\\srv")));
+        }
+
+        [Fact]
+        public void HubQueriesRunPastAFailedOneAndStopWaitsForTheRunningOne()
+        {
+            WorkerThread worker = new WorkerThread();
+            ManualResetEventSlim started = new ManualResetEventSlim();
+            bool done = false;
+            worker.Enqueue(async () => { await Task.Yield(); throw new IOException("hub unreachable"); });
+            worker.Enqueue(async () => { started.Set(); await Task.Delay(200); done = true; });
+            Assert.True(started.Wait(5000));
+            worker.Stop();
+            Assert.True(done);
         }
     }
 }
