@@ -193,7 +193,7 @@ namespace CalsaVel.Vegas.MediaProperties
 
                 if (showInfo)
                 {
-                    MediaInfoPage mediaInfoPage = new MediaInfoPage(_properties) { StreamInfo = source };
+                    MediaInfoPage mediaInfoPage = new MediaInfoPage(_properties) { StreamInfo = new StreamInfo() { FileName = file, MediaTitle = mediaTitle } };
                     AddTopOrSubPage(MediaPropertiesIcons.General, ref mediaInfoTab, Localization.MediaInfoPage.Title, mediaProperties, mediaInfoPage);
                 }
 
@@ -205,7 +205,7 @@ namespace CalsaVel.Vegas.MediaProperties
 
                 if (showMetaData)
                 {
-                    MetaDataPage metaDataPage = new MetaDataPage(_properties) { StreamInfo = source };
+                    MetaDataPage metaDataPage = new MetaDataPage(_properties) { StreamInfo = new StreamInfo() { FileName = file, MediaTitle = mediaTitle } };
                     AddTopOrSubPage(MediaPropertiesIcons.MetaData, ref metaDataTab, Localization.MetaDataPage.Title, mediaProperties, metaDataPage);
                 }
             }
