@@ -70,9 +70,12 @@ namespace CalsaVel.Vegas.MediaProperties
                 if (value is long)
                     SetAndNotifyProperty(ref _timecodeOffset, value);
 
-                // The marker string is ignored, so the stored raw offset stays as it was.
+                // The marker string is stored as is, so the offset is shown as mixed.
                 if (value is string && (string)value == "multiselect")
+                {
+                    SetAndNotifyProperty(ref _timecodeOffset, value);
                     return;
+                }
 
                 if (value is string)
                 {
@@ -82,7 +85,7 @@ namespace CalsaVel.Vegas.MediaProperties
                 
                     // The change is only raised when the parsed value differs, so rewriting the
                     // same text does not cause extra notifications.
-                    if (_timecodeOffset == null || tcOffset != (long)_timecodeOffset)
+                    if (_timecodeOffset == null || IsMultiSelect(_timecodeOffset) || tcOffset != (long)_timecodeOffset)
                     {
                         _timecodeOffset = tcOffset;
                         NotifyPropertyChanged(nameof(TimecodeOffset));
@@ -134,11 +137,13 @@ namespace CalsaVel.Vegas.MediaProperties
                 case "TimecodeFormat":
                 case "TimecodeOffset":
                     {
-                        // Set all the children to have the same values as the current page
+                        // Set all the children to have the same values as the current page; a
+                        // mixed offset is not copied, so each child keeps its own.
                         if (StreamInfo != null 
                             && StreamInfo.ChildTabs != null 
                             && StreamInfo.ChildTabs.Count > 0 
-                            && !ForbidPropagation)
+                            && !ForbidPropagation
+                            && !(args.PropertyName == nameof(TimecodeOffset) && IsMultiSelect(_timecodeOffset)))
                         {
                             foreach (IStreamInfo child in StreamInfo.ChildTabs)
                             {
