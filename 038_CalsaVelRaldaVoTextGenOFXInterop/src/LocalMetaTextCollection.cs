@@ -99,7 +99,7 @@ namespace CalsaVel.RaldaVo.TextGen.OFXInterop
 		        // CustomItems is sorted only when the folder exists; otherwise it stays empty.
 		        CustomItems.Sort(delegate(MetaTextCollectionItem i1, MetaTextCollectionItem i2)
                 {
-			        return i1.Description.CompareTo(i2.Description);
+			        return string.Compare(i1.Description, i2.Description);
                 });
 	        }
         }
