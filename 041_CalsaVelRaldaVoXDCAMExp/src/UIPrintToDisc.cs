@@ -351,7 +351,7 @@ namespace CalsaVel.RaldaVo.XDCAMExp
                     }
 
                     // we passed all checks, so we build the render arguments
-                    if (confirmed)
+                    if (confirmed && comboBoxTemplate.SelectedIndex != -1)
                     {
                         // This turns a relative path into an absolute one, resolved against the
                         // current directory.
@@ -538,7 +538,7 @@ namespace CalsaVel.RaldaVo.XDCAMExp
             }
             else if (rbRenderFile.Checked)
             {
-                valid &= (textBoxRenderFile.Text.Length > 0);
+                valid &= (textBoxRenderFile.Text.Length > 0) && (comboBoxTemplate.SelectedIndex != -1);
             }
             btnOK.Enabled = valid;
         }
@@ -684,6 +684,7 @@ namespace CalsaVel.RaldaVo.XDCAMExp
                         m_rf.GetString("msgBoxTitle"), MessageBoxCustomButtons.OK,
                         MessageBoxCustomIcon.Warning);
                 }
+                UpdateOKButton();
             }
         }
 
@@ -812,6 +813,7 @@ namespace CalsaVel.RaldaVo.XDCAMExp
                 }
 
                 btnCustom.Enabled = comboBoxTemplate.SelectedIndex != -1;
+                UpdateOKButton();
             }
         }
 
