@@ -439,7 +439,10 @@ namespace CalsaVel.Vegas.PublishOFA {
 
       private void rbtQGood_CheckedChanged(object sender, EventArgs e)
       {
-         m_renderQualityBest = !rbtQGood.Checked;
+         // Only checking Good clears Best: Good losing its check to HDR, or in OnShown before
+         // Best is checked, leaves the flag as it is.
+         if (rbtQGood.Checked)
+            m_renderQualityBest = false;
          UpdEstimates();
       }
 
