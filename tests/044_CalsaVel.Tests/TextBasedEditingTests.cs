@@ -222,6 +222,15 @@ namespace TextBasedEditing.Tests
         }
 
         [Fact]
+        public async Task Audio_sent_without_a_connection_fails_instead_of_being_lost()
+        {
+            myEngine.Vegas.SetPreference(TPreferenceStringType.RecognitionServiceHubUrl, myServices.SpeechHubUrl);
+            myEngine.Vegas.SetPreference(TPreferenceStringType.RecognitionServiceProductKey, ServicesFixture.ProductKey);
+            using (var recognizer = new Belrinor.Hub.Speech.SpeechRecognizer(new STTClient.Model.SpeechRecognizerConfig(myEngine.Vegas), new STTClient.Model.ProductConfig(myEngine.Vegas), "token"))
+                await Assert.ThrowsAnyAsync<Exception>(() => recognizer.SendAudio(new byte[2]));
+        }
+
+        [Fact]
         public void Cutting_a_word_removes_its_span_from_the_timeline_and_pasting_puts_it_back_at_another_word()
         {
             StoreWords();

@@ -200,11 +200,12 @@ namespace Belrinor.Hub.Speech
                     throw new ArgumentNullException(nameof(audioConfig.Format));
                 }
                 // Hub method names and argument order must match the server. A null audioConfig or
-                // Format sends nothing, and no error reaches the caller.
+                // Format sends nothing, and the error reaches the caller.
                 await connection.SendAsync(methodName: "StartSpeechRecognition", audioConfig, productConfig);
             }
             catch (Exception)
             {
+                throw;
             }
 
         }
@@ -240,11 +241,12 @@ namespace Belrinor.Hub.Speech
                 {
                     throw new ArgumentNullException(nameof(audioBuffer));
                 }
-                // A null buffer sends nothing, and send failures do not reach the caller.
+                // A null buffer sends nothing, and send failures reach the caller.
                 await connection.SendAsync(methodName: "SendAudio", audioBuffer);
             }
             catch (Exception)
             {
+                throw;
             }
         }
         #endregion
