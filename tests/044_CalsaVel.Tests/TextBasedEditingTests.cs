@@ -154,7 +154,7 @@ namespace TextBasedEditing.Tests
             return new ScriptEvent.ScriptEventItem
             {
                 AnalyzationState = ScriptEvent.Analyzation.NotAnalyzed, EventID = myEvent.EventID, FileName = myEvent.ActiveTake.Name,
-                Start = new TimeCode(), End = TimeCode.FromTimecode(myEvent.ActiveTake.Length), TrackIndex = myEvent.Index,
+                Start = new TimeCode(), End = TimeCode.FromTimecode(myEvent.ActiveTake.Length), TrackIndex = myEvent.Track.Index,
                 WordList = ScriptEvent.GetCustomData(myEvent) ?? new ObservableCollection<ScriptEvent.WordItem>(),
                 CurrentEventType = ScriptEvent.EventType.Media
             };

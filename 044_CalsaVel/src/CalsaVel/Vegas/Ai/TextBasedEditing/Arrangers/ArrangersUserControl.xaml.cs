@@ -286,7 +286,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
                         EventID = trackEvent.EventID,
                         FileName = activeTake.Name,
                         Start = new global::TimeCode(),
-                        TrackIndex = trackEvent.Index,
+                        TrackIndex = trackEvent.Track.Index,
                         WordList = wordList ?? new ObservableCollection<ScriptEvent.WordItem>(),
                         CurrentEventType = isAnalyzed ? ScriptEvent.EventType.TrackEvent : ScriptEvent.EventType.Media,
                         SortableStart = trackEvent.Start.Nanos
