@@ -9,7 +9,7 @@ namespace ColorGradingTools {
 
         private const int ID_TOGGLEDOCK_COLOR_GRADING = 33081;
 
-        private ColorGradingWindow.UserControl1 m_userControl;
+        private ColorGradingWindow.ColorGradingPanel m_userControl;
 
         protected const uint IDW_ColorGradingTools = 37;
 
@@ -29,7 +29,7 @@ namespace ColorGradingTools {
             // If the grading control cannot be built, the constructor returns before subscribing
             // to ProjectClosed. The reset handler therefore never runs with a null control.
             try { 
-                m_userControl = new ColorGradingWindow.UserControl1(myVegas);
+                m_userControl = new ColorGradingWindow.ColorGradingPanel(myVegas);
                 m_userControl.InitializeComponent();
             }
             catch (Exception e) {

@@ -831,22 +831,22 @@ namespace ColorGradingWindow
             if(point.Name.Contains("_RGB"))
             {
                 curve.UpdatePath(ColorGradingColorCurve.points_RGB);
-                CoordinatesToCommandConvertor(ColorGradingColorCurve.points_RGB, UserControl1.RGB_Command);
+                CoordinatesToCommandConvertor(ColorGradingColorCurve.points_RGB, ColorGradingPanel.RGB_Command);
             }
             else if (point.Name.Contains("_R"))
             {
                 curve.UpdatePath(ColorGradingColorCurve.points_R);
-                CoordinatesToCommandConvertor(ColorGradingColorCurve.points_R, UserControl1.R_Command);
+                CoordinatesToCommandConvertor(ColorGradingColorCurve.points_R, ColorGradingPanel.R_Command);
             }
             else if (point.Name.Contains("_G"))
             {
                 curve.UpdatePath(ColorGradingColorCurve.points_G);
-                CoordinatesToCommandConvertor(ColorGradingColorCurve.points_G, UserControl1.G_Command);
+                CoordinatesToCommandConvertor(ColorGradingColorCurve.points_G, ColorGradingPanel.G_Command);
             }
             else if (point.Name.Contains("_B"))
             {
                 curve.UpdatePath(ColorGradingColorCurve.points_B);
-                CoordinatesToCommandConvertor(ColorGradingColorCurve.points_B, UserControl1.B_Command);
+                CoordinatesToCommandConvertor(ColorGradingColorCurve.points_B, ColorGradingPanel.B_Command);
             }
 
         }
@@ -1005,7 +1005,7 @@ namespace ColorGradingWindow
             EndUndoBlock();
             // Without the host, or before the control is in use, no block is opened. Edits then go
             // unrecorded, and EndUndoBlock does nothing.
-            if (_vegas != null && _vegas.MainWindow != null && UserControl1.CheckIsControlUsed())
+            if (_vegas != null && _vegas.MainWindow != null && ColorGradingPanel.CheckIsControlUsed())
             {
                 _undoBlock = new UndoBlock(_vegas.Project, Vegas.LRZ(String.Format("ColorGradingWindow.ColorWheel.ColorCurves")));
             }

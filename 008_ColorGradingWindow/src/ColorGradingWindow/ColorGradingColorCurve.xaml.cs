@@ -1021,7 +1021,7 @@ namespace ColorGradingWindow
         internal void StartUndoBlock()
         {
             EndUndoBlock();
-            if (this._vegas != null && this._vegas.MainWindow != null && UserControl1.CheckIsControlUsed())
+            if (this._vegas != null && this._vegas.MainWindow != null && ColorGradingPanel.CheckIsControlUsed())
             {
                 this._undoBlock = new UndoBlock(this._vegas.Project, Vegas.LRZ("ColorGradingWindow.ColorWheel.ColorCurves"));
             }

@@ -435,7 +435,7 @@ namespace ColorGradingWindow
 
             if (_vegas != null)
             {
-                var controlUsed = UserControl1.CheckIsControlUsed();
+                var controlUsed = ColorGradingPanel.CheckIsControlUsed();
                 if (controlUsed)
                 {
                     // Undo blocks are made only when Vegas is set and the control reports it is in

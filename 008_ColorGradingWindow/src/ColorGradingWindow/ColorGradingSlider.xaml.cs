@@ -234,7 +234,7 @@ namespace ColorGradingWindow
         private void StartUndoBlock()
         {
             EndUndoBlock();
-            if (_vegas != null && UserControl1.CheckIsControlUsed())
+            if (_vegas != null && ColorGradingPanel.CheckIsControlUsed())
                 _undoBlock = new UndoBlock(_vegas.Project, m_sliderName.Text.TrimEnd(':') + ": " + m_sliderValue.Text);
         }
 

@@ -101,7 +101,7 @@ namespace HueVSHue
                 tmpDot.IsSelected = false;
             }
             
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
         }
 
     }

@@ -24,13 +24,13 @@ namespace HueVSHue
         }
         
         private void SetupStrings(){
-        		this.MenuLockedTangent.Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuLockedTangent");
-        		this.MenuSmoothCurves.Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuSmoothCurves");
-        		this.MenuShowAllTangents.Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuShowAllTangents");
-        		this.MenuShowSelectedTangents.Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuShowSelectedTangents");
-        		this.MenuLockAxis.Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuLockAxis");
-        		this.MenuResetDot.Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuReset");
-        		this.MenuDeleteDot.Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuDelete");
+        		this.MenuLockedTangent.Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuLockedTangent");
+        		this.MenuSmoothCurves.Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuSmoothCurves");
+        		this.MenuShowAllTangents.Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuShowAllTangents");
+        		this.MenuShowSelectedTangents.Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuShowSelectedTangents");
+        		this.MenuLockAxis.Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuLockAxis");
+        		this.MenuResetDot.Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuReset");
+        		this.MenuDeleteDot.Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuDelete");
         }
 
 				/// <summary>
@@ -164,7 +164,7 @@ namespace HueVSHue
             leftO = Canvas.GetLeft(o as Grid) - s.GetPosition(DotCanvas).X;
             topO  = Canvas.GetTop(o as Grid)  - s.GetPosition(DotCanvas).Y;
             
-            ColorGradingWindow.UserControl1 parent = ColorGradingWindow.UserControl1.Instance;
+            ColorGradingWindow.ColorGradingPanel parent = ColorGradingWindow.ColorGradingPanel.Instance;
             
             // Deletion here is not wrapped in an undo block, unlike the reset and drag paths.
             if (s.ChangedButton == MouseButton.Middle) {
@@ -215,7 +215,7 @@ namespace HueVSHue
                 ColorGradingWindow.DotsList.Items.Insert(index, dot);
                 parent.SelectDot(ColorGradingWindow.DotsList.Items[index]);
                 parent.RePaint(ColorGradingWindow.Current.currentDragObject);
-                parent.StartUndoBlock(((ContentControl)ColorGradingWindow.UserControl1.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
+                parent.StartUndoBlock(((ContentControl)ColorGradingWindow.ColorGradingPanel.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
                 parent.HSLcurve_Update(true);
                 parent.EndUndoBlock(false);
             }
@@ -223,7 +223,7 @@ namespace HueVSHue
             {
                 // The undo block opens on press and closes in FinishedDragDot, so a whole drag
                 // becomes one undo step named after the selected colour.
-                parent.StartUndoBlock(((ContentControl)ColorGradingWindow.UserControl1.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
+                parent.StartUndoBlock(((ContentControl)ColorGradingWindow.ColorGradingPanel.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
                 parent.SelectDot(ColorGradingWindow.DotsList.Items[index]);
                 ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.Dot;
                 
@@ -319,8 +319,8 @@ namespace HueVSHue
                   }
                 }
                 
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
-                ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(true);
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+                ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(true);
             }
         
         }
@@ -332,14 +332,14 @@ namespace HueVSHue
         private void FinishedDragDot(object o, System.Windows.Input.MouseButtonEventArgs s)
         {
             (o as Grid).ReleaseMouseCapture();
-              ColorGradingWindow.UserControl1.Instance.EndUndoBlock(false);
+              ColorGradingWindow.ColorGradingPanel.Instance.EndUndoBlock(false);
         }
 
         private void LostCapture(object o, System.Windows.Input.MouseEventArgs s) {
 
             ColorGradingWindow.Dot dot = (o as Grid).DataContext as ColorGradingWindow.Dot;
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
         }
         
         private void MenuShowSelectedTangents_Click(object sender, RoutedEventArgs e)
@@ -348,7 +348,7 @@ namespace HueVSHue
             MenuShowSelectedTangents.IsChecked = true;
             MenuShowAllTangents.IsChecked = false;
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.Selected;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
 
 
@@ -365,7 +365,7 @@ namespace HueVSHue
                 tmpDot.BezVOut = 0.0;
             }
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.Smooth;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
         
         private void MenuShowAllTangents_Click(object sender, RoutedEventArgs e)
@@ -374,13 +374,13 @@ namespace HueVSHue
             MenuShowSelectedTangents.IsChecked = false;
             MenuShowAllTangents.IsChecked = true;
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.All;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
 
         private void MenuLockAxis_Click(object sender, RoutedEventArgs e)
         {
             ColorGradingWindow.Current.AxisLocked = (bool)MenuLockAxis.IsChecked;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
 
         private void MenuLockedTangent_Click(object sender, RoutedEventArgs e)
@@ -388,7 +388,7 @@ namespace HueVSHue
             ColorGradingWindow.Dot dot = (sender as MenuItem).DataContext as ColorGradingWindow.Dot;
             dot.IsLocked = (bool)(sender as MenuItem).IsChecked;
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
         }
 
         /// <summary>
@@ -402,7 +402,7 @@ namespace HueVSHue
             ColorGradingWindow.DotsList.Items.RemoveAt(index);
             double maxLeft;
             double maxRight;
-            ColorGradingWindow.UserControl1.Instance.GetmaxInOut(dot.Left, index, DotCanvas.ActualWidth, out maxLeft, out maxRight);
+            ColorGradingWindow.ColorGradingPanel.Instance.GetmaxInOut(dot.Left, index, DotCanvas.ActualWidth, out maxLeft, out maxRight);
             if (maxLeft > 0.25) maxLeft = 0.25;
             if (maxRight > 0.25) maxRight = 0.25;
             maxRight /= 2.0; maxLeft /= 2.0;
@@ -413,8 +413,8 @@ namespace HueVSHue
             dot.Top = 0.5;
             ColorGradingWindow.DotsList.Items.Insert(index, dot);
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
-            ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
         }
 
         private void MenuDeleteDot_Click(object sender, RoutedEventArgs e)
@@ -423,8 +423,8 @@ namespace HueVSHue
             int index = ColorGradingWindow.DotsList.Items.IndexOf(dot);
             ColorGradingWindow.DotsList.Items.RemoveAt(index);
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
-            ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
         }
     }
 }

@@ -604,7 +604,7 @@ namespace HueVSHue
                 double yy = y / LinesCanvas.ActualHeight;
 
                 double bezHIn, bezHOut;
-                ColorGradingWindow.UserControl1.Instance.GetmaxInOut(xx, index, LinesCanvas.ActualWidth, out bezHIn, out bezHOut);
+                ColorGradingWindow.ColorGradingPanel.Instance.GetmaxInOut(xx, index, LinesCanvas.ActualWidth, out bezHIn, out bezHOut);
 
                 // With no dots only the default line exists, whose Tag is -1; inserting at -1
                 // would throw, so the new dot goes to position 0.
@@ -652,8 +652,8 @@ namespace HueVSHue
 
                 // The repaint and the curve update run even when no dot was added, so the cleared
                 // selection is shown.
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
-                ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
+                ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
 
             }
         }

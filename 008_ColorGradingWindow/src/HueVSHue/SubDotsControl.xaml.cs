@@ -21,13 +21,13 @@ namespace HueVSHue
         /// </summary>
         private void SetupStrings()
         {
-            MenuLockedTangent.Header = UserControl1.LRZ("HSLcurve.MenuLockedTangent");
-            MenuSmoothCurves.Header = UserControl1.LRZ("HSLcurve.MenuSmoothCurves");
-            MenuShowAllTangents.Header = UserControl1.LRZ("HSLcurve.MenuShowAllTangents");
-            MenuShowSelectedTangents.Header = UserControl1.LRZ("HSLcurve.MenuShowSelectedTangents");
-            MenuLockAxis.Header = UserControl1.LRZ("HSLcurve.MenuLockAxis");
-            MenuResetDot.Header = UserControl1.LRZ("HSLcurve.MenuReset");
-            MenuDeleteDot.Header = UserControl1.LRZ("HSLcurve.MenuDelete");
+            MenuLockedTangent.Header = ColorGradingPanel.LRZ("HSLcurve.MenuLockedTangent");
+            MenuSmoothCurves.Header = ColorGradingPanel.LRZ("HSLcurve.MenuSmoothCurves");
+            MenuShowAllTangents.Header = ColorGradingPanel.LRZ("HSLcurve.MenuShowAllTangents");
+            MenuShowSelectedTangents.Header = ColorGradingPanel.LRZ("HSLcurve.MenuShowSelectedTangents");
+            MenuLockAxis.Header = ColorGradingPanel.LRZ("HSLcurve.MenuLockAxis");
+            MenuResetDot.Header = ColorGradingPanel.LRZ("HSLcurve.MenuReset");
+            MenuDeleteDot.Header = ColorGradingPanel.LRZ("HSLcurve.MenuDelete");
         }
         /// <summary>
         /// Builds one 20-wide transparent hit area per point, and the drag handlers are attached to
@@ -125,10 +125,10 @@ namespace HueVSHue
                 // A double-click only recentres the point vertically. The undo block wraps just
                 // the curve update, so the change is undone as one step.
                 if (dot != null) { dot.Top = 0.5; }
-                UserControl1 Z = UserControl1.Instance;
+                ColorGradingPanel Z = ColorGradingPanel.Instance;
                 Z.SelectDot(ColorGradingWindow.DotsList.Items[index]);
                 Z.RePaint(ColorGradingWindow.Current.currentDragObject);
-                Z.StartUndoBlock(((ContentControl)UserControl1.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
+                Z.StartUndoBlock(((ContentControl)ColorGradingPanel.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
                 Z.HSLcurve_Update(true);
                 Z.EndUndoBlock(false);
             }
@@ -136,8 +136,8 @@ namespace HueVSHue
             {
                 // The undo block opened here is closed in FinishedDragDot, so the whole drag is
                 // undone as one step.
-                UserControl1.Instance.StartUndoBlock(((ContentControl)UserControl1.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
-                UserControl1.Instance.SelectDot(ColorGradingWindow.DotsList.Items[index]);
+                ColorGradingPanel.Instance.StartUndoBlock(((ContentControl)ColorGradingPanel.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
+                ColorGradingPanel.Instance.SelectDot(ColorGradingWindow.DotsList.Items[index]);
                 ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.Subdot;
 
                 // The neighbours wrap around: the first point's previous neighbour is the last
@@ -225,15 +225,15 @@ namespace HueVSHue
                     }
                 }
                 
-                UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
-                UserControl1.Instance.HSLcurve_Update(true);
+                ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+                ColorGradingPanel.Instance.HSLcurve_Update(true);
             }
         }
 
         private void FinishedDragDot(object o, MouseButtonEventArgs s) // end of the dragging/moving
         {         
             (o as Grid).ReleaseMouseCapture();
-            UserControl1.Instance.EndUndoBlock(false);
+            ColorGradingPanel.Instance.EndUndoBlock(false);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace HueVSHue
         private void LostCapture(object o, MouseEventArgs s) // stop dragging
         {
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
         }
 
         private void MenuShowSelectedTangents_Click(object sender, RoutedEventArgs e)
@@ -252,7 +252,7 @@ namespace HueVSHue
             MenuShowSelectedTangents.IsChecked = true;
             MenuShowAllTangents.IsChecked = false;
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.Selected;
-            UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
         private void MenuSmoothCurves_Click(object sender, RoutedEventArgs e)
         {
@@ -265,7 +265,7 @@ namespace HueVSHue
                 dot.BezVOut = 0;
             }
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.Smooth;
-            UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
         private void MenuShowAllTangents_Click(object sender, RoutedEventArgs e)
         {
@@ -273,21 +273,21 @@ namespace HueVSHue
             MenuShowSelectedTangents.IsChecked = false;
             MenuShowAllTangents.IsChecked = true;
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.All;
-            UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
         private void MenuLockAxis_Click(object sender, RoutedEventArgs e)
         {
             // The menu item is checkable, so by the time Click fires, IsChecked already holds the
             // new state.
             ColorGradingWindow.Current.AxisLocked = MenuLockAxis.IsChecked;
-            UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
         private void MenuLockedTangent_Click(object sender, RoutedEventArgs e)
         {
             ColorGradingWindow.Dot dot = ((sender as MenuItem).DataContext as ColorGradingWindow.Dot);
             dot.IsLocked = (sender as MenuItem).IsChecked;
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
         }
         private void MenuResetDot_Click(object sender, RoutedEventArgs e)
         {
@@ -301,7 +301,7 @@ namespace HueVSHue
             double maxIn;
             double maxOut;
 
-            UserControl1.Instance.GetmaxInOut(dot.Left, index, SubDotCanvas.ActualWidth, out maxIn, out maxOut);
+            ColorGradingPanel.Instance.GetmaxInOut(dot.Left, index, SubDotCanvas.ActualWidth, out maxIn, out maxOut);
             // Each handle is capped at 0.25, then halved, so a tangent never exceeds 0.125. For
             // example, 0.4 becomes 0.25 and then 0.125.
             if (maxIn > 0.25) { maxIn = 0.25; }
@@ -321,8 +321,8 @@ namespace HueVSHue
             ColorGradingWindow.DotsList.Items.Insert(index, dot);
 
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
-            UserControl1.Instance.HSLcurve_Update(false);
+            ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingPanel.Instance.HSLcurve_Update(false);
         }
         private void MenuDeleteDot_Click(object sender, RoutedEventArgs e)
         {
@@ -333,8 +333,8 @@ namespace HueVSHue
             ColorGradingWindow.DotsList.Items.RemoveAt(index);
 
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
-            UserControl1.Instance.HSLcurve_Update(false);
+            ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingPanel.Instance.HSLcurve_Update(false);
         }
     }
 }

@@ -441,7 +441,7 @@ namespace HueVSHue
         /// </summary>
         void StartDragDot(object o, MouseButtonEventArgs s)
         {
-            ColorGradingWindow.UserControl1.Instance.StartUndoBlock(((ContentControl)ColorGradingWindow.UserControl1.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
+            ColorGradingWindow.ColorGradingPanel.Instance.StartUndoBlock(((ContentControl)ColorGradingWindow.ColorGradingPanel.Instance.Toolbar_HSL.ComboBox_ColorSelection.SelectedItem).Content.ToString());
             var t = (o as Grid).DataContext as ColorGradingWindow.Dot;
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.Tangent;
             (o as Grid).CaptureMouse();
@@ -528,9 +528,9 @@ namespace HueVSHue
                     Canvas.SetTop(g, (t.Top + t.BezVOut) * TangentCanvas.ActualHeight - 10);
                 }
                 //RE-PAINT
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
 
-                ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(true);
+                ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(true);
 
                 
             }
@@ -604,9 +604,9 @@ namespace HueVSHue
                 }
 
                 //RE-PAINT
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject );
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject );
 
-                ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(true);
+                ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(true);
 
                 
             }
@@ -619,7 +619,7 @@ namespace HueVSHue
         void FinishedDragDot(object o, MouseButtonEventArgs s)
         {            
             (o as Grid).ReleaseMouseCapture();
-            ColorGradingWindow.UserControl1.Instance.EndUndoBlock(false);
+            ColorGradingWindow.ColorGradingPanel.Instance.EndUndoBlock(false);
         }
         /// <summary>
         /// Capture can be lost without a MouseUp, for example on a focus change. Clearing the drag
@@ -628,7 +628,7 @@ namespace HueVSHue
         void LostCapture(object o, MouseEventArgs s)
         {           
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
         }
     }
 }

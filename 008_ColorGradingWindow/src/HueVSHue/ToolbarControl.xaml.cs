@@ -97,29 +97,29 @@ namespace HueVSHue
         void SetupStrings()
         {
 
-            HSLCurve_Reset_TooltipTitle.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.HSLCurve_ResetButton_TipHeader");
-            HSLCurve_Reset_TooltipText.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.HSLCurve_ResetButton_TipText");
+            HSLCurve_Reset_TooltipTitle.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.HSLCurve_ResetButton_TipHeader");
+            HSLCurve_Reset_TooltipText.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.HSLCurve_ResetButton_TipText");
 
-            NewDotEntry_TooltipTitle.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.NewDotEntry_TipHeader");
-            NewDotEntry_TooltipText.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.NewDotEntry_TipText");
-
-
-            HorizontalDotColor_TooltipTitle.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.HorizontalDotColor_TipHeader");
-            HorizontalDotColor_TooltipText.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.HorizontalDotColor_TipText");
-
-            VerticalDotColor_TooltipTitle.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.VerticalDotColor_TipHeader");
-            VerticalDotColor_TooltipText.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.VerticalDotColor_TipText");
+            NewDotEntry_TooltipTitle.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.NewDotEntry_TipHeader");
+            NewDotEntry_TooltipText.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.NewDotEntry_TipText");
 
 
-            HSL_ColorPicker_TipHeader.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.HSL_ColorPicker_TipHeader");
-            HSL_ColorPicker_TipText.Text = ColorGradingWindow.UserControl1.LRZ("ToolTip.HSL_ColorPicker_TipText");
+            HorizontalDotColor_TooltipTitle.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.HorizontalDotColor_TipHeader");
+            HorizontalDotColor_TooltipText.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.HorizontalDotColor_TipText");
 
-            MenuSmoothCurves       .Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuSmoothCurves");
-            MenuShowAllTangents    .Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuShowAllTangents");
-            MenuShowSelectedTangents.Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuShowSelectedTangents");
-            MenuLockAxis           .Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuLockAxis");
-            MenuResetAll           .Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuResetAll");
-            MenuDeleteAll          .Header = ColorGradingWindow.UserControl1.LRZ("HSLcurve.MenuDeleteAll");  
+            VerticalDotColor_TooltipTitle.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.VerticalDotColor_TipHeader");
+            VerticalDotColor_TooltipText.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.VerticalDotColor_TipText");
+
+
+            HSL_ColorPicker_TipHeader.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.HSL_ColorPicker_TipHeader");
+            HSL_ColorPicker_TipText.Text = ColorGradingWindow.ColorGradingPanel.LRZ("ToolTip.HSL_ColorPicker_TipText");
+
+            MenuSmoothCurves       .Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuSmoothCurves");
+            MenuShowAllTangents    .Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuShowAllTangents");
+            MenuShowSelectedTangents.Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuShowSelectedTangents");
+            MenuLockAxis           .Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuLockAxis");
+            MenuResetAll           .Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuResetAll");
+            MenuDeleteAll          .Header = ColorGradingWindow.ColorGradingPanel.LRZ("HSLcurve.MenuDeleteAll");  
         }
 
         public void SetCulture(CultureInfo valCI)
@@ -248,7 +248,7 @@ namespace HueVSHue
                 if (tagName == "Hue-Hue")
                 {
                     ColorGradingWindow.Current.ViewOffset = ColorGradingWindow.Modes.HvHViewOffset;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Visible;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Visible;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.HvHLineSetting;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.HvH;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.HueVsHueList;
@@ -256,7 +256,7 @@ namespace HueVSHue
                 if (tagName == "Hue-Sat")
                 {
                     ColorGradingWindow.Current.ViewOffset = ColorGradingWindow.Modes.HvSViewOffset;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Visible;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Visible;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.HvSLineSetting;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.HvS;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.HueVsSatList;
@@ -264,7 +264,7 @@ namespace HueVSHue
                 if (tagName == "Hue-Lum")
                 {
                     ColorGradingWindow.Current.ViewOffset = ColorGradingWindow.Modes.HvLViewOffset;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Visible;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Visible;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.HvLLineSetting;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.HvL;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.HueVsLumList;
@@ -272,7 +272,7 @@ namespace HueVSHue
                 if (tagName == "Sat-Hue")
                 {
                     ColorGradingWindow.Current.ViewOffset = 0;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.SvHLineSetting;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.SatVsHueList;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.SvH;
@@ -280,7 +280,7 @@ namespace HueVSHue
                 if (tagName == "Sat-Sat")
                 {
                     ColorGradingWindow.Current.ViewOffset = 0;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.SvSLineSetting;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.SvS;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.SatVsSatList;
@@ -288,7 +288,7 @@ namespace HueVSHue
                 if (tagName == "Sat-Lum")
                 {
                     ColorGradingWindow.Current.ViewOffset = 0;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.SvLLineSetting;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.SvL;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.SatVsLumList;
@@ -297,7 +297,7 @@ namespace HueVSHue
                 if (tagName == "Lum-Hue")
                 {
                     ColorGradingWindow.Current.ViewOffset = 0;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.LvHLineSetting;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.LumVsHueList;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.LvH;                   
@@ -305,7 +305,7 @@ namespace HueVSHue
                 if (tagName == "Lum-Sat")
                 {
                     ColorGradingWindow.Current.ViewOffset = 0;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.LvSLineSetting;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.LvS;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.LumVsSatList;
@@ -313,14 +313,14 @@ namespace HueVSHue
                 if (tagName == "Lum-Lum")
                 {
                     ColorGradingWindow.Current.ViewOffset = 0;
-                    ColorGradingWindow.UserControl1.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
+                    ColorGradingWindow.ColorGradingPanel.Instance.Grid_Hue_MouseMoveControl.Visibility = Visibility.Collapsed;
                     ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.Modes.LvLLineSetting;
                     ColorGradingWindow.Modes.currentMode = ColorGradingWindow.Mode.LvL;
                     ColorGradingWindow.DotsList.Items = ColorGradingWindow.Modes.LumVsLumList;
                     
 
                 }
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
 
 
 
@@ -359,7 +359,7 @@ namespace HueVSHue
             if (cd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 System.Drawing.Color c = System.Drawing.Color.FromArgb(cd.Color.A, cd.Color.R, cd.Color.G, cd.Color.B);
-                ColorGradingWindow.UserControl1.Instance.ColorToHSV(c, out double hue, out double saturation,
+                ColorGradingWindow.ColorGradingPanel.Instance.ColorToHSV(c, out double hue, out double saturation,
                     out double lightness);
                 double h = hue / 360.0D;
 
@@ -409,8 +409,8 @@ namespace HueVSHue
 
 
                 ColorGradingWindow.DotsList.Items.Insert(index, dotSelected);
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
-                ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
+                ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
                 SetToolbar(dotSelected);
             }
         }
@@ -426,7 +426,7 @@ namespace HueVSHue
             if (cd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 System.Drawing.Color c = System.Drawing.Color.FromArgb(cd.Color.A, cd.Color.R, cd.Color.G, cd.Color.B);
-                ColorGradingWindow.UserControl1.Instance.ColorToHSV(c, out double hue, out double saturation,
+                ColorGradingWindow.ColorGradingPanel.Instance.ColorToHSV(c, out double hue, out double saturation,
                     out double lightness);
                 ColorGradingWindow.Dot dotSelected = new ColorGradingWindow.Dot();
                 double h = hue / 360.0D;
@@ -450,8 +450,8 @@ namespace HueVSHue
                     }
                 }
 
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
-                ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
+                ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
                 SetToolbar(dotSelected);
             }
         }
@@ -463,7 +463,7 @@ namespace HueVSHue
             MenuShowAllTangents.IsChecked = false;
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.Selected;
 
-            ColorGradingWindow.UserControl1.Instance
+            ColorGradingWindow.ColorGradingPanel.Instance
                 .RePaint(ColorGradingWindow.DragObject.None);
 
         }
@@ -481,9 +481,9 @@ namespace HueVSHue
                 ColorGradingWindow.DotsList.Items[i].BezVOut = 0;
             }
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.Smooth;
-            ColorGradingWindow.UserControl1.Instance
+            ColorGradingWindow.ColorGradingPanel.Instance
                 .RePaint(ColorGradingWindow.DragObject.None);
-            ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+            ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
         }
 
         private void MenuShowAllTangents_Click(object sender, RoutedEventArgs e)
@@ -492,7 +492,7 @@ namespace HueVSHue
             MenuShowSelectedTangents.IsChecked = false;
             MenuShowAllTangents.IsChecked = true;
             ColorGradingWindow.Current.currentLineSetting = ColorGradingWindow.LineSetting.All;
-            ColorGradingWindow.UserControl1.Instance
+            ColorGradingWindow.ColorGradingPanel.Instance
                 .RePaint(ColorGradingWindow.DragObject.None);
         }
 
@@ -500,7 +500,7 @@ namespace HueVSHue
         {
             // IsCheckable toggles IsChecked before Click fires, so the new state is read here.
             ColorGradingWindow.Current.AxisLocked = (bool)MenuLockAxis.IsChecked;
-            ColorGradingWindow.UserControl1.Instance
+            ColorGradingWindow.ColorGradingPanel.Instance
                 .RePaint(ColorGradingWindow.DragObject.None);
         }
 
@@ -516,7 +516,7 @@ namespace HueVSHue
                 ColorGradingWindow.Dot dotSelected = ColorGradingWindow.DotsList.Items[i];
                 int tmp = ColorGradingWindow.DotsList.Items.IndexOf(dotSelected);
                 ColorGradingWindow.DotsList.Items.RemoveAt(tmp);
-                ColorGradingWindow.UserControl1.Instance.GetmaxInOut(dotSelected.Left, tmp, ToolbarCanvas.ActualWidth,
+                ColorGradingWindow.ColorGradingPanel.Instance.GetmaxInOut(dotSelected.Left, tmp, ToolbarCanvas.ActualWidth,
                     out var maxIn, out var maxOut);
                 if (maxIn > 0.25) maxIn = 0.25;
                 if (maxOut > 0.25) maxOut = 0.25;
@@ -534,15 +534,15 @@ namespace HueVSHue
             }
 
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
-            ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+            ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
         }
 
         private void MenuDeleteAll_Click(object sender, RoutedEventArgs e)
         {
             ColorGradingWindow.DotsList.Items.Clear();
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
-            ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
         }
 
         /// <summary>
@@ -551,9 +551,9 @@ namespace HueVSHue
         private void HSLCurve_Reset_Click(object sender, EventArgs e)
         {
             ColorGradingWindow.DotsList.Items.Clear();
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
-            ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
-            ColorGradingWindow.UserControl1.Instance.ViewFader.ResetFader();
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
+            ColorGradingWindow.ColorGradingPanel.Instance.ViewFader.ResetFader();
         }
 
 
@@ -570,7 +570,7 @@ namespace HueVSHue
                 dot.IsSelected = false;
             }
 
-            ColorGradingWindow.UserControl1.Instance.ColorToHSV(color, out double hue, out double saturation,
+            ColorGradingWindow.ColorGradingPanel.Instance.ColorToHSV(color, out double hue, out double saturation,
                 out double lightness);
 
             double d = 0;
@@ -607,7 +607,7 @@ namespace HueVSHue
 
             // The tangent limits are measured against the neighbours at the insertion index,
             // before the dot is inserted.
-            ColorGradingWindow.UserControl1.Instance.GetmaxInOut(d, index, ToolbarCanvas.ActualWidth, out var maxIn, out var maxOut);
+            ColorGradingWindow.ColorGradingPanel.Instance.GetmaxInOut(d, index, ToolbarCanvas.ActualWidth, out var maxIn, out var maxOut);
 
             AddNewPoint(index, d, maxIn, maxOut);
         }
@@ -652,8 +652,8 @@ namespace HueVSHue
                     IsLocked = true
                 };
                 ColorGradingWindow.DotsList.Items.Insert(index, dot2);
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
-                ColorGradingWindow.UserControl1.Instance.HSLcurve_Update(false);
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
+                ColorGradingWindow.ColorGradingPanel.Instance.HSLcurve_Update(false);
                 SetToolbar(dot2);
             }
         }
@@ -1164,7 +1164,7 @@ namespace HueVSHue
                     g = bmpPixels[(x * tmpWidth + y) * tmpChannels + 1];
                     r = bmpPixels[(x * tmpWidth + y) * tmpChannels + 2];
                     var c = Color.FromArgb((int)r, (int)g, (int)b);
-                    ColorGradingWindow.UserControl1.Instance.ColorToHSV(c, out double h, out double csl, out double cslL);
+                    ColorGradingWindow.ColorGradingPanel.Instance.ColorToHSV(c, out double h, out double csl, out double cslL);
                     // Hue is averaged as unit vectors, not as plain degrees, so that 350 and 10
                     // average to 0 rather than 180. Example: cos/sin of 350 and 10 sum to roughly
                     // (1.97, 0), whose angle is 0.
@@ -1202,7 +1202,7 @@ namespace HueVSHue
                         g = bmpPixels[(x * tmpWidth + y) * tmpChannels + 1];
                         r = bmpPixels[(x * tmpWidth + y) * tmpChannels + 2];
                         var c = Color.FromArgb((int)r, (int)g, (int)b);
-                        ColorGradingWindow.UserControl1.Instance.ColorToHSV(c, out double h, out double csl, out double cslL);
+                        ColorGradingWindow.ColorGradingPanel.Instance.ColorToHSV(c, out double h, out double csl, out double cslL);
                         // Hue deviation is taken as the shorter way round the circle, so 355
                         // against 5 counts as 10 degrees and not 350.
                         var deltaHue = Get360Diverance(h, avgH);

@@ -123,7 +123,7 @@ namespace HueVSHue
                 //sort the dots
                 ColorGradingWindow.DotsList.Items.Sort(CompareByStart);
 
-                ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
+                ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.Current.currentDragObject);
             }
         }
 
@@ -147,7 +147,7 @@ namespace HueVSHue
         private void ViewFaderHandle_LostMouseCapture(object sender, System.Windows.Input.MouseEventArgs e)
         {
             ColorGradingWindow.Current.currentDragObject = ColorGradingWindow.DragObject.None;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
 
         public void ResetFader()
@@ -169,7 +169,7 @@ namespace HueVSHue
 			//sort the dots
 			ColorGradingWindow.DotsList.Items.Sort(CompareByStart);
 			ColorGradingWindow.Current.ViewOffset = 0;
-            ColorGradingWindow.UserControl1.Instance.RePaint(ColorGradingWindow.DragObject.None);
+            ColorGradingWindow.ColorGradingPanel.Instance.RePaint(ColorGradingWindow.DragObject.None);
         }
 
     }

@@ -22,9 +22,9 @@ using MPoint = System.Windows.Point;
 namespace ColorGradingWindow
 {
     /// <summary>
-    /// Interaction logic for UserControl1.xaml
+    /// Interaction logic for ColorGradingPanel.xaml
     /// </summary>
-    public partial class UserControl1 : UserControl
+    public partial class ColorGradingPanel : UserControl
     {
         // get a focus when WheelRectangle gets hot
         private void Grid_LogColorWheel_Offset_GotFocus(Object sender, RoutedEventArgs e)

@@ -11,9 +11,9 @@ using System.IO;
 namespace ColorGradingWindow
 {
     /// <summary>
-    /// UserControl1.xaml 的交互逻辑
+    /// ColorGradingPanel.xaml 的交互逻辑
     /// </summary>
-    public partial class UserControl1 : UserControl
+    public partial class ColorGradingPanel : UserControl
     {
         public void UpdateControlValues(bool reset = false){
             //in some rare cases, the updates could take long.

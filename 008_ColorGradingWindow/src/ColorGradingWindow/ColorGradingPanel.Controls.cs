@@ -20,7 +20,7 @@ using HueVSHue;
 
 namespace ColorGradingWindow
 {
-    public partial class UserControl1 : System.Windows.Controls.UserControl
+    public partial class ColorGradingPanel : System.Windows.Controls.UserControl
     {
         /// <summary>
         /// All controls are built in field initializers rather than from XAML markup.

@@ -11,17 +11,17 @@ using MPoint = System.Windows.Point;
 namespace ColorGradingWindow
 {
     /// <summary>
-    /// Core of the grading panel: the constructor, the shared state the other UserControl1 parts
+    /// Core of the grading panel: the constructor, the shared state the other ColorGradingPanel parts
     /// read and write, the host event handlers and the attach-level entry points.
     /// </summary>
-    public partial class UserControl1 : UserControl
+    public partial class ColorGradingPanel : UserControl
     {
         public const string FXID_COLORGRADING = "{Svfx:com.ellanix:colorgrading}";
         public const string FXID_BEZIER_MASK = "{Svfx:beziermasking}";
         public const string FXID_BROADCAST_COLORS = "{Svfx:broadcastcolors}";
 
         /// <summary>The panel instance; the HSL curve controls reach the panel through it.</summary>
-        public static UserControl1 Instance;
+        public static ColorGradingPanel Instance;
 
         private Vegas m_vegas;
         private Effect _effect;
@@ -83,12 +83,12 @@ namespace ColorGradingWindow
         /// Builds the panel for the host. The caller (the dock view) calls InitializeComponent
         /// afterwards to attach the control handlers.
         /// </summary>
-        public UserControl1(Vegas vegas)
+        public ColorGradingPanel(Vegas vegas)
         {
             m_vegas = vegas;
             Instance = this;
             Resources.MergedDictionaries.Add((ResourceDictionary) Application.LoadComponent(
-                new Uri("/ColorGradingWindow;component/src/colorgradingwindow/usercontrol1.xaml", UriKind.Relative)));
+                new Uri("/ColorGradingWindow;component/src/colorgradingwindow/colorgradingpanel.xaml", UriKind.Relative)));
             BuildLayout();
             HandOnVegas();
             WireValueHandlers();

@@ -11,7 +11,7 @@ using CalsaVel.Vegas;
 
 namespace ColorGradingWindow
 {
-    public partial class UserControl1 : UserControl
+    public partial class ColorGradingPanel : UserControl
     {
         private void m_Saturation_ValueChanged(object sender, System.Windows.RoutedEventArgs e)
         {

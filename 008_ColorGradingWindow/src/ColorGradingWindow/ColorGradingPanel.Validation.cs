@@ -14,7 +14,7 @@ using CalsaVel.Vegas;
 
 namespace ColorGradingWindow
 {
-	public partial class UserControl1 : UserControl
+	public partial class ColorGradingPanel : UserControl
 	{
 		private void HandleEventDataChange(object sender, EventArgs args)
 		{

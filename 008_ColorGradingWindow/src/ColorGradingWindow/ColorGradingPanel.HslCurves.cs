@@ -19,9 +19,9 @@ using MessageBox = System.Windows.MessageBox;
 namespace ColorGradingWindow
 {
     /// <summary>
-    /// Interaction logic for UserControl1.xaml
+    /// Interaction logic for ColorGradingPanel.xaml
     /// </summary>
-    public partial class UserControl1 : System.Windows.Controls.UserControl
+    public partial class ColorGradingPanel : System.Windows.Controls.UserControl
     {
         #region Methods
 

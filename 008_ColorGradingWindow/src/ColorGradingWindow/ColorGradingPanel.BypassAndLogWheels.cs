@@ -12,7 +12,7 @@ using System.Collections.Generic;
 
 namespace ColorGradingWindow
 {
-    public partial class UserControl1 : UserControl
+    public partial class ColorGradingPanel : UserControl
     {
         private void SetBypass_Media( bool bypass )
         {

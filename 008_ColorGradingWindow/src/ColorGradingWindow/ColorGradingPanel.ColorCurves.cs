@@ -15,7 +15,7 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 namespace ColorGradingWindow
 {
-	public partial class UserControl1 : System.Windows.Controls.UserControl
+	public partial class ColorGradingPanel : System.Windows.Controls.UserControl
 	{
 		/// <summary>
 		/// Resets all four curves, then selects the first auto-mode menu item. The R, G and B

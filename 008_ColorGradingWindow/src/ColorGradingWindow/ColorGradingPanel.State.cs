@@ -4,7 +4,7 @@ using CalsaVel.Vegas;
 
 namespace ColorGradingWindow
 {
-public partial class UserControl1 : System.Windows.Controls.UserControl
+public partial class ColorGradingPanel : System.Windows.Controls.UserControl
 {
     public FxLevels _fxLevels = FxLevels.Event;
 		public VideoEvent _VideoEvent = null;
@@ -79,5 +79,5 @@ public partial class UserControl1 : System.Windows.Controls.UserControl
     public delegate void PerformRedoEventHandler();
 		public delegate void PerformUndoEventHandler();
 
-	} // UserControl1
+	} // ColorGradingPanel
 } // Namespace ColorGradingWindow

@@ -14,7 +14,7 @@ using Point = System.Windows.Point;
 
 namespace ColorGradingWindow
 {
-    public partial class UserControl1 : UserControl
+    public partial class ColorGradingPanel : UserControl
     {
         #region Utility routines
 
