@@ -30,7 +30,7 @@ namespace CalsaVel.Vegas.QuickStartLibrary
 			if (!myVegas.ActivateDockView(title))
 			{
 				DockableControlWPF view = new DockableControlWPF(title);
-				view.SetWPFChild(new UserControl1(myVegas));
+				view.SetWPFChild(new QuickStartPane(myVegas));
 				myVegas.LoadDockView(view);
 			}
 		}

@@ -8,7 +8,7 @@ using System.Windows.Media.Imaging;
 
 namespace CalsaVel.Vegas.QuickStartLibrary
 {
-	public partial class UserControl1 : UserControl
+	public partial class QuickStartPane : UserControl
 	{
 		/// <summary>
 		/// Getting-started pane with numbered step buttons; transitions, effects and render stay
@@ -16,27 +16,27 @@ namespace CalsaVel.Vegas.QuickStartLibrary
 		/// </summary>
 		private Vegas m_vegas;
 
-		public UserControl1(Vegas vegas)
+		public QuickStartPane(Vegas vegas)
 		{
 			this.m_vegas = vegas;
 			InitializeComponent();
 
-			this.m_addAndArrangeMedia.Title = UserControl1.LRZ("AddMediaTitle");
-			this.m_addTextAndTitles.Title = UserControl1.LRZ("AddTextTitle");
-			this.m_addGraphicElements.Title = UserControl1.LRZ("AddGraphicElementsTitle");
-			this.m_addTransitions.Title = UserControl1.LRZ("TransitionsTitle");
-			this.m_addEffects.Title = UserControl1.LRZ("FxTitle");
-			this.m_powerUserMode.Title = UserControl1.LRZ("PowerUserModeTitle");
+			this.m_addAndArrangeMedia.Title = QuickStartPane.LRZ("AddMediaTitle");
+			this.m_addTextAndTitles.Title = QuickStartPane.LRZ("AddTextTitle");
+			this.m_addGraphicElements.Title = QuickStartPane.LRZ("AddGraphicElementsTitle");
+			this.m_addTransitions.Title = QuickStartPane.LRZ("TransitionsTitle");
+			this.m_addEffects.Title = QuickStartPane.LRZ("FxTitle");
+			this.m_powerUserMode.Title = QuickStartPane.LRZ("PowerUserModeTitle");
 
 			// Pro editions label the final step "render as" instead of "make movie"; both share
 			// one tooltip.
 			if (Appgrade.IsVegasPro())
 			{
-			    this.m_makeMovie.Title = UserControl1.LRZ("RenderAsTitle");
+			    this.m_makeMovie.Title = QuickStartPane.LRZ("RenderAsTitle");
 			}
 			else
 			{
-			    this.m_makeMovie.Title = UserControl1.LRZ("MakeMovieTitle");
+			    this.m_makeMovie.Title = QuickStartPane.LRZ("MakeMovieTitle");
 			}
 
 			// Descriptions go to tooltips because every pane button has ShowDesc set to false.
