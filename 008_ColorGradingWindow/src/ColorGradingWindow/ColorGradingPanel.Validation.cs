@@ -55,8 +55,8 @@ namespace ColorGradingWindow
 			{
 				return;
 			}
-			List<Effect> list = new List<Effect>(_Track.Effects);
-			Effect effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+			List<Effect> effects = new List<Effect>(_Track.Effects);
+			Effect effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 			// With no grading effect on the item, the controls are disabled. Otherwise only the
 			// bypass button is updated, and no edit is made.
 			if (effect == null)
@@ -75,13 +75,13 @@ namespace ColorGradingWindow
 
 		private List<Track> GetSelectedVideoTracks()
 		{
-			List<Track> list = new List<Track>(m_vegas.Project.Tracks);
-			List<Track> list2 = list.FindAll((Track x) => x.Selected && x.IsVideo());
-			if (list2 == null || list2.Count == 0)
+			List<Track> tracks = new List<Track>(m_vegas.Project.Tracks);
+			List<Track> selectedTracks = tracks.FindAll((Track x) => x.Selected && x.IsVideo());
+			if (selectedTracks == null || selectedTracks.Count == 0)
 			{
 				return null;
 			}
-			return list2;
+			return selectedTracks;
 		}
 
 		private void FindAndEnable_EventLevel()
@@ -106,8 +106,8 @@ namespace ColorGradingWindow
 			}
 			// The level indicator shows the colour of the owning track.
 			m_MenuItem_AttachToLevel_Color.Fill = new SolidColorBrush(System.Windows.Media.Color.FromRgb(trackColor.R, trackColor.G, trackColor.B));
-			List<Effect> list = new List<Effect>(_VideoEvent.Effects);
-			Effect effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+			List<Effect> effects = new List<Effect>(_VideoEvent.Effects);
+			Effect effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 			if (effect == null)
 			{
 				SetEnabled(false);
@@ -132,9 +132,9 @@ namespace ColorGradingWindow
 		{
 			if (length <= text.Length && text.Length >= end + 3)
 			{
-				string str = text.Substring(0, length - end - 3) + "...";
-				string text2 = text.Substring(text.Length - end, end);
-				return str + text2;
+				string head = text.Substring(0, length - end - 3) + "...";
+				string tail = text.Substring(text.Length - end, end);
+				return head + tail;
 			}
 			return text;
 		}
@@ -173,10 +173,10 @@ namespace ColorGradingWindow
 		private void AttachControlsToSelectedEvent()
 		{
 			_VideoEvent = GetFirstSelectedVideoEvent();
-			int num = SelectedVideoEventCount();
+			int selectedCount = SelectedVideoEventCount();
 			// Controls are live only for exactly one selected video event. Several selected events
 			// fall through to the inactive state.
-			if (_VideoEvent != null && num == 1)
+			if (_VideoEvent != null && selectedCount == 1)
 			{
 				try
 				{
@@ -220,17 +220,17 @@ namespace ColorGradingWindow
 			VideoEvent videoEvent = null;
 			if (m_vegas.Project.Tracks != null)
 			{
-				// The outer loop stops at the first track that holds a selected event, so later
+				// The outer loop stops at the first track that holds a candidate event, so later
 				// tracks are never scanned.
-				foreach (Track item in m_vegas.Project.Tracks)
+				foreach (Track track in m_vegas.Project.Tracks)
 				{
-					if (item.IsVideo())
+					if (track.IsVideo())
 					{
-						foreach (VideoEvent videoEvent2 in item.Events)
+						foreach (VideoEvent candidate in track.Events)
 						{
-							if (videoEvent2.Selected)
+							if (candidate.Selected)
 							{
-								videoEvent = videoEvent2;
+								videoEvent = candidate;
 								break;
 							}
 						}
@@ -250,25 +250,25 @@ namespace ColorGradingWindow
 		/// </summary>
 		private int SelectedVideoEventCount()
 		{
-			int num = 0;
+			int count = 0;
 			if (m_vegas.Project.Tracks != null)
 			{
-				foreach (Track item in m_vegas.Project.Tracks)
+				foreach (Track track in m_vegas.Project.Tracks)
 				{
-					if (!item.IsVideo())
+					if (!track.IsVideo())
 					{
 						continue;
 					}
-					foreach (VideoEvent item2 in item.Events)
+					foreach (VideoEvent videoEvent in track.Events)
 					{
-						if (item2.Selected)
+						if (videoEvent.Selected)
 						{
-							num++;
+							count++;
 						}
 					}
 				}
 			}
-			return num;
+			return count;
 		}
 
 		/// <summary>
@@ -309,8 +309,8 @@ namespace ColorGradingWindow
 			Effect effect = null;
 			if (_BusTrack.Effects != null)
 			{
-				List<Effect> list = new List<Effect>(_BusTrack.Effects);
-				effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+				List<Effect> effects = new List<Effect>(_BusTrack.Effects);
+				effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 				if (effect == null)
 				{
 					// The plug-in is looked up by its unique ID. If it is not installed, the user
@@ -348,8 +348,8 @@ namespace ColorGradingWindow
 			Effect effect = null;
 			if (_Media.Effects != null)
 			{
-				List<Effect> list = new List<Effect>(_Media.Effects);
-				effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+				List<Effect> effects = new List<Effect>(_Media.Effects);
+				effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 				if (effect == null)
 				{
 					PlugInNode plugInNode = m_vegas.VideoFX.FindChildByUniqueID("{Svfx:com.ellanix:colorgrading}");
@@ -381,8 +381,8 @@ namespace ColorGradingWindow
 			Effect effect = null;
 			if (_Track.Effects != null)
 			{
-				List<Effect> list = new List<Effect>(_Track.Effects);
-				effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+				List<Effect> effects = new List<Effect>(_Track.Effects);
+				effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 				if (effect == null)
 				{
 					PlugInNode plugInNode = m_vegas.VideoFX.FindChildByUniqueID("{Svfx:com.ellanix:colorgrading}");
@@ -421,8 +421,8 @@ namespace ColorGradingWindow
 			}
 			if (_BusTrack.Effects != null)
 			{
-				List<Effect> list = new List<Effect>(_BusTrack.Effects);
-				effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+				List<Effect> effects = new List<Effect>(_BusTrack.Effects);
+				effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 				if (effect == null)
 				{
 					return m_vegas.VideoFX.FindChildByUniqueID("{Svfx:com.ellanix:colorgrading}");
@@ -441,8 +441,8 @@ namespace ColorGradingWindow
 			}
 			if (_Track.Effects != null)
 			{
-				List<Effect> list = new List<Effect>(_Track.Effects);
-				effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+				List<Effect> effects = new List<Effect>(_Track.Effects);
+				effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 				if (effect == null)
 				{
 					return m_vegas.VideoFX.FindChildByUniqueID("{Svfx:com.ellanix:colorgrading}");
@@ -461,8 +461,8 @@ namespace ColorGradingWindow
 			}
 			if (_Media.Effects != null)
 			{
-				List<Effect> list = new List<Effect>(_Media.Effects);
-				effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+				List<Effect> effects = new List<Effect>(_Media.Effects);
+				effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 				if (effect == null)
 				{
 					return m_vegas.VideoFX.FindChildByUniqueID("{Svfx:com.ellanix:colorgrading}");
@@ -491,8 +491,8 @@ namespace ColorGradingWindow
 			{
 				if (_VideoEvent.Effects != null)
 				{
-					List<Effect> list = new List<Effect>(_VideoEvent.Effects);
-					effect = list.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
+					List<Effect> effects = new List<Effect>(_VideoEvent.Effects);
+					effect = effects.Find((Effect x) => x.PlugIn != null && x.PlugIn.UniqueID == "{Svfx:com.ellanix:colorgrading}");
 				}
 				if (effect == null)
 				{
