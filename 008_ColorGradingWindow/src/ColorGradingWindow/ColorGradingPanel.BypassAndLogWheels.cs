@@ -316,7 +316,7 @@ namespace ColorGradingWindow
                     // The wheel's own undo block spans setting the channel, moving the thumb and
                     // storing the values, so all of it undoes as a single step.
                     LogColorWheel_Shadows.StartUndoBlock();
-                    LogColorWheel_Shadows.R_CurrentValue = (float)m_ShadowsRed.VerticalSliderCurrentValue;
+                    LogColorWheel_Shadows.R_CurrentValue = m_ShadowsRed.VerticalSliderCurrentValue;
                     // The thumb position is recomputed from the new R/G/B, and the U/V stored next
                     // are read from that thumb. This call must therefore come before
                     // Handle_LogWheelRGB_ValueChanged.
@@ -340,7 +340,7 @@ namespace ColorGradingWindow
                 if ( DoNotUpdateOnWheels == false )
                 {
                     LogColorWheel_Shadows.StartUndoBlock();
-                    LogColorWheel_Shadows.G_CurrentValue = (float)m_ShadowsGreen.VerticalSliderCurrentValue;
+                    LogColorWheel_Shadows.G_CurrentValue = m_ShadowsGreen.VerticalSliderCurrentValue;
                     LogColorWheel_Shadows.UpdateWheelThumbFromRGBvalues();
                     Handle_LogWheelRGB_ValueChanged(LogColorWheel_Shadows, "LogWheel_Shadows");
                     LogColorWheel_Shadows.EndUndoBlock();
@@ -361,7 +361,7 @@ namespace ColorGradingWindow
                 if ( DoNotUpdateOnWheels == false )
                 {
                     LogColorWheel_Shadows.StartUndoBlock();
-                    LogColorWheel_Shadows.B_CurrentValue = (float)m_ShadowsBlue.VerticalSliderCurrentValue;
+                    LogColorWheel_Shadows.B_CurrentValue = m_ShadowsBlue.VerticalSliderCurrentValue;
                     LogColorWheel_Shadows.UpdateWheelThumbFromRGBvalues();
                     Handle_LogWheelRGB_ValueChanged(LogColorWheel_Shadows, "LogWheel_Shadows");
                     LogColorWheel_Shadows.EndUndoBlock();
