@@ -39,7 +39,7 @@ namespace ColorGradingTools {
 
             myVegas.ProjectClosed += MyVegas_ProjectClosed;
             // The WPF control is hosted inside the Windows Forms ElementHost that fills the panel.
-            this.elementHost1.Child = (System.Windows.UIElement)m_userControl;
+            this.elementHost1.Child = m_userControl;
         }
 
         /// <summary>
