@@ -8,12 +8,12 @@ namespace CalsaVel.Vegas.QuickStartLibrary
     {
         /// <summary>
         /// Reads TextBlock's non-public LineCount through reflection; if the property is not found,
-        /// v is null and GetValue throws.
+        /// lineCountProperty is null and GetValue throws.
         /// </summary>
         public static int GetLineCount(this TextBlock tb)
         {
-            var v = GetPrivatePropertyInfo(typeof(TextBlock), "LineCount");
-            int i = (int)v.GetValue(tb);
+            var lineCountProperty = GetPrivatePropertyInfo(typeof(TextBlock), "LineCount");
+            int i = (int)lineCountProperty.GetValue(tb);
             return i;
         }
 
