@@ -13,8 +13,7 @@ namespace CalsaVel.Vegas.QuickStartLibrary
         public static int GetLineCount(this TextBlock tb)
         {
             var lineCountProperty = GetPrivatePropertyInfo(typeof(TextBlock), "LineCount");
-            int i = (int)lineCountProperty.GetValue(tb);
-            return i;
+            return (int)lineCountProperty.GetValue(tb);
         }
 
         private static PropertyInfo GetPrivatePropertyInfo(System.Type type, string propertyName)
