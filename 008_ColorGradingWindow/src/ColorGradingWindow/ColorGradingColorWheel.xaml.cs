@@ -1470,8 +1470,7 @@ namespace ColorGradingWindow
                 color -= 127;
             }
 
-            var factoredSum = (color * (minSubHalfOfDefault / centerValue)) + minOrDefault;
-            return factoredSum;
+            return (color * (minSubHalfOfDefault / centerValue)) + minOrDefault;
         }
 
         private System.Drawing.Color GetScreenColor()

@@ -132,8 +132,7 @@ namespace HueVSHue
         /// </summary>
         private int CompareByStart(ColorGradingWindow.Dot x, ColorGradingWindow.Dot y)
         {
-            int cmp = x.Left.CompareTo(y.Left);
-            return cmp;
+            return x.Left.CompareTo(y.Left);
         }
 
         private void ViewFaderHandle_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
