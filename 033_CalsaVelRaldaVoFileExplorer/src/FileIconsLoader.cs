@@ -166,8 +166,8 @@ namespace CalsaVel.RaldaVo.FileExplorer
                 }
             }
 
-            // Image list 1 is the small list, matching the cache of 16x16 icons.
-            BitmapSource bm = RequestSmallIconFromSystemCache(1, iIcon);
+            // The small list matches the cache of 16x16 icons.
+            BitmapSource bm = RequestSmallIconFromSystemCache(Win32.SHIL_SMALL, iIcon);
 
             lock (m_smallIconBitmapSourceCache)
             {
@@ -247,8 +247,8 @@ namespace CalsaVel.RaldaVo.FileExplorer
                 // Do a quick and dirty
                 // NOTE: should never happen, IS here for safety
                 int iIcon = GetIconIndex(filename);
-                // Image list 4 is used as the large fallback when there is no file name.
-                return RequestSmallIconFromSystemCache(4, iIcon);
+                // The jumbo list is used as the large fallback when there is no file name.
+                return RequestSmallIconFromSystemCache(Win32.SHIL_JUMBO, iIcon);
             }
 
             BitmapSource img = null;

@@ -212,9 +212,9 @@ namespace CalsaVel.RaldaVo.FileExplorer
 			int nStructSize = Marshal.SizeOf(typeof(SHARE_INFO_1));
 			IntPtr bufPtr = IntPtr.Zero;
 			StringBuilder server = new StringBuilder(Server);
-			// A preferred length of -1 requests all shares in one buffer.
-			int ret = NetShareEnum(server, 1, ref bufPtr, -1, ref entriesread, ref totalentries, ref resume_handle);
-			if (ret == 0)
+			// MAX_PREFERRED_LENGTH requests all shares in one buffer.
+			int ret = NetShareEnum(server, 1, ref bufPtr, MAX_PREFERRED_LENGTH, ref entriesread, ref totalentries, ref resume_handle);
+			if (ret == NERR_Success)
 			{
 				try
 				{
@@ -249,7 +249,7 @@ namespace CalsaVel.RaldaVo.FileExplorer
 			int ret = NetWkstaGetInfo(servername, 100, out bufPtr);
 			int sizeofINFO = Marshal.SizeOf(typeof(WKSTA_INFO_100));
 
-			if (ret != 0) {
+			if (ret != NERR_Success) {
 				return null;
 			}
 
