@@ -106,11 +106,10 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.ParamLibrary
 
             // Bernstein form: t = 0 gives exactly c0 and t = 1 gives exactly c3; c1 and c2 pull
             // the curve but are not passed through. t outside 0-1 extrapolates rather than clamps.
-            double ret = oneMinusTCubed * c0 +
+            return oneMinusTCubed * c0 +
                 (3.0 * t) * (oneMinusTSquared * c1) +
                 (3.0 * tSquared) * oneMinusT * c2 +
                 tCubed * c3;
-            return ret;
         }
 
 
@@ -125,10 +124,9 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.ParamLibrary
             double tSquared = t * t;
 
             // t = 0 gives c0 and t = 1 gives c2, and t = 0.5 gives 0.25*c0 + 0.5*c1 + 0.25*c2.
-            double ret = oneMinusTSquared * c0 +
+            return oneMinusTSquared * c0 +
                 (2.0 * t) * (oneMinusT * c1) +
                 tSquared * c2;
-            return ret;
         }
 
 
