@@ -22,7 +22,7 @@ namespace CalsaVel.RaldaVo.TextGen.CorePrimitives
     public interface IRow
     {
         bool LockFirstPointAtOrigin { get; }
-        object Interpolate(object obj0, object obj1, double t);
-        bool IsEquivalent(object obj0, object obj1);
+        object Interpolate(object from, object to, double t);
+        bool IsEquivalent(object value, object other);
     }
 }

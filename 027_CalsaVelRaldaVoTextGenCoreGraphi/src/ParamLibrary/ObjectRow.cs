@@ -35,22 +35,22 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.ParamLibrary
     }
 
     /// <summary>
-    /// obj1 and t are unused here: a cloneable first value comes back as a copy, a value type as
-    /// itself, so the row steps instead of blending.
+    /// The to value and t are unused here: a cloneable from value comes back as a copy, a value
+    /// type as itself, so the row steps instead of blending.
     /// </summary>
-    public virtual object Interpolate(object obj0, object obj1, double t)
+    public virtual object Interpolate(object from, object to, double t)
     {
       // If these objects are cloneable, then we'll just return them without interpolation
       // to avoid an erroneous cast exception where somebody subclassed Row
       // but forgot to override Interpolate.
-      if (obj0 is ICloneable)
+      if (from is ICloneable)
       {
-        ICloneable cloneable = (ICloneable) obj0;
+        ICloneable cloneable = (ICloneable) from;
         return cloneable.Clone();
       }
-      else if (obj0.GetType().IsValueType)
+      else if (from.GetType().IsValueType)
       {
-        return obj0;
+        return from;
       }
       else
       {
@@ -59,14 +59,15 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.ParamLibrary
     }
 
     /// <summary>
-    /// Only obj0 needs IComparable; CompareTo then decides how a differently typed obj1 is handled.
+    /// Only value needs IComparable; its CompareTo decides how an other of a different type is
+    /// handled.
     /// </summary>
-    public virtual bool IsEquivalent(object obj0, object obj1)
+    public virtual bool IsEquivalent(object value, object other)
     {
-      if (obj0 is IComparable)
+      if (value is IComparable)
       {
-        IComparable comparable = (IComparable) obj0;
-        int cmp = comparable.CompareTo(obj1);
+        IComparable comparable = (IComparable) value;
+        int cmp = comparable.CompareTo(other);
         return cmp == 0;
       }
       else
