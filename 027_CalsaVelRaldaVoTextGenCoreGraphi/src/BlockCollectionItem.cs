@@ -66,8 +66,7 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics
         {
             // The copy shares the same Block instance as this item, so changes to the block show
             // in both items; only the item wrapper is new.
-            BlockCollectionItem c = new BlockCollectionItem(this.block, Description);
-            return c;
+            return new BlockCollectionItem(this.block, Description);
         }
 
         #region IPostDeserialize Members

@@ -40,8 +40,7 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.FilterLibrary
     /// </summary>
     public override object Clone()
     {
-      EffectsCollectionItem item = new EffectsCollectionItem(filter.Clone(), Description);
-      return item;
+      return new EffectsCollectionItem(filter.Clone(), Description);
     }
 
     public void PostDeserialize()
