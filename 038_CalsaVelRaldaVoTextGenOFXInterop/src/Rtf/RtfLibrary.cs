@@ -364,8 +364,7 @@ namespace CalsaVel.RaldaVo.TextGen.OFXInterop.Rtf
         {
             if (ByteBuffer == null || ByteBufferFill == 0) return string.Empty;
             Encoding e = Encoding.GetEncoding(codepage);
-            string s = e.GetString(ByteBuffer, 0, ByteBufferFill);
-            return s;
+            return e.GetString(ByteBuffer, 0, ByteBufferFill);
         }
 
         private void AddByte(byte b)
