@@ -858,8 +858,7 @@ namespace CalsaVel.RaldaVo.FileExplorer
 			// Splitting "\\srv\share" gives "", "", "srv", "share", so index 2 is the computer
 			// name. Callers pass only paths already checked by IsNetworkPath.
 			string[] paths = path.Split('\\');
-			string networkcomputer = paths[2];
-			return networkcomputer;
+			return paths[2];
 		}
 
 		private static bool IsLibrary(string path)
