@@ -357,10 +357,10 @@ namespace CalsaVel.RaldaVo.TextGen.OFXInterop.Rtf
             {
                 return Buffer;
             }
-            return GetValueWithEcoding(codepage);
+            return GetValueWithEncoding(codepage);
         }
 
-        private string GetValueWithEcoding(int codepage)
+        private string GetValueWithEncoding(int codepage)
         {
             if (ByteBuffer == null || ByteBufferFill == 0) return string.Empty;
             Encoding e = Encoding.GetEncoding(codepage);
