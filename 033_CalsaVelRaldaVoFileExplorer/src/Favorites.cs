@@ -159,10 +159,10 @@ namespace CalsaVel.RaldaVo.FileExplorer
             {
                 if (File.Exists(filename))
                 {
-                    string tmpStr = File.ReadAllText(filename);
+                    string text = File.ReadAllText(filename);
                     // Splitting on '\n' alone leaves a '\r' on the path if the file was edited
                     // with Windows line endings.
-                    var lines = tmpStr.Split('\n');
+                    var lines = text.Split('\n');
                     foreach (var line in lines)
                     {
                         if (!string.IsNullOrEmpty(line))

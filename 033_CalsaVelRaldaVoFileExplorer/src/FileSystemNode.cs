@@ -863,18 +863,18 @@ namespace CalsaVel.RaldaVo.FileExplorer
             // The key holds the resource name as well as the index, e.g.
             // "FileSystem.res.expiconA_dark.png;6". A theme or scale change therefore loads new
             // entries instead of returning icons from the previous strip.
-            String tmp = string.Format("{0};{1}", res, icon);
+            String key = string.Format("{0};{1}", res, icon);
             lock (Icons)
             {
-                if (Icons.ContainsKey(tmp))
-                    return Icons[tmp];
+                if (Icons.ContainsKey(key))
+                    return Icons[key];
             }
             // Loading happens outside the lock, so two callers may both load the same icon. The
             // later store wins, and each caller returns the bitmap it loaded.
             BitmapSource ret = GetIcon(res, icon);
             lock (Icons)
             {
-                Icons[tmp] = ret;
+                Icons[key] = ret;
             }
             return ret;
         }
