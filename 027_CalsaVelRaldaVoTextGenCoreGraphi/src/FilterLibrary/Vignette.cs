@@ -175,7 +175,6 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.FilterLibrary
         private ImageLock Vignette_ProcessCore(ImageLock imageSrc, double pixelAspect)
         {
             ImageLock image1 = null;
-            ImageLock image0 = imageSrc;
 
             // Black, White and Transparent blend toward a flat fill; Blur and any other type run
             // the exterior filter on a copy.
@@ -224,19 +223,19 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.FilterLibrary
                     imageMask.Width, imageMask.Height, g.GetLUT(256));
             }
 
-            // Blends image1 into image0 in place through the mask; both images share the source
+            // Blends image1 into imageSrc in place through the mask; both images share the source
             // size and pixel format.
-            MaskedFadeNative(image0.Scan0, image0.Stride,
-                image1.Scan0, image1.Stride, image0.BytesPerPixel,
+            MaskedFadeNative(imageSrc.Scan0, imageSrc.Stride,
+                image1.Scan0, image1.Stride, imageSrc.BytesPerPixel,
                 imageMask.Scan0, imageMask.Stride,
                 image1.Width, image1.Height);
 
-            // Only the temporary images are released; image0 is the caller's buffer and is
+            // Only the temporary images are released; imageSrc is the caller's buffer and is
             // returned.
             image1.Dispose();
             imageMask.Dispose();
 
-            return image0;
+            return imageSrc;
         }
 
         private StandardFilter CreateEffect(EffectType effect)
