@@ -319,7 +319,7 @@ namespace CalsaVel.RaldaVo.TextGen.CoreGraphics.FilterLibrary
             {
                 metaText.ReferenceScale = refScale;
                 metaText.ViewMatrix = viewMatrix;
-                metaText.DrawTo((ImageLock)imageLock, viewMatrix, compositingMode);
+                metaText.DrawTo(imageLock, viewMatrix, compositingMode);
             }
         }
 
