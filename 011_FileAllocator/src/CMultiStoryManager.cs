@@ -87,13 +87,13 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
     /// paired as 1→0, 3→1 and 5→2. A mismatch records Code_2002 and returns false.
     /// </summary>
     private bool VerifyNo2DPath(CMultiStoryFileInfo lmf) {
-        int num = lmf.m_pFile.NumOfExtents;
-        if (num != lmf.m_pFile.File2D.NumOfExtents * 2) {
+        int extentCount = lmf.m_pFile.NumOfExtents;
+        if (extentCount != lmf.m_pFile.File2D.NumOfExtents * 2) {
             m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, "SSIF has 2D path with different number of extents.");
             base.SetErrorInfo(MuxCommon.MuxStatusCode.Code_2002, m_pError.GetErrorList());
             return false;
         }
-        for (int i = 1; i < num; i += 2) {
+        for (int i = 1; i < extentCount; i += 2) {
             int idx = (int)((uint)i / 2u);
             FSCommon.CExtent ext1 = lmf.m_pFile.GetExtent(i);
             FSCommon.CExtent ext2 = lmf.m_pFile.File2D.GetExtent(idx);
@@ -149,11 +149,11 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append(System.IO.Path.GetFileNameWithoutExtension(last.m_pFile.FileName));
                     uint topLBN = last.GetTopLBN();
-                    ulong num = 0uL;
-                    // num2 tracks the largest file span in sectors, and num3 the total span in
+                    ulong endLBN = 0uL;
+                    // maxSpan tracks the largest file span in sectors, and totalBytes the total span in
                     // bytes. The span is last minus top, so each file counts one sector short.
-                    uint num2 = last.GetLastLBN() - last.GetTopLBN();
-                    ulong num3 = 0uL + (ulong)num2 * 2048uL;
+                    uint maxSpan = last.GetLastLBN() - last.GetTopLBN();
+                    ulong totalBytes = 0uL + (ulong)maxSpan * 2048uL;
                     for (int i = 1; i < this.GetFileCount(); i++) {
                         CMultiStoryFileInfo info = this.GetFile(i);
                         sb.Append("-");
@@ -181,153 +181,153 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                         if (!this.VerifyNo2DPath(last)) {
                             return false;
                         }
-                        uint num4 = last.GetLastLBN() - last.GetTopLBN();
-                        num3 += (ulong)num4 * 2048uL;
-                        if (num4 > num2) {
-                            num2 = num4;
+                        uint span = last.GetLastLBN() - last.GetTopLBN();
+                        totalBytes += (ulong)span * 2048uL;
+                        if (span > maxSpan) {
+                            maxSpan = span;
                         }
-                        // num ends as the last LBN of the final file and bounds the placement loop
+                        // endLBN ends as the last LBN of the final file and bounds the placement loop
                         // below.
-                        num = last.GetLastLBN();
+                        endLBN = last.GetLastLBN();
                     }
                     // The log is named after the joined file names, for example "A-B.log", and is
                     // created fresh in the allocator's intermediate folder.
                     string logname = System.IO.Path.Combine(this.m_pAlloc.FsIntermediateFolder, System.IO.Path.ChangeExtension(sb.ToString(), ".log"));
                     hLOG = new System.IO.FileStream(logname, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
                     m_fpLOG = new System.IO.StreamWriter(hLOG, System.Text.Encoding.UTF8);
-                    // num5 is both the byte target per partition and the maximum allowed jump.
+                    // partBytes is both the byte target per partition and the maximum allowed jump.
                     // numParts is the total divided by it, rounded up, so a total of 3,000,000,000
                     // bytes gives 3 partitions.
-                    ulong num5 = 1200000000uL;
-                    long num6 = (long)((ulong)num2 * 2048uL);
-                    int numParts = (int)((uint)((num3 + num5 - 1uL) / num5));
-                    m_fpLOG.WriteLine("Largest SSIF: " + num6.ToString("#,#"));
+                    ulong partBytes = 1200000000uL;
+                    long largestBytes = (long)((ulong)maxSpan * 2048uL);
+                    int numParts = (int)((uint)((totalBytes + partBytes - 1uL) / partBytes));
+                    m_fpLOG.WriteLine("Largest SSIF: " + largestBytes.ToString("#,#"));
                     bool done = false;
-                    int[] exCurIdx2 = new int[this.m_pFileList.Count];
+                    int[] exCount = new int[this.m_pFileList.Count];
                     long[] totalOffset = new long[this.m_pFileList.Count];
                     for (int i = 0; i < this.m_pFileList.Count; i++) {
                         CMultiStoryFileInfo info2 = this.GetFile(i);
-                        // exCurIdx2 holds each file's extent count and is the stop index.
+                        // exCount holds each file's extent count and is the stop index.
                         // totalOffset is the full byte span, including the last sector, for
                         // example 1000 sectors giving 2,048,000 bytes.
-                        exCurIdx2[i] = info2.m_pFile.NumOfExtents;
+                        exCount[i] = info2.m_pFile.NumOfExtents;
                         uint topLBN2 = info2.GetTopLBN();
                         totalOffset[i] = (long)(ulong)(info2.GetLastLBN() + 1u - topLBN2) * 2048L;
                     }
                     // Up to five placement passes are made. A pass that hits an error clears done
                     // and has already increased numParts, so the next pass retries with smaller
                     // partitions.
-                    for (int j = 0; j < 5; j++) {
+                    for (int pass = 0; pass < 5; pass++) {
                         if (done) break;
                         done = true;
                         m_fpLOG.WriteLine("Number of partitions: " + numParts);
-                        int[] exCurIdx3 = new int[this.m_pFileList.Count];
+                        int[] exCurIdx = new int[this.m_pFileList.Count];
                         long[] saveDataSize = new long[this.m_pFileList.Count];
                         long[] partSize = new long[this.m_pFileList.Count];
                         for (int i = 0; i < this.m_pFileList.Count; i++) {
-                            exCurIdx3[i] = 0;
+                            exCurIdx[i] = 0;
                             saveDataSize[i] = 0L;
                             partSize[i] = 0L;
                         }
                         int k = 0;
-                        uint num7 = topLBN;
-                        int l = 0;
+                        uint writeLBN = topLBN;
+                        int round = 0;
                         // Files are taken in turn (k cycles 0..Count-1), each giving one run of
                         // extents, until the write position reaches the last LBN of the final
                         // file.
-                        while (num7 < num) {
-                            CMultiStoryFileInfo info3 = this.GetFile(k);
-                            int idx = exCurIdx3[k];
-                            long num8 = 0L;
+                        while (writeLBN < endLBN) {
+                            CMultiStoryFileInfo runInfo = this.GetFile(k);
+                            int idx = exCurIdx[k];
+                            long runBytes = 0L;
                             string cond4 = string.Empty;
-                            FSCommon.CExtent ext = info3.m_pFile.GetExtent(idx);
-                            if (ext != null) {
-                                ulong aTCFirst = ext.ATCFirst;
-                                // num9 is this file's per-partition share minus what earlier runs
+                            FSCommon.CExtent firstExt = runInfo.m_pFile.GetExtent(idx);
+                            if (firstExt != null) {
+                                ulong aTCFirst = firstExt.ATCFirst;
+                                // share is this file's per-partition share minus what earlier runs
                                 // already took beyond their share, so an overshoot is repaid in
                                 // the next run.
-                                long num9 = totalOffset[k] / (long)numParts - saveDataSize[k];
+                                long share = totalOffset[k] / (long)numParts - saveDataSize[k];
                                 bool isLJMCandidate = false;
                                 cond4 = string.Empty;
                                 // The run keeps taking extents until it has reached its share and
                                 // also ends on an odd-index long-jump candidate. Running out of
                                 // extents stops it anyway.
-                                while ((num8 < num9 || !isLJMCandidate) && idx < exCurIdx2[k]) {
-                                    FSCommon.CExtent ext2 = info3.m_pFile.GetExtent(idx);
-                                    num8 += ext2.ExtentLength;
-                                    isLJMCandidate = ((idx & 1) != 0 && ext2.IsLongJumpCandidate);
+                                while ((runBytes < share || !isLJMCandidate) && idx < exCount[k]) {
+                                    FSCommon.CExtent runExt = runInfo.m_pFile.GetExtent(idx);
+                                    runBytes += runExt.ExtentLength;
+                                    isLJMCandidate = ((idx & 1) != 0 && runExt.IsLongJumpCandidate);
                                     cond4 = string.Empty;
                                     if (isLJMCandidate) {
-                                        if (num8 >= num9) {
+                                        if (runBytes >= share) {
                                             // The Condition 4 check works out a minimum run size
                                             // from the data rate over the run's arrival-time span.
-                                            // num10 counts 192-byte packets and num15 is seconds
+                                            // packets counts 192-byte packets and seconds is the span in seconds
                                             // on a 27 MHz clock, so 27,000,000 ticks is 1 s.
-                                            long num10 = num8 / 192L;
-                                            ulong num11 = 0uL;
-                                            double num12 = 6488064.0;
-                                            bool flag = true;
+                                            long packets = runBytes / 192L;
+                                            ulong atcEnd = 0uL;
+                                            double nextExtSize = 6488064.0;
+                                            bool logCond4 = true;
                                             // The span ends at the next extent's ATCFirst. For the
                                             // last extent it ends at ATCLast plus the largest ATC
                                             // delta from the 2D clip info, or a value derived from
                                             // the recording rate when no deltas exist.
-                                            if (idx + 1 < exCurIdx2[k]) {
-                                                FSCommon.CExtent ext3 = info3.m_pFile.GetExtent(idx + 1);
-                                                num11 = ext3.ATCFirst;
-                                                num12 = (double)ext3.ExtentLength;
+                                            if (idx + 1 < exCount[k]) {
+                                                FSCommon.CExtent nextExt = runInfo.m_pFile.GetExtent(idx + 1);
+                                                atcEnd = nextExt.ATCFirst;
+                                                nextExtSize = (double)nextExt.ExtentLength;
                                             }
                                             else {
-                                                num11 = ext2.ATCLast;
-                                                ulong num13 = 0uL;
-                                                if (info3.m_pFile.File2D.CLPI.ATC_delta_Value == null || info3.m_pFile.File2D.CLPI.ATC_delta_Value.Count <= 0) {
-                                                    num13 = (40607999999uL + info3.m_pFile.File2D.ClipFileInfo.m_nRecRate * 8uL) / (info3.m_pFile.File2D.ClipFileInfo.m_nRecRate * 8uL);
-                                                    // Without ATC deltas, flag is false, so a Condition
+                                                atcEnd = runExt.ATCLast;
+                                                ulong atcDelta = 0uL;
+                                                if (runInfo.m_pFile.File2D.CLPI.ATC_delta_Value == null || runInfo.m_pFile.File2D.CLPI.ATC_delta_Value.Count <= 0) {
+                                                    atcDelta = (40607999999uL + runInfo.m_pFile.File2D.ClipFileInfo.m_nRecRate * 8uL) / (runInfo.m_pFile.File2D.ClipFileInfo.m_nRecRate * 8uL);
+                                                    // Without ATC deltas, logCond4 is false, so a Condition
                                                     // 4 failure is neither logged nor used to reject the
                                                     // candidate.
-                                                    flag = false;
+                                                    logCond4 = false;
                                                 }
                                                 else {
-                                                    foreach (uint num14 in info3.m_pFile.File2D.CLPI.ATC_delta_Value) {
-                                                        if ((ulong)num14 > num13) {
-                                                            num13 = (ulong)num14;
+                                                    foreach (uint delta in runInfo.m_pFile.File2D.CLPI.ATC_delta_Value) {
+                                                        if ((ulong)delta > atcDelta) {
+                                                            atcDelta = (ulong)delta;
                                                         }
                                                     }
                                                 }
-                                                num11 += num13;
+                                                atcEnd += atcDelta;
                                             }
-                                            double num15 = (double)(num11 - aTCFirst) / 27000000.0;
-                                            double num16 = System.Math.Ceiling((double)(num10 * 188L * 8L) / num15);
-                                            double num17 = (double)ext.ExtentLength;
-                                            double num18 = 72000000.0;
-                                            double num19 = System.Math.Ceiling((num12 - num17) * 8000.0 / num18);
-                                            double num20 = (670.0 + num19) * 9000.0;
-                                            double num21 = num16 * 192.0 / (num18 * 188.0 - num16 * 192.0);
-                                            double num22 = System.Math.Ceiling(num20 * num21);
-                                            cond4 = string.Format(" Cond 4: Rextss={0}, Sextss={1}", num16.ToString(), num22.ToString("#,#"));
+                                            double seconds = (double)(atcEnd - aTCFirst) / 27000000.0;
+                                            double rate = System.Math.Ceiling((double)(packets * 188L * 8L) / seconds);
+                                            double firstExtSize = (double)firstExt.ExtentLength;
+                                            double readRate = 72000000.0;
+                                            double tdiff = System.Math.Ceiling((nextExtSize - firstExtSize) * 8000.0 / readRate);
+                                            double f1 = (670.0 + tdiff) * 9000.0;
+                                            double f2 = rate * 192.0 / (readRate * 188.0 - rate * 192.0);
+                                            double minRunSize = System.Math.Ceiling(f1 * f2);
+                                            cond4 = string.Format(" Cond 4: Rextss={0}, Sextss={1}", rate.ToString(), minRunSize.ToString("#,#"));
                                             // When the required size exceeds the run collected so
                                             // far, the candidate is dropped and the loop keeps
                                             // adding extents until a later candidate passes.
-                                            if (num22 > (double)num8) {
-                                                if (flag) {
+                                            if (minRunSize > (double)runBytes) {
+                                                if (logCond4) {
                                                     m_fpLOG.WriteLine(string.Concat(new object[]
                                                     {
                                                     "Condition 4 failed for ",
-                                                    info3.m_pFile.FileName,
+                                                    runInfo.m_pFile.FileName,
                                                     cond4,
                                                     " size=",
-                                                    num8,
+                                                    runBytes,
                                                     ", extent=",
                                                     idx,
                                                     " tdiff=",
-                                                    num19,
+                                                    tdiff,
                                                     " f1=",
-                                                    num20,
+                                                    f1,
                                                     " f2=",
-                                                    num21,
+                                                    f2,
                                                     " S1stext2EXTSSnext=",
-                                                    num12,
+                                                    nextExtSize,
                                                     " S1stext2EXTSS=",
-                                                    num17
+                                                    firstExtSize
                                                     }));
                                                     isLJMCandidate = false;
                                                 }
@@ -337,10 +337,10 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                                     idx++;
                                 }
                                 // A run that took no bytes cannot be placed. numParts is raised
-                                // and the same file is retried without advancing k, so num9 is
+                                // and the same file is retried without advancing k, so share is
                                 // recomputed from the new count.
-                                if (num8 == 0L) {
-                                    this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, "Cannot divide file " + info3.m_pFile.FileName + ": cannot interleave SSIFs.");
+                                if (runBytes == 0L) {
+                                    this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, "Cannot divide file " + runInfo.m_pFile.FileName + ": cannot interleave SSIFs.");
                                     base.SetErrorInfo(MuxCommon.MuxStatusCode.Code_2002, this.m_pError.GetErrorList());
                                     done = false;
                                     numParts++;
@@ -348,72 +348,72 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                                 }
                                 // A positive result here is the overshoot carried into this file's
                                 // next run, as noted above.
-                                saveDataSize[k] = num8 - num9;
+                                saveDataSize[k] = runBytes - share;
                             }
-                            partSize[k] = num8;
-                            long num23 = 0L;
-                            int curIdx2 = k;
+                            partSize[k] = runBytes;
+                            long jumpBytes = 0L;
+                            int back = k;
                             // The jump distance adds partSize over Count-1 files, starting with
                             // this file and moving backwards with wrap-around, using sizes from
                             // the most recent runs.
                             for (int curIdx = 0; curIdx < this.m_pFileList.Count - 1; curIdx++) {
-                                num23 += (long)(ulong)partSize[curIdx2];
-                                if (curIdx2 == 0) {
-                                    curIdx2 = this.m_pFileList.Count - 1;
+                                jumpBytes += (long)(ulong)partSize[back];
+                                if (back == 0) {
+                                    back = this.m_pFileList.Count - 1;
                                 }
                                 else {
-                                    curIdx2--;
+                                    back--;
                                 }
                             }
                             m_fpLOG.WriteLine(string.Concat(new string[]
                             {
                             "For ",
-                            info3.m_pFile.FileName,
+                            runInfo.m_pFile.FileName,
                             " extent from ",
-                            FileAllocator.CMultiStoryManager.padright(exCurIdx3[k].ToString(), 4),
+                            FileAllocator.CMultiStoryManager.padright(exCurIdx[k].ToString(), 4),
                             " (",
-                            FileAllocator.CMultiStoryManager.padright(num7.ToString("#,#"), 9),
+                            FileAllocator.CMultiStoryManager.padright(writeLBN.ToString("#,#"), 9),
                             " ) to ",
                             FileAllocator.CMultiStoryManager.padright((idx - 1).ToString(), 4),
                             " of ",
-                            FileAllocator.CMultiStoryManager.padright(num8.ToString("#,#"), 13),
+                            FileAllocator.CMultiStoryManager.padright(runBytes.ToString("#,#"), 13),
                             " bytes, jump distance ",
-                            FileAllocator.CMultiStoryManager.padright(num23.ToString("#,#"), 14),
+                            FileAllocator.CMultiStoryManager.padright(jumpBytes.ToString("#,#"), 14),
                             cond4
                             }));
-                            // A jump over num5 is rejected before any LBN is written. numParts
+                            // A jump over partBytes is rejected before any LBN is written. numParts
                             // goes up and the same file is recomputed in this pass, while
                             // done=false forces another pass.
-                            if (num23 > (long)(ulong)num5) {
+                            if (jumpBytes > (long)(ulong)partBytes) {
                                 this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, "Jump exceeds maximum: cannot interleave SSIFs.");
                                 base.SetErrorInfo(MuxCommon.MuxStatusCode.Code_2002, this.m_pError.GetErrorList());
                                 done = false;
                                 numParts++;
                             }
                             else {
-                                // Each extent in the run is given consecutive LBNs from num7. Odd
+                                // Each extent in the run is given consecutive LBNs from writeLBN. Odd
                                 // indexes are mirrored into the 2D file and even indexes into the
                                 // dependent file, each at index/2, which keeps VerifyNo2DPath
                                 // true.
-                                while (exCurIdx3[k] < idx) {
-                                    FSCommon.CExtent ext4 = info3.m_pFile.GetExtent(exCurIdx3[k]);
-                                    uint extentSector = ext4.ExtentSector;
-                                    ext4.LBN = num7;
-                                    num7 += extentSector;
-                                    if ((exCurIdx3[k] & 1) != 0) {
-                                        FSCommon.CExtent extent = info3.m_pFile.File2D.GetExtent(exCurIdx3[k] / 2);
-                                        extent.LBN = ext4.LBN;
+                                while (exCurIdx[k] < idx) {
+                                    FSCommon.CExtent placeExt = runInfo.m_pFile.GetExtent(exCurIdx[k]);
+                                    uint extentSector = placeExt.ExtentSector;
+                                    placeExt.LBN = writeLBN;
+                                    writeLBN += extentSector;
+                                    if ((exCurIdx[k] & 1) != 0) {
+                                        FSCommon.CExtent ext2D = runInfo.m_pFile.File2D.GetExtent(exCurIdx[k] / 2);
+                                        ext2D.LBN = placeExt.LBN;
                                     }
                                     else {
-                                        FSCommon.CExtent extent2 = info3.m_pFile.FileDependent.GetExtent(exCurIdx3[k] / 2);
-                                        extent2.LBN = ext4.LBN;
+                                        FSCommon.CExtent extDependent = runInfo.m_pFile.FileDependent.GetExtent(exCurIdx[k] / 2);
+                                        extDependent.LBN = placeExt.LBN;
                                     }
-                                    exCurIdx3[k]++;
+                                    exCurIdx[k]++;
                                 }
                                 k++;
                                 if (k >= this.m_pFileList.Count) {
                                     k = 0;
-                                    l++;
+                                    round++;
                                 }
                             }
                         }
@@ -457,36 +457,36 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
     /// </summary>
     public bool AllocateNormal() {
         CMultiStoryFileInfo info = null;
-        uint num = 0u;
-        uint num2 = 0u;
-        uint num3 = 0u;
-        long num4 = 0L;
+        uint chunk = 0u;
+        uint chunkSectors = 0u;
+        uint lbn = 0u;
+        long remaining = 0L;
         int fileCount = this.m_pFileList.Count;
-        num3 = this.m_nLBN;
+        lbn = this.m_nLBN;
         for (int i = 0; i < fileCount; i++) {
             info = this.GetFile(i);
             if (info != null) {
                 if (i == 0) {
-                    num3 = this.m_pVolume.AdjustEccBlock(num3, true);
+                    lbn = this.m_pVolume.AdjustEccBlock(lbn, true);
                 }
-                num4 = info.m_pFile.FileSize;
-                while (num4 > 0L) {
+                remaining = info.m_pFile.FileSize;
+                while (remaining > 0L) {
                     // Each chunk is at most 1,073,676,288 bytes, which is exactly 524,256 sectors,
                     // and a partial last sector rounds up. For example, 2,500,000,000 bytes gives
                     // two chunks of 524,256 sectors and one of 172,192 sectors (352,647,424
                     // bytes).
-                    num = ((1073676288L < num4) ? 1073676288u : ((uint)num4));
-                    num2 = num / 2048u;
-                    if (num % 2048u != 0u) {
-                        num2 += 1u;
+                    chunk = ((1073676288L < remaining) ? 1073676288u : ((uint)remaining));
+                    chunkSectors = chunk / 2048u;
+                    if (chunk % 2048u != 0u) {
+                        chunkSectors += 1u;
                     }
-                    info.m_pFile.AddExtent(this.m_nLayer, num3, num, num2);
-                    num3 += num2;
-                    num4 -= (long)((ulong)num);
+                    info.m_pFile.AddExtent(this.m_nLayer, lbn, chunk, chunkSectors);
+                    lbn += chunkSectors;
+                    remaining -= (long)((ulong)chunk);
                 }
             }
         }
-        this.m_nLBN = num3;
+        this.m_nLBN = lbn;
         return true;
     }
 
@@ -646,20 +646,20 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                 uint startLBN = pFile.GetLastLBN();
                 // The uint difference is cast to int before Abs, so the distance is the same
                 // whichever file lies lower, provided the difference fits in an int.
-                uint num7 = (uint)System.Math.Abs((int)(curLBN - startLBN));
+                uint distance = (uint)System.Math.Abs((int)(curLBN - startLBN));
                 bool isLayerOver = this.m_pScUnit.IsLayerOver(System.Convert.ToUInt32(idListFrom[i]), pInfo.m_pFile.FileId);
                 // A jump that crosses layers has a smaller limit of 40,000 sectors, or 8,000 on
                 // DT_6X. Otherwise the limit is 640,000 or 128,000.
                 if (isLayerOver) {
                     nJump = (uint)((this.m_driveType == MuxBase.MuxDriveType.DT_6X) ? 8000 : 40000);
-                    if (num7 >= nJump) {
+                    if (distance >= nJump) {
                         strError = string.Format("The jump distance is too large to do SeamlessConnection. {0} to {1}", pFile.FileName, pInfo.m_pFile.FileName);
                         this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, strError);
                         return false;
                     }
                 } else {
                     nJump = (uint)((this.m_driveType == MuxBase.MuxDriveType.DT_6X) ? 128000 : 640000);
-                    if (num7 >= nJump) {
+                    if (distance >= nJump) {
                         strError = string.Format("The jump distance is too large to do SeamlessConnection. {0} to {1}", pFile.FileName, pInfo.m_pFile.FileName);
                         this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, strError);
                         return false;
@@ -689,17 +689,17 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
             FSCommon.CAllocationFile pFile = this.m_pAlloc.FindFile(System.Convert.ToUInt32(idListTo[i]));
             if (pFile != null) {
                 uint nTop = pFile.GetTopLBN();
-                uint num7 = (uint)System.Math.Abs((int)(nTop - nLastLBN));
+                uint distance = (uint)System.Math.Abs((int)(nTop - nLastLBN));
                 if (this.m_pScUnit.IsLayerOver(pInfo.m_pFile.FileId, System.Convert.ToUInt32(idListTo[i]))) {
                     nJump = (uint)((this.m_driveType == MuxBase.MuxDriveType.DT_6X) ? 8000 : 40000);
-                    if (num7 >= nJump) {
+                    if (distance >= nJump) {
                         strError = string.Format("The jump distance is too large to do SeamlessConnection. {0} to {1}", pInfo.m_pFile.FileName, pFile.FileName);
                         this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, strError);
                         return false;
                     }
                 } else {
                     nJump = (uint)((this.m_driveType == MuxBase.MuxDriveType.DT_6X) ? 128000 : 640000);
-                    if (num7 >= nJump) {
+                    if (distance >= nJump) {
                         strError = string.Format("The jump distance is too large to do SeamlessConnection. {0} to {1}", pInfo.m_pFile.FileName, pFile.FileName);
                         this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, strError);
                         return false;
@@ -718,21 +718,21 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
     private int CheckMinExtentSize() {
         CMultiStoryFileInfo pInfo = null;
         int nRct = 0;
-        int flag = 0;
+        int nRctCur = 0;
         for (int i = 0; i < this.m_pFileList.Count; i++) {
             pInfo = this.GetFile(i);
             nRct = this.CheckMinExtentSizePrev(pInfo);
             if (nRct < 0) {
                 return nRct;
             }
-            flag = this.CheckMinExtentSizeCur(pInfo);
-            if (flag < 0) {
-                return flag;
+            nRctCur = this.CheckMinExtentSizeCur(pInfo);
+            if (nRctCur < 0) {
+                return nRctCur;
             }
-            if (flag == 2) {
+            if (nRctCur == 2) {
                 return 2;
             }
-            if (nRct == 1 || flag == 1) {
+            if (nRct == 1 || nRctCur == 1) {
                 return 1;
             }
         }
@@ -828,8 +828,8 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                         this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, sext.m_errorStr);
                         return -1;
                     }
-                    int num = pInfo.m_pExtList.Count;
-                    if (num <= 0) {
+                    int extentNum = pInfo.m_pExtList.Count;
+                    if (extentNum <= 0) {
                         strError = "Failed in the acquisition of TS_Recording_rate.";
                         this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, strError);
                         return -1;
