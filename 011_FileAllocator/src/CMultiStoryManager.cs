@@ -94,7 +94,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
             return false;
         }
         for (int i = 1; i < extentCount; i += 2) {
-            int idx = (int)((uint)i / 2u);
+            int idx = i / 2;
             FSCommon.CExtent ext1 = lmf.m_pFile.GetExtent(i);
             FSCommon.CExtent ext2 = lmf.m_pFile.File2D.GetExtent(idx);
             if (ext1.LBN != ext2.LBN || ext1.ExtentSector != ext2.ExtentSector) {
@@ -212,7 +212,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                         // example 1000 sectors giving 2,048,000 bytes.
                         exCount[i] = info2.m_pFile.NumOfExtents;
                         uint topLBN2 = info2.GetTopLBN();
-                        totalOffset[i] = (long)(ulong)(info2.GetLastLBN() + 1u - topLBN2) * 2048L;
+                        totalOffset[i] = (long)(info2.GetLastLBN() + 1u - topLBN2) * 2048L;
                     }
                     // Up to five placement passes are made. A pass that hits an error clears done
                     // and has already increased numParts, so the next pass retries with smaller
@@ -357,7 +357,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                             // this file and moving backwards with wrap-around, using sizes from
                             // the most recent runs.
                             for (int curIdx = 0; curIdx < this.m_pFileList.Count - 1; curIdx++) {
-                                jumpBytes += (long)(ulong)partSize[back];
+                                jumpBytes += partSize[back];
                                 if (back == 0) {
                                     back = this.m_pFileList.Count - 1;
                                 }
@@ -384,7 +384,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                             // A jump over partBytes is rejected before any LBN is written. numParts
                             // goes up and the same file is recomputed in this pass, while
                             // done=false forces another pass.
-                            if (jumpBytes > (long)(ulong)partBytes) {
+                            if (jumpBytes > (long)partBytes) {
                                 this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, "Jump exceeds maximum: cannot interleave SSIFs.");
                                 base.SetErrorInfo(MuxCommon.MuxStatusCode.Code_2002, this.m_pError.GetErrorList());
                                 done = false;
@@ -482,7 +482,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                     }
                     info.m_pFile.AddExtent(this.m_nLayer, lbn, chunk, chunkSectors);
                     lbn += chunkSectors;
-                    remaining -= (long)((ulong)chunk);
+                    remaining -= chunk;
                 }
             }
         }
@@ -802,7 +802,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
             lLast += 1u;
         }
         lLast = (lLast + 2u) / 3u * 3u;
-        lNdxPackSize = (long)((ulong)(lLast * 2048u));
+        lNdxPackSize = lLast * 2048u;
         CExtentInfo pei = new CExtentInfo();
         pei.Copy(pInfo.m_pFile);
         long firstNo = pei.GetFirstAUNo();
@@ -869,11 +869,11 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                 pei.SetLastExtentNo(j);
                 sext.SetTargetAU(pei.GetFirstAUNo(), pei.GetLastAUNo());
                 minSize = sext.CalcMinSize();
-                if ((long)((ulong)pCur.ExtentLength) < minSize) {
+                if (pCur.ExtentLength < minSize) {
                     lLast = (uint)(minSize / 2048L);
                     strError = string.Format("Because extent size reached minimum extent size, Interleave cannot be done any further. File={0}", pInfo.m_pFile.FileName);
                     this.m_pError.SetTempErrorList(MuxCommon.MuxStatusCode.Code_2002, this, strError);
-                    if ((long)((ulong)pCur.ExtentLength) > lNdxPackSize) {
+                    if (pCur.ExtentLength > lNdxPackSize) {
                         return 1;
                     }
                     if (this.m_fileSizeMode) {
@@ -910,7 +910,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
             long lSize = 0L;
             for (int j = 0; j < info.m_pExtList.Count; j++) {
                 FSCommon.CExtent pExt = (FSCommon.CExtent)info.m_pExtList[j];
-                lSize += (long)((ulong)pExt.ExtentLength);
+                lSize += pExt.ExtentLength;
             }
             if (lSize != info.m_pFile.FileSize) {
                 string strError = string.Format("Extent size is too small to meet the requirement of Seamless-Connection. File={0}", info.m_pFile.FileName);
