@@ -787,10 +787,10 @@ namespace FileAllocator
       }
       else
       {
-        ulong nTargetAu3 = pNextDepSSIF.m_imfAln.GetStartATSByAU(nDepxtStartAu);
+        ulong nTargetAuStart = pNextDepSSIF.m_imfAln.GetStartATSByAU(nDepxtStartAu);
         // An AU that straddles the start is skipped. The 5952 bytes seed is 6144 minus one
         // 192-byte packet.
-        if (nTargetAu3 < nBaseStartATC)
+        if (nTargetAuStart < nBaseStartATC)
         {
           nDepxtStartAu += 1;
           nDepSizeSsForBr = 5952;

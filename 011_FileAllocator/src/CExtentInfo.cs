@@ -42,8 +42,8 @@ namespace FileAllocator
 		{
 			m_extentList.Clear();
 
-			int num = file.NumOfExtents;
-			for (int i = 0; i < num; i++)
+			int extentNum = file.NumOfExtents;
+			for (int i = 0; i < extentNum; i++)
 			{
 				m_extentList.Add(file.GetExtent(i));
 			}
@@ -53,8 +53,8 @@ namespace FileAllocator
 		{
 			m_extentList.Clear();
 
-			int num = extentList.Count;
-			for (int i = 0; i < num; i++)
+			int extentNum = extentList.Count;
+			for (int i = 0; i < extentNum; i++)
 			{
 				m_extentList.Add(extentList[i]);
 			}
