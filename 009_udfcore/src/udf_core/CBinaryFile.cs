@@ -115,8 +115,8 @@ namespace udf_core
 			{
 				// Progress is in whole 2048-byte sectors. Bp = 5000 and FileSize = 10240 report 2
 				// of 5. The cast to uint truncates sector counts above uint.MaxValue.
-				uint a = (uint)(Bp/2048);
-				uint b = (uint)(FileSize/2048);
+				uint a = (uint)(Bp/CDescriptorTag.SECTOR);
+				uint b = (uint)(FileSize/CDescriptorTag.SECTOR);
 				m_notice.ProgressNotice(a, b);
 			}
 			return( true );
@@ -233,7 +233,7 @@ namespace udf_core
 					&& m_buf.Length < size)
 				{
 					// 2048の倍数に合わせる
-					size = (((size + 2048 -1)/2048)*2048);
+					size = (((size + CDescriptorTag.SECTOR -1)/CDescriptorTag.SECTOR)*CDescriptorTag.SECTOR);
 					m_buf = new byte[ size ];
 				}
 				// Clears only the first size bytes, so bytes beyond the requested size keep

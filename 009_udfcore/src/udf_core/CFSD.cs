@@ -82,7 +82,7 @@ namespace udf_core
             byte[] pUseBuf = null;
             m_SystemStreamDirectoryICB = new CLongAD();
             // The extent is one 2048-byte block at LBN, in partition reference 1.
-            m_SystemStreamDirectoryICB.ExtentLength = 2048;
+            m_SystemStreamDirectoryICB.ExtentLength = SECTOR;
             m_SystemStreamDirectoryICB.ExtentLBN = LBN;
             m_SystemStreamDirectoryICB.ExtentPRN = 1;
             // Six zero bytes fill the implementation-use field, the size a long allocation
@@ -114,7 +114,7 @@ namespace udf_core
             CopyDstring(b, 112, LogicalVolumeIdentifier, 128);
             CopyCharspec(b, 240);
             CopyDstring(b, 304, FileSetIdentifer, 32);
-            Swap32(b, 400, 2048);
+            Swap32(b, 400, SECTOR);
             Swap32(b, 404, LBNOfRootDirectoryICB);
             Swap16(b, 408, 1);
             GetDomainIdentifierSuffix(sffix, sffix.Length);

@@ -342,9 +342,9 @@ namespace udf_core
                         // Rounds up to whole 2048-byte sectors so the printed end LBN covers a
                         // partial last sector. For example, a length of 5000 gives 3 blocks, so
                         // LBN 100 prints as 100 - 102.
-                        blocks = ad.ExtentLength / 2048;
+                        blocks = ad.ExtentLength / CDescriptorTag.SECTOR;
 
-                        if(0 != (ad.ExtentLength % 2048))
+                        if(0 != (ad.ExtentLength % CDescriptorTag.SECTOR))
                         {
                             blocks++;
                         }
@@ -359,9 +359,9 @@ namespace udf_core
 
                     if(null != extent)
                     {
-                        blocks = extent.ExtentLength / 2048;
+                        blocks = extent.ExtentLength / CDescriptorTag.SECTOR;
 
-                        if(0 != (extent.ExtentLength % 2048))
+                        if(0 != (extent.ExtentLength % CDescriptorTag.SECTOR))
                         {
                             blocks++;
                         }

@@ -88,9 +88,9 @@ namespace udf_core
                     // sectors.
                     if(0x00200000 > i)
                     {
-                        if(0x00000000 != (i % 2048))
+                        if(0x00000000 != (i % CDescriptorTag.SECTOR))
                         {
-                            int remainSize = (int)(2048 - (i % 2048));
+                            int remainSize = (int)(CDescriptorTag.SECTOR - (i % CDescriptorTag.SECTOR));
                             // The chunk's data has already been written, so clearing the start of
                             // Buf affects only the padding being sent.
                             Array.Clear(file.Buf, 0, remainSize);

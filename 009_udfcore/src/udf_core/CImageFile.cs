@@ -139,7 +139,7 @@ namespace udf_core
 			Bp += size;
 			if (m_notice != null)
 			{
-				m_notice.ProgressNotice((uint)(Bp / 2048), (uint)(FileSize / 2048));
+				m_notice.ProgressNotice((uint)(Bp / CDescriptorTag.SECTOR), (uint)(FileSize / CDescriptorTag.SECTOR));
 			}
 			return true;
 		}
@@ -166,7 +166,7 @@ namespace udf_core
 		{
 			if (m_buf.Length < size)
 			{
-				m_buf = new byte[((size + 2048 - 1) / 2048) * 2048];
+				m_buf = new byte[((size + CDescriptorTag.SECTOR - 1) / CDescriptorTag.SECTOR) * CDescriptorTag.SECTOR];
 			}
 			Array.Clear(m_buf, 0, size);
 			return true;

@@ -42,7 +42,7 @@ namespace udf_core
 		public uint Directories;
 		public uint MetadataFreeSpace;
 		public uint MetadataSize;
-		public uint FSDExtentLength = 2048;
+		public uint FSDExtentLength = CDescriptorTag.SECTOR;
 		public uint LBNOfFSD = 0;
 		public UInt16 PRNOfFSD = 1;
 		public UInt64 NextUniqueID;
@@ -134,11 +134,11 @@ namespace udf_core
 			{
 				metaBytes += ad.ExtentLength;
 			}
-			MetadataSize = metaBytes / 2048;
-			if (block > ((CAllocationDescriptor)metadata[0]).ExtentLength / 2048)
+			MetadataSize = metaBytes / CDescriptorTag.SECTOR;
+			if (block > ((CAllocationDescriptor)metadata[0]).ExtentLength / CDescriptorTag.SECTOR)
 			{
 				m_pError.SetErrorList(CErrorDetail.FSBuilderErrorCode.STS_INVALID_METADATA_LENGTH, this,
-					string.Format("metadata needs {0} blocks, the metadata extent holds {1}", block, ((CAllocationDescriptor)metadata[0]).ExtentLength / 2048));
+					string.Format("metadata needs {0} blocks, the metadata extent holds {1}", block, ((CAllocationDescriptor)metadata[0]).ExtentLength / CDescriptorTag.SECTOR));
 				return false;
 			}
 			MetadataFreeSpace = MetadataSize - block;
@@ -195,7 +195,7 @@ namespace udf_core
 				fe.LBN = e.LBN;
 				fe.BP = e.BP;
 				fe.ExtentLength = e.ExtentLength;
-				fe.Size = (e.ExtentLength + 2047) / 2048;
+				fe.Size = (e.ExtentLength + CDescriptorTag.SECTOR - 1) / CDescriptorTag.SECTOR;
 				if (fe.Size > 0)
 				{
 					Place(e.LBN, fe);
@@ -208,7 +208,7 @@ namespace udf_core
 				fe.FilePath = nsd.FilePath;
 				fe.LBN = nsd.LBN;
 				fe.ExtentLength = nsd.ExtentLength;
-				fe.Size = (nsd.ExtentLength + 2047) / 2048;
+				fe.Size = (nsd.ExtentLength + CDescriptorTag.SECTOR - 1) / CDescriptorTag.SECTOR;
 				if (fe.Size > 0)
 				{
 					Place(nsd.LBN, fe);

@@ -85,7 +85,7 @@ namespace udf_core
             lBP = m_udf.layer_break_point[0].LBN;
             if (lBP > 0)
             {
-                lBP *= 2048;
+                lBP *= CDescriptorTag.SECTOR;
                 lBP += 0x90000;
             }
             //Set information of file
