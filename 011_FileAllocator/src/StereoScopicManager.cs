@@ -419,7 +419,7 @@ namespace FileAllocator
                     nRetExt2 = MakeExt2First();
                     // If the first Ext2 cannot be made, nothing before it can absorb the failure,
                     // so this is reported as the seamless-rule error.
-                    if (nRetExt2 != 0)
+                    if (nRetExt2 != CALC_EXTENT_MADE_OK)
                     {
                         //作れた情報によって後始末（エラー処理も含）
                         bMadeExt1 = false;
@@ -445,7 +445,7 @@ namespace FileAllocator
 
                     nRetExt2 = MakeExt2();
                     //リターンコードによる処理分岐
-                    if (nRetExt2 == -1)
+                    if (nRetExt2 == CALC_EXTENT_READ_ERROR)
                     {
                         break;
                     }
@@ -464,12 +464,12 @@ namespace FileAllocator
                 nRetExt1 = MakeExt1();
 
                 //リターンコードによる処理分岐
-                if (nRetExt1 == -1)
+                if (nRetExt1 == CALC_EXTENT_READ_ERROR)
                 {
                     break;
                 }
                 //MakeExt1 returns non-zero, means opportunity for retry exists
-                if (nRetExt1 != 0 && canTryAgain == true)
+                if (nRetExt1 != CALC_EXTENT_MADE_OK && canTryAgain == true)
                 {   // try again with new parameters
                     holdback = holdback + 1;
                     RestoreStuff();
@@ -481,7 +481,7 @@ namespace FileAllocator
 
 
                     // for log
-                    if (nRetExt1 == 0)
+                    if (nRetExt1 == CALC_EXTENT_MADE_OK)
                     {
                         MakeLogFile();
                     }
@@ -649,7 +649,7 @@ namespace FileAllocator
                     );
                     m_pError.SetErrorList(
                             MuxCommon.MuxStatusCode.FS_ERR, this, strErr);
-                    return -1;
+                    return CALC_EXTENT_READ_ERROR;
                 }
             }
 
@@ -657,7 +657,7 @@ namespace FileAllocator
 
             if (imfDataAlignmentDependent == null || imfDataAlignmentDependent.Length == 0)
             {
-                return 1;
+                return CALC_EXTENT_MADE_NG;
             }
 
             //拡張子２InitAllocateData		
@@ -724,7 +724,7 @@ namespace FileAllocator
                         imfDataAlignmentDependent,
                         ref m_pDependentFile, ref m_bExt2Compleate);
             }
-            return 1;
+            return CALC_EXTENT_MADE_NG;
         }
 
         //拡張子1を作る
@@ -773,7 +773,7 @@ namespace FileAllocator
                     );
                     m_pError.SetErrorList(
                             MuxCommon.MuxStatusCode.FS_ERR, this, strErr);
-                    return -1;
+                    return CALC_EXTENT_READ_ERROR;
                 }
             }
 
@@ -791,12 +791,12 @@ namespace FileAllocator
                 );
                 m_pError.SetErrorList(
                         MuxCommon.MuxStatusCode.FS_ERR, this, strErr);
-                return -1;
+                return CALC_EXTENT_READ_ERROR;
             }
 
             if (imfDataAlignmentBase == null || imfDataAlignmentBase.Length == 0)
             {
-                return 1;
+                return CALC_EXTENT_MADE_NG;
             }
 
             m_pCandidateInfoBase.Clear();
@@ -829,7 +829,7 @@ namespace FileAllocator
             int nLastRow = Math.Min(imfDataAlignmentBase.Length - 1, m_pBaseFile.m_imfAln.AUMaxRows - 2);
             if (nLastRow < i)
             {
-                return 1;
+                return CALC_EXTENT_MADE_NG;
             }
             if (imfDataAlignmentBase[nLastRow].uiStartATC != m_pBaseFile.m_imfAln.LastData.uiStartATC)
             {
@@ -837,7 +837,7 @@ namespace FileAllocator
                 if (nLastAtcDMilli < 300)
                 {
                     m_pExt1NgDetailProgress.Add(string.Format("Base AU Index={0} ATCD={1}(ATCD < 300 ms)", nAuIndex, nLastAtcDMilli));
-                    return 1;
+                    return CALC_EXTENT_MADE_NG;
                 }
             }
 
@@ -1001,7 +1001,7 @@ namespace FileAllocator
                         "The interleave cannot be done. The packet arranged after Presentation End Time of base clip. File={0}.",
                         m_pSsifFile.m_pFile.FileName);
                     m_pError.SetErrorList(MuxCommon.MuxStatusCode.FS_ERR, this, strErr);
-                    return -1;
+                    return CALC_EXTENT_READ_ERROR;
                 }
 
                 if (!m_bExt2Compleate)
@@ -1026,7 +1026,7 @@ namespace FileAllocator
                 // Base reaches the end before the dependent and has no earlier candidate to fall
                 // back on; the candidates are cleared so the caller backs off.
                 m_pCandidateInfoBase.Clear();
-                return 1;
+                return CALC_EXTENT_MADE_NG;
             }
             return nRet;
         }
@@ -1619,14 +1619,14 @@ namespace FileAllocator
                 m_pError.SetErrorList(
                         MuxCommon.MuxStatusCode.FS_ERR, this, strErr);
 
-                return -1;
+                return CALC_EXTENT_READ_ERROR;
             }
 
             imfDataAlignmentDependent = m_pDependentFile.m_imfAln.CoarseListZone;
 
             if (imfDataAlignmentDependent == null || imfDataAlignmentDependent.Length == 0)
             {
-                return 1;
+                return CALC_EXTENT_MADE_NG;
             }
 
             //拡張子２InitAllocateData		
@@ -2010,7 +2010,7 @@ ulong 	GetMinSizeExt2ByC3(ulong nExt1iSize, ulong nExt2iBitRate)
         //LBN加算
         m_nLBN += extentSize.ExtentSector;
 
-        return 0;
+        return CALC_EXTENT_MADE_OK;
     }
 
     /** @fn SetExtentExtraInformation
