@@ -111,7 +111,7 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
     /// longer is returned unchanged. For example, "12" with width 4 becomes "  12". Used only for
     /// the log columns.
     /// </summary>
-    private static string padright(string s, int d) {
+    private static string padleft(string s, int d) {
         string result;
         if (s.Length >= d) {
             result = s;
@@ -370,15 +370,15 @@ internal class CMultiStoryManager : MuxBase.CMuxBase {
                             "For ",
                             runInfo.m_pFile.FileName,
                             " extent from ",
-                            FileAllocator.CMultiStoryManager.padright(exCurIdx[k].ToString(), 4),
+                            FileAllocator.CMultiStoryManager.padleft(exCurIdx[k].ToString(), 4),
                             " (",
-                            FileAllocator.CMultiStoryManager.padright(writeLBN.ToString("#,#"), 9),
+                            FileAllocator.CMultiStoryManager.padleft(writeLBN.ToString("#,#"), 9),
                             " ) to ",
-                            FileAllocator.CMultiStoryManager.padright((idx - 1).ToString(), 4),
+                            FileAllocator.CMultiStoryManager.padleft((idx - 1).ToString(), 4),
                             " of ",
-                            FileAllocator.CMultiStoryManager.padright(runBytes.ToString("#,#"), 13),
+                            FileAllocator.CMultiStoryManager.padleft(runBytes.ToString("#,#"), 13),
                             " bytes, jump distance ",
-                            FileAllocator.CMultiStoryManager.padright(jumpBytes.ToString("#,#"), 14),
+                            FileAllocator.CMultiStoryManager.padleft(jumpBytes.ToString("#,#"), 14),
                             cond4
                             }));
                             // A jump over partBytes is rejected before any LBN is written. numParts
