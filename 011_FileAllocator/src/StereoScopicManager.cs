@@ -2392,7 +2392,7 @@ ulong 	GetMinSizeExt2ByC3(ulong nExt1iSize, ulong nExt2iBitRate)
             UInt32 lastAuSpn = 0;
             IMFData_CPI Data = default(IMFData_CPI);
 
-            UInt32 endPts = (UInt32)((UInt32)(pFile.m_pFile.PresentationEndTime >> 1) & (UInt32)0x7FFFFFFF);
+            UInt32 endPts = (UInt32)(pFile.m_pFile.PresentationEndTime >> 1) & (UInt32)0x7FFFFFFF;
 
             CIMF_cpi cpiHandler = new CIMF_cpi(pFile.m_pFile.ImfFolder, (byte)0);
             if (!cpiHandler.Open((byte)0, pCpiName))
@@ -2404,7 +2404,7 @@ ulong 	GetMinSizeExt2ByC3(ulong nExt1iSize, ulong nExt2iBitRate)
             spn = 0;
             while (cpiHandler.ReadRecord(ref Data))
             {
-                foundPts = (UInt32)((UInt32)((Data.uiPTS) >> 1) & (UInt32)0x7FFFFFFF);
+                foundPts = (UInt32)((Data.uiPTS) >> 1) & (UInt32)0x7FFFFFFF;
                 // Takes the end SPN of the record before the first entry at or after the time. A
                 // type-255 record matches on the presentation end time instead.
                 if (Data.byType != 255 && nPTS <= foundPts ||
