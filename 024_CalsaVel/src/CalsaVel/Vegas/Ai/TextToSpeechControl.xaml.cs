@@ -302,13 +302,13 @@ if (TryFindResource("VoiceComboBoxItemStyle") is Style vStyle)
                             // cached for reuse.
                             image.Freeze();
 
-                            var b = new ImageBrush(image)
+                            var imageBrush = new ImageBrush(image)
                             {
                                 Stretch = Stretch.UniformToFill,
                                 Opacity = 1.0
                             };
-                            if (b.CanFreeze) b.Freeze();
-                            result = b;
+                            if (imageBrush.CanFreeze) imageBrush.Freeze();
+                            result = imageBrush;
                         }
                         else
                         {
@@ -587,8 +587,8 @@ if (TryFindResource("VoiceComboBoxItemStyle") is Style vStyle)
             var textLength = InputTextBox.Text?.Length ?? 0;
             // With MinInputChars 1 and MaxInputChars 5000, a 5000-character text is accepted and
             // 5001 is not. Length counts UTF-16 units, not visible characters.
-            var length = textLength >= MinInputChars && textLength <= MaxInputChars;
-            var canGenerateBase = length && !_isGeneratingSpeech && _ttsCmd != null;
+            var lengthInRange = textLength >= MinInputChars && textLength <= MaxInputChars;
+            var canGenerateBase = lengthInRange && !_isGeneratingSpeech && _ttsCmd != null;
             var canGenerate = canGenerateBase && EvaluateGenerateGateForMode();
 
             StartButton.IsEnabled = canGenerate;
