@@ -465,22 +465,22 @@ namespace CalsaVel.Vegas.ProjectNotes
 			{
 				item.IsChecked = false;
 			}
-			MenuItem i = sender as MenuItem;
-			if(i != null)
+			MenuItem menuItem = sender as MenuItem;
+			if(menuItem != null)
 			{
-				i.IsChecked = true;
+				menuItem.IsChecked = true;
 
 				// FindName needs the applied template. Before that it returns null and the Fill
 				// assignment below would throw.
 				Path fill = (Path)m_defaultColorButton.Template.FindName("m_CustomizeColorFill", m_defaultColorButton);
-				int val = 0;
-				// A Tag that fails to parse leaves val at 0, which selects Track0.
-				Int32.TryParse(i.Tag.ToString(), out val);
+				int colorId = 0;
+				// A Tag that fails to parse leaves colorId at 0, which selects Track0.
+				Int32.TryParse(menuItem.Tag.ToString(), out colorId);
 				
-				DefaultColorID = val;
+				DefaultColorID = colorId;
 				// Assigning a brush instance replaces the DynamicResource reference held by the
 				// template.
-				fill.Fill = GetBrushFromID(val);
+				fill.Fill = GetBrushFromID(colorId);
 			}
 		}
 
