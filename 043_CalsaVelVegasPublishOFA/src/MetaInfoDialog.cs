@@ -39,7 +39,7 @@ namespace CalsaVel.Vegas.PublishOFA {
       private System.Windows.Forms.Label lblEstLength;
       private System.Windows.Forms.Label lblEstValueLength;
       private System.Windows.Forms.PictureBox pbxVimeoLogo;
-      private System.Windows.Forms.PictureBox pictureBox2;
+      private System.Windows.Forms.PictureBox pbxHeaderSeparator;
       private System.Windows.Forms.Label lblBroadcastOptions;
       private System.Windows.Forms.Label lblTags;
       private System.Windows.Forms.TextBox tbxTags;
@@ -481,7 +481,7 @@ namespace CalsaVel.Vegas.PublishOFA {
             lblEstLength = new System.Windows.Forms.Label();
             lblEstValueLength = new System.Windows.Forms.Label();
             pbxVimeoLogo = new System.Windows.Forms.PictureBox();
-            pictureBox2 = new System.Windows.Forms.PictureBox();
+            pbxHeaderSeparator = new System.Windows.Forms.PictureBox();
             lblBroadcastOptions = new System.Windows.Forms.Label();
             lblTags = new System.Windows.Forms.Label();
             tbxTags = new System.Windows.Forms.TextBox();
@@ -501,7 +501,7 @@ namespace CalsaVel.Vegas.PublishOFA {
             lblCategory = new System.Windows.Forms.Label();
             
             ((System.ComponentModel.ISupportInitialize)(pbxVimeoLogo)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(pictureBox2)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(pbxHeaderSeparator)).BeginInit();
             pnlBroadcastOptions.SuspendLayout();
             pnlRenderQuality.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(pbxFacebookLogo)).BeginInit();
@@ -585,12 +585,12 @@ namespace CalsaVel.Vegas.PublishOFA {
             pbxVimeoLogo.TabStop = false;
             pbxVimeoLogo.Click += new EventHandler(HandleLogoClick);
             //
-            // pictureBox2
+            // pbxHeaderSeparator
             //
-            resources.ApplyResources(pictureBox2, "pictureBox2");
-            pictureBox2.BackColor = System.Drawing.Color.Gainsboro;
-            pictureBox2.Name = "pictureBox2";
-            pictureBox2.TabStop = false;
+            resources.ApplyResources(pbxHeaderSeparator, "pbxHeaderSeparator");
+            pbxHeaderSeparator.BackColor = System.Drawing.Color.Gainsboro;
+            pbxHeaderSeparator.Name = "pbxHeaderSeparator";
+            pbxHeaderSeparator.TabStop = false;
             //
             // lblBroadcastOptions
             //
@@ -729,7 +729,7 @@ namespace CalsaVel.Vegas.PublishOFA {
             Controls.Add(lblTags);
             Controls.Add(tbxTags);
             Controls.Add(lblBroadcastOptions);
-            Controls.Add(pictureBox2);
+            Controls.Add(pbxHeaderSeparator);
             Controls.Add(pbxVimeoLogo);
             Controls.Add(lblEstValueLength);
             Controls.Add(lblEstLength);
@@ -750,7 +750,7 @@ namespace CalsaVel.Vegas.PublishOFA {
             Name = "MetaInfoDialog";
             HelpRequested += new System.Windows.Forms.HelpEventHandler(this.HandleHelpRequested);
             ((System.ComponentModel.ISupportInitialize)(pbxVimeoLogo)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(pictureBox2)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(pbxHeaderSeparator)).EndInit();
             pnlBroadcastOptions.ResumeLayout(false);
             pnlRenderQuality.ResumeLayout(false);
             pnlRenderQuality.PerformLayout();

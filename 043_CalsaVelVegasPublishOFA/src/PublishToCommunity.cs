@@ -254,16 +254,16 @@ namespace CalsaVel.Vegas.PublishOFA
                 string[] arrKeywords = keywords.Split(delimiters);
                 if (0 < arrKeywords.Length)
                 {
-                    bool fAppentComma = false;
+                    bool fAppendComma = false;
                     string clean;
                     foreach (string word in arrKeywords)
                     {
                         clean = word.Trim();
                         if (!String.IsNullOrEmpty(clean))
                         {
-                            if (fAppentComma) sbCleanKeywords.Append(',');
+                            if (fAppendComma) sbCleanKeywords.Append(',');
                             sbCleanKeywords.Append(clean);
-                            fAppentComma = true;
+                            fAppendComma = true;
                         }
                     }
                 }
