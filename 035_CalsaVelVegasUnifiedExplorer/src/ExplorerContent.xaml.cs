@@ -69,10 +69,9 @@ namespace CalsaVel.Vegas.UnifiedExplorer
                 ClearPendingThumbnailJobs();
                 DisconnectCurrentItem();
 
-                var item = value;
                 // The value must not be null; it is dereferenced unconditionally.
-                item.RaiseContentMediaInfoPriority();
-                m_currentItem = item;
+                value.RaiseContentMediaInfoPriority();
+                m_currentItem = value;
                 CreateListView(m_currentItem);
 
                 ConnectCurrentItem();
@@ -570,8 +569,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer
                     }
 
                     // The filter runs over a copy of FileItems.
-                    var itemsAsc = selectedItem.FileItems.ToList();
-                    foreach (var file in itemsAsc.Where(PassesFilter))
+                    foreach (var file in selectedItem.FileItems.ToList().Where(PassesFilter))
                     {
                         ContentList.Add(file);
                     }
@@ -1261,9 +1259,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer
                 item.CountMediaOnTime = 0;
 
                 // Update the explorer media with the new used count
-                var update = added;
-
-                foreach (var observable in update)
+                foreach (var observable in added)
                 {
                     // Exact string comparison of FilePath and Location. The first match wins.
                     if (observable.Location == item.Location)
