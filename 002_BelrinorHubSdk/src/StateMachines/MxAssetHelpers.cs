@@ -115,8 +115,7 @@ namespace Belrinor.Hub.Sdk.StateMachines
                 contentMap.Values.ToList().ForEach(c => tempList.Add(new MxAssetCollection(c)));
             } while (contentMap.Count == pageSize);
 
-            var returnList = tempList.ToList();
-            return returnList;
+            return tempList.ToList();
         }
 
         /// <summary>
