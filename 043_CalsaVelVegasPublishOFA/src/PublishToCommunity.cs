@@ -294,7 +294,7 @@ namespace CalsaVel.Vegas.PublishOFA
             {
                 // Seconds are converted to milliseconds for Timecode: 43200 * 1000 = 43,200,000
                 // ms. The int product stays in range for the 12-hour limit.
-                Timecode max_len = new Timecode((double)(max_duration * 1000));
+                Timecode max_len = new Timecode(max_duration * 1000);
                 if (m_Vegas.Project.Length.ToMilliseconds() >
                     max_len.ToMilliseconds())
                 {
