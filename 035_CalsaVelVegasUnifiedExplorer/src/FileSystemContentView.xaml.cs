@@ -726,10 +726,10 @@ namespace CalsaVel.Vegas.UnifiedExplorer
                 if (lvFiles.ItemContainerGenerator.ContainerFromIndex(i) is ListViewItem item)
                 {
                     Point p = item.TransformToAncestor(lvFiles).Transform(new Point(0, 0));
-                    double x = (double)p.X;
-                    double y = (double)p.Y;
-                    double w = (double)item.ActualWidth;
-                    double h = (double)item.ActualHeight;
+                    double x = p.X;
+                    double y = p.Y;
+                    double w = item.ActualWidth;
+                    double h = item.ActualHeight;
 
                     // if no intersection occurs to all selection box borders...
                     if (!((x + w) < left || (y + h) < top || (left + width) < x || (top + height) < y))

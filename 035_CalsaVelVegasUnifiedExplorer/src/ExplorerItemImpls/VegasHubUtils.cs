@@ -18,8 +18,7 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
                 ContainerTypes = new List<ContainerType>() { containerType }
             };
             var result = await HubIntegration.Container.List(parentGuid, filter);
-            var childrenView = await HubIntegration.Container.Get(result);
-            return childrenView;
+            return await HubIntegration.Container.Get(result);
         }
 
         /// <summary>
