@@ -148,10 +148,10 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
         /// </summary>
         async void IHubItemImpl.UpdateContainer(Action onFinished)
         {
-            IList<IContainer> temp = await BelrinorHubIntegration.HubIntegration.Container.Get(new List<Guid> { m_container.ContainerId });
-            if (temp != null)
+            IList<IContainer> containers = await BelrinorHubIntegration.HubIntegration.Container.Get(new List<Guid> { m_container.ContainerId });
+            if (containers != null)
             {
-                var iContainer = temp.FirstOrDefault();
+                var iContainer = containers.FirstOrDefault();
                 if (iContainer != null)
                 {
                     m_container = iContainer;
@@ -182,10 +182,10 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
 
         async void IExplorerItemImpl.Rename(string value)
         {
-            var temp = await BelrinorHubIntegration.HubIntegration.Container.Rename(m_container.ContainerId, value);
-            if (temp != null)
+            var renamedContainer = await BelrinorHubIntegration.HubIntegration.Container.Rename(m_container.ContainerId, value);
+            if (renamedContainer != null)
             {
-                m_container = temp;
+                m_container = renamedContainer;
             }
 
             // The playlist service runs even when the rename returned nothing, so m_container may

@@ -89,17 +89,17 @@ namespace CalsaVel.Vegas.UnifiedExplorer.ExplorerItemImpls
                 {
                     return;
                 }
-                var ip = ProgramEXE();
-                var ap = ProgramPath();
-                if (!String.IsNullOrEmpty(ip) && !String.IsNullOrEmpty(ap))
+                var programExe = ProgramEXE();
+                var programPath = ProgramPath();
+                if (!String.IsNullOrEmpty(programExe) && !String.IsNullOrEmpty(programPath))
                 {
-                    Process p = new Process();
-                    p.StartInfo.FileName = ip;
-                    p.StartInfo.WorkingDirectory = ap;
+                    Process process = new Process();
+                    process.StartInfo.FileName = programExe;
+                    process.StartInfo.WorkingDirectory = programPath;
 #if !DEBUG
-                    p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                    process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 #endif
-                    p.Start();                 
+                    process.Start();                 
                 }
             }
             catch (Exception)

@@ -83,21 +83,21 @@ namespace CalsaVel.Vegas.UnifiedExplorer.Storyblocks
                     return string.Empty;
                 }
 
-                int c = DownloadManager.DownloadsCount;
-                int f = DownloadManager.FinishedDownloadsCount;
-                long t = DownloadManager.TotalDownloadSizeBytes;
-                long tc = DownloadManager.CurrentDownloadSizeBytes;
+                int downloadsCount = DownloadManager.DownloadsCount;
+                int finishedCount = DownloadManager.FinishedDownloadsCount;
+                long totalBytes = DownloadManager.TotalDownloadSizeBytes;
+                long currentBytes = DownloadManager.CurrentDownloadSizeBytes;
                 // Multiplying before dividing keeps integer precision, e.g. 250 of 1000 bytes
                 // gives 25000 / 1000 = 25 percent.
-                int p = (int)((tc * 100) / t);
+                int percent = (int)((currentBytes * 100) / totalBytes);
 
                 FileSizeStringConverter converter = new FileSizeStringConverter();
-                string t_string = converter.Convert(t, typeof(string), null, null) as string;
-                string tc_string = converter.Convert(tc, typeof(string), null, null) as string;
+                string totalSize = converter.Convert(totalBytes, typeof(string), null, null) as string;
+                string currentSize = converter.Convert(currentBytes, typeof(string), null, null) as string;
 
                 // Arguments go in as finished, count, percent, current size, total size, matching
                 // the positions the localized format expects.
-                return String.Format(Localization.Storyblocks.DownloadStatistics, f, c, p, tc_string, t_string);
+                return String.Format(Localization.Storyblocks.DownloadStatistics, finishedCount, downloadsCount, percent, currentSize, totalSize);
             }
         }
 
