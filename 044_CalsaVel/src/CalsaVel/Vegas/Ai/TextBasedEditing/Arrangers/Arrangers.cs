@@ -112,8 +112,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
         public static string LRZ(string title)
         {
             // All localization keys for this panel share the "TextbasedEditing." prefix.
-            var translation = Vegas.LRZ("TextbasedEditing." + title);
-            return translation;
+            return Vegas.LRZ("TextbasedEditing." + title);
         }
 
         /// <summary>

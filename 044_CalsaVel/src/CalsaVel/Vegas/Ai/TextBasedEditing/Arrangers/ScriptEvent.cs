@@ -432,7 +432,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
         public static bool IsAnalyzedOnEventLevel(TrackEvent trackEvent)
         {
             bool isEventLevel = false;
-            var items = GetCustomData(trackEvent, out isEventLevel);
+            GetCustomData(trackEvent, out isEventLevel);
             return isEventLevel;
         }
     }
