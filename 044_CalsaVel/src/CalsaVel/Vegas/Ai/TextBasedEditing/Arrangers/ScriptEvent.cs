@@ -226,10 +226,10 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
         {
             using (new UndoBlock(Arrangers.LRZ("Undo.Message.Reset")))
             {
-                CustomDataContainer cont = trackEvent?.CustomData;
-                cont?.DeleteData(guidCustomDataWordList);
-                CustomDataContainer cont2 = trackEvent?.ActiveTake?.Media?.CustomData;
-                cont2?.DeleteData(guidCustomDataWordList);
+                CustomDataContainer eventData = trackEvent?.CustomData;
+                eventData?.DeleteData(guidCustomDataWordList);
+                CustomDataContainer mediaData = trackEvent?.ActiveTake?.Media?.CustomData;
+                mediaData?.DeleteData(guidCustomDataWordList);
             }
 
         }

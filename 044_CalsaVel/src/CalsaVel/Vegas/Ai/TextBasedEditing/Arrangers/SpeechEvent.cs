@@ -455,10 +455,10 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
                         // Converts word times into event-relative times by subtracting the speech
                         // event's offset; words at 12s and 15s with an offset of 10s give
                         // boundaries 2s and 5s.
-                        var miliSecondsTrackOffset = (long)speechEvent.Offset.Nanos;
+                        var trackOffsetNanos = speechEvent.Offset.Nanos;
 
-                        Timecode leftBoundry = Timecode.FromNanos(selectedItems.First().WordStartTime.Nanos - miliSecondsTrackOffset);
-                        Timecode rightBoundry = Timecode.FromNanos(selectedItems.Last().WordEndTime.Nanos - miliSecondsTrackOffset);
+                        Timecode leftBoundry = Timecode.FromNanos(selectedItems.First().WordStartTime.Nanos - trackOffsetNanos);
+                        Timecode rightBoundry = Timecode.FromNanos(selectedItems.Last().WordEndTime.Nanos - trackOffsetNanos);
 
                         var splitResult = SplitAndUngroup(trackEvent, leftBoundry, rightBoundry);
                         var firstPart = splitResult.FirstPart;
