@@ -69,9 +69,9 @@ namespace CalsaVel.Vegas.DetailedRenderLibrary
                     PerformanceCounterCategory category = new PerformanceCounterCategory("Process");
                     foreach (string instance in category.GetInstanceNames().Where(n => n.StartsWith(processName, StringComparison.OrdinalIgnoreCase)))
                     {
-                        using (PerformanceCounter id = new PerformanceCounter("Process", "ID Process", instance, true))
+                        using (PerformanceCounter idCounter = new PerformanceCounter("Process", "ID Process", instance, true))
                         {
-                            if ((int)id.RawValue == pid)
+                            if ((int)idCounter.RawValue == pid)
                             {
                                 found = instance;
                                 break;
