@@ -29,16 +29,16 @@ public abstract partial class Capture
     public bool FastMode{set{SetStyle(ControlStyles.UserPaint|ControlStyles.Opaque|ControlStyles.AllPaintingInWmPaint,value);}}
   }
 
-  private EventHandler ai, aj;
+  private EventHandler myCaptureBeginning, myCaptureComplete;
   public event EventHandler CaptureBeginning
   {
-    add{ai += value;}
-    remove{ai -= value;}
+    add{myCaptureBeginning += value;}
+    remove{myCaptureBeginning -= value;}
   }
   public event EventHandler CaptureComplete
   {
-    add{aj += value;}
-    remove{aj -= value;}
+    add{myCaptureComplete += value;}
+    remove{myCaptureComplete -= value;}
   }
   /// <summary>
   /// The UI is disabled before subscribers run. An exception from a subscriber is swallowed so it
@@ -52,11 +52,11 @@ public abstract partial class Capture
     RefreshMenuEnabled(false,true);
     RefreshClipPanelEnabled(false);
     RefreshStatusBarControlVisibility();
-    if(ai!=null)
+    if(myCaptureBeginning!=null)
     {
       try
       {
-        ai(this,EventArgs.Empty);
+        myCaptureBeginning(this,EventArgs.Empty);
       }
       catch
       {
@@ -81,11 +81,11 @@ public abstract partial class Capture
     ReportCaptureErrors(parent);
     FinishCapture();
     FinishCaptureUI();
-    if(aj!=null)
+    if(myCaptureComplete!=null)
     {
       try
       {
-        aj(this,EventArgs.Empty);
+        myCaptureComplete(this,EventArgs.Empty);
       }
       catch
       {
