@@ -487,10 +487,10 @@ namespace CalsaVel.Vegas
 				Validate();
 
 				// The out argument overwrites this initial true value.
-				bool flag = true;
-				myCOM.GetUseAlternateAdjEventBehavior(myTrackID, myEventID, out flag);
+				bool useAlternate = true;
+				myCOM.GetUseAlternateAdjEventBehavior(myTrackID, myEventID, out useAlternate);
 
-				return flag;
+				return useAlternate;
 			}
 			set
 			{
