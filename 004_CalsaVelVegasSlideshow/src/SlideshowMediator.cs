@@ -987,8 +987,7 @@ namespace CalsaVel.Vegas.Slideshow
 
 		private string GetTransitionsPath()
 		{
-			string path = Path.Combine( _vegas.InstallationDirectory, "CalsaVel.Vegas.Slideshow.xml" );
-			return path;
+			return Path.Combine( _vegas.InstallationDirectory, "CalsaVel.Vegas.Slideshow.xml" );
 		}
 
 		internal EventHandler<EventArgs> Load;
