@@ -979,7 +979,7 @@ namespace CalsaVel.Capture
 
 					if(info.IsSuperDevice)
 					{
-						SubDeviceInfo selectedSubDevice = info.SubDevice as SubDeviceInfo;
+						SubDeviceInfo selectedSubDevice = info.SubDevice;
 
 						foreach(SubDeviceInfo subInfo in info.SubDevices)
 						{

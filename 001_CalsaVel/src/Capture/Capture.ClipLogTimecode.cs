@@ -1065,7 +1065,7 @@ namespace CalsaVel.Capture {
 					// The duration is only shown when the end point is not earlier than the
 					// capture start. Compare returning -1 means earlier, such as after a rewind,
 					// and the display then keeps its last value.
-					if (-1 != (int)myDurationTimecode.Compare(myCaptureStartTime))
+					if (-1 != myDurationTimecode.Compare(myCaptureStartTime))
 					{
 					  myDurationTimecode.SubtractTimecode(myCaptureStartTime);
 					  SetTimecodeField(myDurationDisplay, myDurationTimecode);

@@ -848,7 +848,7 @@ namespace CalsaVel.Capture
 
 					ex.AddErrorDetails(LRZ("FmtClipOutNotSpecified"), clip.FilePath);
 				}
-				else if (-1 != (int) clip.In.Compare(clip.Out))
+				else if (-1 != clip.In.Compare(clip.Out))
 				{
 					if (ex == null)
 						ex = new CaptureException();

@@ -851,7 +851,7 @@ public class DialogButtonPacker : LayoutManager {
     {
         // Wraps the single button in an array so it goes through the array overload, which places
         // it flush with the bottom-right margin.
-        Pack((Control[])new Control[] {button});
+        Pack(new Control[] {button});
     }
 }
 

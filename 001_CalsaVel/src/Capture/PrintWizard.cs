@@ -761,7 +761,7 @@ namespace CalsaVel.Capture
 				InitLabel(myTestPatternTimeLabel, "lblPatternTime");
 				// The duration boxes use the controller's callback, so they share its timecode
 				// factory with the start time box.
-				myTestPatternTimeBox = new Controls.TimecodeControl( ST.MiniEditTrim, ((PrintController)myController).Callback );
+				myTestPatternTimeBox = new Controls.TimecodeControl( ST.MiniEditTrim, myController.Callback );
 				p.RowHeight = yCombo;
 				p.LeftMargin = wIndent;
 				p.SetColWidths( new int[] { wCol0, wTimeBox } );
@@ -778,7 +778,7 @@ namespace CalsaVel.Capture
 				p.Pack(myLeaderCheckBox);
 				p.Pack(CreateHRule(), 1);
 				InitLabel(myLeaderTimeLabel, "lblLeader");
-				myLeaderTimeBox = new Controls.TimecodeControl( ST.MiniEditTrim, ((PrintController)myController).Callback );
+				myLeaderTimeBox = new Controls.TimecodeControl( ST.MiniEditTrim, myController.Callback );
 				p.RowHeight = yCombo;
 				p.LeftMargin = wIndent;
 				p.SetColWidths( new int[] { wCol0, wTimeBox } );
@@ -793,7 +793,7 @@ namespace CalsaVel.Capture
 				p.Pack(myTrailerCheckBox);
 				p.Pack(CreateHRule(), 1);
 				InitLabel(myTrailerTimeLabel, "lblTrailer");
-				myTrailerTimeBox = new Controls.TimecodeControl( ST.MiniEditTrim, ((PrintController)myController).Callback );
+				myTrailerTimeBox = new Controls.TimecodeControl( ST.MiniEditTrim, myController.Callback );
 				p.RowHeight = yCombo;
 				p.LeftMargin = wIndent;
 				p.SetColWidths( new int[] { wCol0, wTimeBox } );
@@ -989,7 +989,7 @@ namespace CalsaVel.Capture
 				p.SetColWidths( new int[] { 0 } );
 				p.Pack(myPreviewCheckBox);
 				InitLabel(myStartTimeLabel, "lblStartTime");
-				myStartTimeBox = new Controls.TimecodeControl( ST.MiniEditTrim, ((PrintController)myController).Callback );
+				myStartTimeBox = new Controls.TimecodeControl( ST.MiniEditTrim, myController.Callback );
 				myStartTimeBox.ValueChanged += new EventHandler(HandleStartTimeChanged);
 				InitLabel(myEndTimeLabel, "lblEndTime");
 				myEndTimeBox.AutoSize = false;
@@ -1140,7 +1140,7 @@ namespace CalsaVel.Capture
 							start = mySMPTE as ISMPTETimecode;
 
 						// create a typed timecode control
-						myStartTimeBox.Value = ((PrintController)myController).CreateTimecode(start);
+						myStartTimeBox.Value = myController.CreateTimecode(start);
 					}
 					else {
 						// clear the start time if we don't have a device timecode
@@ -1351,7 +1351,7 @@ namespace CalsaVel.Capture
 				all_video = AutoEditPresetFlags.Video;
 
 			if (myLoadedAudioFormat != null) {
-				int cChannels = (int)myLoadedAudioFormat.NumChannels();
+				int cChannels = myLoadedAudioFormat.NumChannels();
 				if (cChannels > 12)
 					cChannels = 12;
 
@@ -1362,7 +1362,7 @@ namespace CalsaVel.Capture
 					all_audio |= (AutoEditPresetFlags)(1 << (iChannel + 8));
 			}
 
-			mask = (AutoEditPresetFlags)(all_video | all_audio);
+			mask = all_video | all_audio;
 			return mask;
 		}
 		
