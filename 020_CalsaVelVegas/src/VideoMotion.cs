@@ -200,7 +200,7 @@ namespace CalsaVel.Vegas {
         /// <param name="project">The project into which to add the new keyframe.</param>
         /// <param name="position">Specifies where in time the keyframe is located.</param>
         public VideoMotionKeyframe(Project project, Timecode position) : this(project, 0, INVALID_VMKEYFRAME_ID, VMKeyframeType.Position, INVALID_VMKEYFRAME_ID) {
-            this.addPosition = (Int64)position.Nanos;
+            this.addPosition = position.Nanos;
         }
 
         /// <summary>
