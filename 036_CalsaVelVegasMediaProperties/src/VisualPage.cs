@@ -304,7 +304,7 @@ namespace CalsaVel.Vegas.MediaProperties
             {
                 for (int i = 0; i < validColorSpaces.Length; i++)
                 {
-                    OcioColorSpacesLabels[(int)validColorSpaces[i]] = colorSpaceLabels[i];
+                    OcioColorSpacesLabels[validColorSpaces[i]] = colorSpaceLabels[i];
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace CalsaVel.Vegas.MediaProperties
             {
                 for (int i = 0; i < validTransfers.Length; i++)
                 {
-                    OcioTransfersLabels[(int)validTransfers[i]] = transferLabels[i];
+                    OcioTransfersLabels[validTransfers[i]] = transferLabels[i];
                 }
             }
         }
@@ -330,7 +330,7 @@ namespace CalsaVel.Vegas.MediaProperties
             {
                 for (int i = 0; i < validPrimaries.Length; i++)
                 {
-                    ColorPrimariesLabels[(uint)validPrimaries[i]] = primariesLabels[i];
+                    ColorPrimariesLabels[validPrimaries[i]] = primariesLabels[i];
                 }
             }
         }
@@ -343,7 +343,7 @@ namespace CalsaVel.Vegas.MediaProperties
             {
                 for (int i = 0; i < validTransfers.Length; i++)
                 {
-                    TransferCharacteristicsLabels[(uint)validTransfers[i]] = transferLabels[i];
+                    TransferCharacteristicsLabels[validTransfers[i]] = transferLabels[i];
                 }
             }
         }
@@ -356,7 +356,7 @@ namespace CalsaVel.Vegas.MediaProperties
             {
                 for (int i = 0; i < validCoeffs.Length; i++)
                 {
-                    MatrixCoefficientsLabels[(uint)validCoeffs[i]] = coeffLabels[i];
+                    MatrixCoefficientsLabels[validCoeffs[i]] = coeffLabels[i];
                 }
             }
         }
