@@ -875,7 +875,7 @@ namespace CalsaVel.Vegas.Slideshow
 			// Cursor positions at or before zero are reported as 0.
 			if ( _vegas.Transport.CursorPosition.ToMilliseconds() > 0 )
 			{
-				return _vegas.Transport.CursorPosition.ToMilliseconds() / 1000.0;
+				return _vegas.Transport.CursorPosition.ToMilliseconds() / SlideshowConstants.MILLISECONDS_PER_SECOND;
 			}
 			return 0.0;
 		}
