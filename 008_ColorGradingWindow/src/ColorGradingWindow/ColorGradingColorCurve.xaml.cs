@@ -580,7 +580,7 @@ namespace ColorGradingWindow
             // The result starts as a plain copy of positions and does not track the edit points.
             // It has to be rebuilt after any move.
             PointCollection points = new PointCollection(pointList.Count);
-            List<Tuple<Point, Point, Point>> mounking = new List<Tuple<Point, Point, Point>>();
+            List<Tuple<Point, Point, Point>> pointTriples = new List<Tuple<Point, Point, Point>>();
 
             // Connector lines are shared across all four curves through the static list, so every
             // call removes every curve's connectors, not only this list's. Only the curve being
@@ -614,32 +614,32 @@ namespace ColorGradingWindow
                     DrawConnectorLines(centerPoint, rightPoint, point);
                 }
 
-                var mounkee = Tuple.Create<Point, Point, Point>(leftPoint, centerPoint, rightPoint);
-                mounking.Add(mounkee);
+                var pointTriple = Tuple.Create<Point, Point, Point>(leftPoint, centerPoint, rightPoint);
+                pointTriples.Add(pointTriple);
             }
             // The triples are sorted by centre X so the curve runs left to right even if the list
             // order differs. Each triple stays intact, so a left handle always comes just before
             // its centre and a right handle just after.
-            mounking.Sort(delegate (Tuple<Point, Point, Point> a, Tuple<Point, Point, Point> b)
+            pointTriples.Sort(delegate (Tuple<Point, Point, Point> a, Tuple<Point, Point, Point> b)
             { return a.Item2.X.CompareTo(b.Item2.X); });
 
             // The flattened order is left, centre, right for each point. UpdatePath uses the first
             // entry as the start point and hands the rest to a PolyBezierSegment, which reads them
             // in groups of three (control, control, end). The start point should therefore have
             // only a right handle and the end point only a left one, or the groups shift.
-            foreach (Tuple<Point, Point, Point> mountain in mounking)
+            foreach (Tuple<Point, Point, Point> pointTriple in pointTriples)
             {
-                if (mountain.Item1.X != -9999)
+                if (pointTriple.Item1.X != -9999)
                 {
-                    points.Add(mountain.Item1);
+                    points.Add(pointTriple.Item1);
                 }
-                if (mountain.Item2.X != -9999)
+                if (pointTriple.Item2.X != -9999)
                 {
-                    points.Add(mountain.Item2);
+                    points.Add(pointTriple.Item2);
                 }
-                if (mountain.Item3.X != -9999)
+                if (pointTriple.Item3.X != -9999)
                 {
-                    points.Add(mountain.Item3);
+                    points.Add(pointTriple.Item3);
                 }
             }
             if (!this.SkipUndoblock)

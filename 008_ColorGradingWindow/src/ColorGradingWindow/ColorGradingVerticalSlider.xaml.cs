@@ -535,13 +535,13 @@ namespace ColorGradingWindow
             _mouseMoveTimer.Stop();
             _mouseMoveTimer.Start();
 
-            var mouseWeelperStep = (float) (10 / leftKeyModifier);
+            var wheelStepDivisor = (float) (10 / leftKeyModifier);
 
             if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
-                mouseWeelperStep = (float) (100 / leftKeyModifier);
+                wheelStepDivisor = (float) (100 / leftKeyModifier);
 
             var delta = e.Delta / 120f;
-            var deltaStep = delta / mouseWeelperStep;
+            var deltaStep = delta / wheelStepDivisor;
             if (deltaStep + VerticalSliderCurrentValue > VerticalSliderMaximum)
             {
                 VerticalSliderCurrentValue = VerticalSliderMaximum;
