@@ -38,7 +38,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
 		protected override WorkerCompleteEventArgs DoWork(bool cancelRequested, object genericArg)
 		{
-			DeviceClip nextClip = (DeviceClip)m_Request.Next();
+			DeviceClip nextClip = m_Request.Next();
 			while(nextClip != null)
 			{
 				// Cancellation is checked only between clips, so the clip in progress always
@@ -95,7 +95,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 				tea.ThumbnailCollection = tc;
 				DispatchProgressEvent(tea);
 
-				nextClip = (DeviceClip)m_Request.Next();
+				nextClip = m_Request.Next();
 			}
 
 			WorkerCompleteEventArgs wc = new WorkerCompleteEventArgs(null);

@@ -70,7 +70,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.AVCHD {
 		}
 		
         public ushort GetUint16(uint addr) {
-            uint res = (uint)((uint)m_data[m_base + addr] << 8) | ((uint)m_data[m_base + addr + 1]);
+            uint res = ((uint)m_data[m_base + addr] << 8) | ((uint)m_data[m_base + addr + 1]);
             return (ushort)res;
         }
 		
@@ -79,7 +79,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.AVCHD {
         /// the top byte is always zero.
         /// </summary>
         public uint GetLangCode(uint addr) {
-			uint res = (uint)((uint)m_data[m_base + addr] << 16) | ((uint)m_data[m_base + addr + 1] << 8) | ((uint)m_data[m_base + addr + 2]);
+			uint res = ((uint)m_data[m_base + addr] << 16) | ((uint)m_data[m_base + addr + 1] << 8) | ((uint)m_data[m_base + addr + 2]);
 			return res;
 		}
 
@@ -89,7 +89,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.AVCHD {
 
 			for (int i = 0; i < length; i++) {
 				// Each byte becomes one char with no text decoding.
-				str[i] = (char)m_data[(uint)(m_base + addr) + i];
+				str[i] = (char)m_data[m_base + addr + i];
 			}
 
 			return new string(str);
@@ -99,7 +99,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.AVCHD {
 			byte[] res = new byte[length];
 
 			for (int i = 0; i < length; i++) {
-                res[i] = m_data[(uint)(m_base + addr) + i];
+                res[i] = m_data[m_base + addr + i];
 			}
 
 			return res;

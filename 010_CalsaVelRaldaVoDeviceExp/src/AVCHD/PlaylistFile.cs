@@ -183,7 +183,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.AVCHD {
 			SubPathType = block.GetByte(addr++);
 			addr += 3;
 			// The count is a single byte, so there are at most 255 sub play items.
-			NumberOfSubPlayItems = (uint)block.GetByte(addr++);
+			NumberOfSubPlayItems = block.GetByte(addr++);
 			
 			blkSubPlayItems = null;
 
