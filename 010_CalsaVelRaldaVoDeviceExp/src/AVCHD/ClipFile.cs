@@ -65,8 +65,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.AVCHD {
 		
         public uint GetUint32(uint addr) {
 			// Bytes 00 00 01 2C give 300.
-			uint res = ((uint)m_data[m_base + addr] << 24) | ((uint)m_data[m_base + addr + 1] << 16) | ((uint)m_data[m_base + addr + 2] << 8) | ((uint)m_data[m_base + addr + 3]);
-			return res;
+			return ((uint)m_data[m_base + addr] << 24) | ((uint)m_data[m_base + addr + 1] << 16) | ((uint)m_data[m_base + addr + 2] << 8) | ((uint)m_data[m_base + addr + 3]);
 		}
 		
         public ushort GetUint16(uint addr) {
@@ -79,8 +78,7 @@ namespace CalsaVel.RaldaVo.DeviceExp.AVCHD {
         /// the top byte is always zero.
         /// </summary>
         public uint GetLangCode(uint addr) {
-			uint res = ((uint)m_data[m_base + addr] << 16) | ((uint)m_data[m_base + addr + 1] << 8) | ((uint)m_data[m_base + addr + 2]);
-			return res;
+			return ((uint)m_data[m_base + addr] << 16) | ((uint)m_data[m_base + addr + 1] << 8) | ((uint)m_data[m_base + addr + 2]);
 		}
 
 		
