@@ -205,7 +205,7 @@ namespace CalsaVel.RaldaVo.Skins
         /// </summary>
         public static bool IsDrawEdgeFlagSet(DrawEdgeFlags flags, DrawEdgeFlags flagsset)
         {
-            return (flags & flagsset) != (DrawEdgeFlags)0;
+            return (flags & flagsset) != 0;
         }
 
         /// <summary>

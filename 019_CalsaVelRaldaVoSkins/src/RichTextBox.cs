@@ -194,7 +194,7 @@ public class RichTextBox : System.Windows.Forms.RichTextBox
             {
               // The high word of WParam is the signed wheel delta; the short cast keeps the sign,
               // so a high word of 0xFF88 gives -120.
-              int delta = (int)(short)(((long)m.WParam) >> 16);
+              int delta = (short)(((long)m.WParam) >> 16);
               MouseEventArgs mouseArgs = 
                 new MouseEventArgs(MouseButtons.None, 0, loc.X, loc.Y, delta);
               SpecialMouseWheel(this, mouseArgs);
