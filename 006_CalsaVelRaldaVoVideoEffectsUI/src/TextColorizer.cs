@@ -1128,7 +1128,7 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 					}
 				} else if (ShowAlpha && Alpha < 1) {
 					using (Brush brush = DrawTools.CreateCheckboard(4, 4,
-						Color.FromArgb((int)ColorTools.ValueToByte(Alpha), Value.R, Value.G, Value.B))) {
+						Color.FromArgb(ColorTools.ValueToByte(Alpha), Value.R, Value.G, Value.B))) {
 						e.Graphics.FillRectangle(brush, bounds);
 					}
 				} else {
@@ -1936,7 +1936,7 @@ namespace CalsaVel.RaldaVo.VideoEffectsUI
 			alpha = LimitAlpha(alpha);
 			color = MakeOpaque(color);
 			if (recordRecent) {
-				RecentColorStore.Add(Color.FromArgb((int)ColorTools.ValueToByte(alpha), color.R, color.G, color.B));
+				RecentColorStore.Add(Color.FromArgb(ColorTools.ValueToByte(alpha), color.R, color.G, color.B));
 			}
 
 			// The range is read before setting SelectionColor, so the alpha covers the same
