@@ -1361,8 +1361,8 @@ namespace CalsaVel.RaldaVo.ExternalVideoDevice
 		{
 			// S_OK means dirty and S_FALSE means clean.
 			if (IsDirty)
-				return (Int32)WinError.S_OK;
-			return (Int32)WinError.S_FALSE;
+				return WinError.S_OK;
+			return WinError.S_FALSE;
 		}
 		public virtual void Apply()
 		{
