@@ -234,13 +234,13 @@ namespace CalsaVel.RaldaVo.ExternalVideoDevice
 				if (subdevices == null)
 					return null;
 
-				ArrayList array = new ArrayList();
+				ArrayList infos = new ArrayList();
 				foreach (IVideoSubDevice subdevice in subdevices)
-					array.Add(new SubDeviceInfo(DeviceID, subdevice));
+					infos.Add(new SubDeviceInfo(DeviceID, subdevice));
 
 				ReleaseIVideoSubDevices(subdevices);
 
-				return array;
+				return infos;
 			}
 		}
 
