@@ -259,14 +259,14 @@ namespace CalsaVel.RaldaVo.Skins
                     case (int)Win32.Msgs.WM_NCPAINT:
                         this.DoNCDraw();
                         break;
-                    // The returned brush fills the control's background, and SetBkMode 1
-                    // (transparent) stops the text cell from painting its own background over it.
+                    // The returned brush fills the control's background, and SetBkMode Transparent
+                    // stops the text cell from painting its own background over it.
                     case (int)Win32.Msgs.WM_CTLCOLORSTATIC:
                         IntPtr handle = m.WParam;
                         
                         Win32.COLORREF dummy = new Win32.COLORREF(Skins.Colors.ButtonText);
                         Win32.SetTextColor(handle, (int)dummy.ColorDWORD);
-                        Win32.SetBkMode(handle, 1);
+                        Win32.SetBkMode(handle, Win32.BkMode.Transparent);
                         m.Result = this.m_disabledBrush;
                         break;
                     // When enabled the edit area uses the highlight brush and skin text colour;
@@ -286,7 +286,7 @@ namespace CalsaVel.RaldaVo.Skins
                             foreRef = new Win32.COLORREF(Skins.Colors.GrayText);
                         }
                         Win32.SetTextColor(handle2, (int)foreRef.ColorDWORD);
-                        Win32.SetBkMode(handle2, 1);
+                        Win32.SetBkMode(handle2, Win32.BkMode.Transparent);
                         break;
                     default:
                         base.WndProc(ref m);
