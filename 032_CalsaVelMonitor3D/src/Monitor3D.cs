@@ -135,7 +135,7 @@ namespace CalsaVel.Monitor3D
             int dstStride = videoBuffer.RowBytes().ToInt32();
             // Copies the smaller of the two strides per row so neither buffer is overrun, e.g. a
             // 100-pixel ARGB row needs 400 bytes.
-            UIntPtr cb = new UIntPtr((uint)Math.Min((uint)Math.Abs(srcStride),(uint)Math.Abs(dstStride)));
+            UIntPtr cb = new UIntPtr(Math.Min((uint)Math.Abs(srcStride),(uint)Math.Abs(dstStride)));
             for(int iRow = 0; iRow < height; iRow++)
             {
                 CopyMemory(pBuffer, pImage, cb );
