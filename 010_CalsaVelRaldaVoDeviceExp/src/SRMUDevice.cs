@@ -67,22 +67,22 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
                 if (Directory.Exists(fileDirectory))
                 {
-                    string[] files = Directory.GetFiles(fileDirectory, M2TNamePattern);
-                    string[] files1 = Directory.GetFiles(fileDirectory, AVINamePattern);
-                    string[] files2 = new string[files.Length + files1.Length];
+                    string[] m2tFiles = Directory.GetFiles(fileDirectory, M2TNamePattern);
+                    string[] aviFiles = Directory.GetFiles(fileDirectory, AVINamePattern);
+                    string[] allFiles = new string[m2tFiles.Length + aviFiles.Length];
 
-                    files.CopyTo(files2, 0);
-                    files1.CopyTo(files2, files.Length);
+                    m2tFiles.CopyTo(allFiles, 0);
+                    aviFiles.CopyTo(allFiles, m2tFiles.Length);
 
                     // Sort the file list so that partial files (_DISC_xxx.M2T) come directly after
                     // the complete file in the list.
-                    Array.Sort(files2);
+                    Array.Sort(allFiles);
 
                     // i is advanced inside the body, because one pass can consume a clip and all
                     // of its continuation parts.
-                    for (int i = 0; i < files2.Length; )
+                    for (int i = 0; i < allFiles.Length; )
                     {
-                        FileInfo info = new FileInfo(files2[i]);
+                        FileInfo info = new FileInfo(allFiles[i]);
 
                         // check if size is zero --> broken clip
                         if (info.Length <= 0)
@@ -95,11 +95,11 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
                         DeviceClip videoFile = new DeviceClip();
 
-                        videoFile.FilePath = files2[i];
+                        videoFile.FilePath = allFiles[i];
                         videoFile.RecordTime = info.LastWriteTime;
                         videoFile.ID = string.Format("{0}_{1}_{2:D4}{3:D2}{4:D2}_{5:D2}{6:D2}{7:D2}",
                             storage.ID,
-                            Path.GetFileNameWithoutExtension(files2[i]),
+                            Path.GetFileNameWithoutExtension(allFiles[i]),
                             videoFile.RecordTime.Year,
                             videoFile.RecordTime.Month,
                             videoFile.RecordTime.Day,
@@ -107,7 +107,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
                             videoFile.RecordTime.Minute,
                             videoFile.RecordTime.Second);
 
-                        videoFile.Name = Path.GetFileNameWithoutExtension(files2[i]);
+                        videoFile.Name = Path.GetFileNameWithoutExtension(allFiles[i]);
                         videoFile.FileSize = info.Length;
 
                         recordDt = string.Format("{0:D4}{1:D2}{2:D2}_{3:D2}{4:D2}{5:D2}",
@@ -122,7 +122,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
                         // then the extension, e.g. yyyyMMdd_HHmmss + 10_0916 + .M2T. Names
                         // matching the patterns are at least 25 characters long, so Substring(0, 7)
                         // stays in range.
-                        videoFile.LocalFileName = recordDt + videoFile.Name.Substring(0, 7) + Path.GetExtension(files2[i]);
+                        videoFile.LocalFileName = recordDt + videoFile.Name.Substring(0, 7) + Path.GetExtension(allFiles[i]);
 
                         videoFile.LocalFilePath = Path.Combine(storage.CapturePath, videoFile.LocalFileName);
                         videoFile.Status = DeviceClip.StatusFlags.OnDevice;
@@ -151,19 +151,19 @@ namespace CalsaVel.RaldaVo.DeviceExp
 
                         List<string> videoList = new List<string>();
                         // i - 1 because i was already moved past this clip.
-                        videoList.Add(files2[i - 1]);
+                        videoList.Add(allFiles[i - 1]);
 
                         // Check if the next video is a continuation of the same video, i.e. Video 10 was larger than 2 GB and the second part 
                         // will be stored in a file with a _DISC_x_ extension. The "same video" check is done by looking for the identifying
                         // part of the file name, the first 7 characters. It will be like 10_0916. 
-                        if (Path.GetExtension(files2[i - 1]).Contains(".M2T") || Path.GetExtension(files2[i - 1]).Contains(".AVI"))
+                        if (Path.GetExtension(allFiles[i - 1]).Contains(".M2T") || Path.GetExtension(allFiles[i - 1]).Contains(".AVI"))
                         {
                             string nameToFind = videoFile.Name.Substring(0, 7);
                             // Parts follow their clip only because the list was sorted. The first
                             // file with a different 7-character prefix ends the group.
-                            for (int j = i; j < files2.Length; j++)
+                            for (int j = i; j < allFiles.Length; j++)
                             {
-                                string currentName = Path.GetFileNameWithoutExtension(files2[j]).Substring(0, 7);
+                                string currentName = Path.GetFileNameWithoutExtension(allFiles[j]).Substring(0, 7);
                                 if (currentName != nameToFind)
                                 {
                                     break;
@@ -173,11 +173,11 @@ namespace CalsaVel.RaldaVo.DeviceExp
                                     // i moves past every matching part, but zero-length parts add
                                     // no size and are not listed.
                                     i++;		// Skip the partial video.
-                                    FileInfo partialVideoInfo = new FileInfo(files2[j]);
+                                    FileInfo partialVideoInfo = new FileInfo(allFiles[j]);
                                     if (0 < partialVideoInfo.Length)
                                     {
                                         videoFile.FileSize += partialVideoInfo.Length;
-                                        videoList.Add(files2[j]);
+                                        videoList.Add(allFiles[j]);
                                     }
                                 }
                             }
