@@ -1080,7 +1080,7 @@ namespace CalsaVel.RaldaVo.DeviceExp
 						// its own length to Duration.
 						if (files != null && files.Count > 1)
 						{
-							// somehow VEGAS gets confused with clip duration and M2T count see AS-17866
+							// somehow VEGAS gets confused with clip duration and M2T count
 							for (int j1 = 1; j1 < files.Count; j1++)
 							{
 								if (File.Exists(files[j1]))
