@@ -894,8 +894,8 @@ namespace CalsaVel.RaldaVo.DeviceExp
 			ClipInfo ci = new ClipInfo();
 			// The name is written into a fixed 260-character buffer, and longer paths are cut at
 			// 260. ntLength of -1 is passed for the length together with a start of 0.
-			ci.fileName = new char[260];
-			path.CopyTo(0, ci.fileName, 0, Math.Min(path.Length, 260));
+			ci.fileName = new char[ClipInfo.MAX_PATH];
+			path.CopyTo(0, ci.fileName, 0, Math.Min(path.Length, ClipInfo.MAX_PATH));
 			ci.ntStart = 0L;
 			ci.ntLength = -1L;
 			return ci;
