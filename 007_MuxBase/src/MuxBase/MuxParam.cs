@@ -459,34 +459,34 @@ namespace MuxBase
                 // objects get_ClipInfo returns for the name.
                 for (int j = 0; j < cci.NextClip.Count; j++)
                 {
-                    int hoge = Clip_Filename.CompareTo(cci.NextClip[j].ClipFileName);
-                    if (hoge == 0)
+                    int order = Clip_Filename.CompareTo(cci.NextClip[j].ClipFileName);
+                    if (order == 0)
                     {
                         return true;
                     }
-                    else if (hoge < 0)
+                    else if (order < 0)
                     {
-                        DbInformation_SeenFromClip hoge2 = get_ClipInfo(Clip_Filename);
-                        cci.NextClip.Insert(j, hoge2);
+                        DbInformation_SeenFromClip clipInfo = get_ClipInfo(Clip_Filename);
+                        cci.NextClip.Insert(j, clipInfo);
                         break;
                     }
                     else if (j + 1 >= cci.NextClip.Count)
                     {
-                        DbInformation_SeenFromClip hoge2 = get_ClipInfo(Clip_Filename);
-                        cci.NextClip.Add(hoge2);
+                        DbInformation_SeenFromClip clipInfo = get_ClipInfo(Clip_Filename);
+                        cci.NextClip.Add(clipInfo);
                         break;
                     }
                 }
                 // The loop does not run on an empty list, so the first entry is added here.
                 if (cci.NextClip.Count == 0)
                 {
-                    DbInformation_SeenFromClip hoge2 = get_ClipInfo(Clip_Filename);
-                    cci.NextClip.Add(hoge2);
+                    DbInformation_SeenFromClip clipInfo = get_ClipInfo(Clip_Filename);
+                    cci.NextClip.Add(clipInfo);
                 }
             }
             else
             {
-                DbInformation_SeenFromClip hoge2 = null;
+                DbInformation_SeenFromClip clipInfo = null;
                 if (cci.PrevClip == null)
                 {
                     cci.PrevClip = new List<DbInformation_SeenFromClip>();
@@ -494,21 +494,21 @@ namespace MuxBase
                 // Same ordering and duplicate rule as NextClip above.
                 for (int j = 0; j < cci.PrevClip.Count; j++)
                 {
-                    int hoge = Clip_Filename.CompareTo(cci.PrevClip[j].ClipFileName);
-                    if (hoge == 0)
+                    int order = Clip_Filename.CompareTo(cci.PrevClip[j].ClipFileName);
+                    if (order == 0)
                     {
                         return true;
                     }
-                    else if (hoge < 0)
+                    else if (order < 0)
                     {
-                        hoge2 = get_ClipInfo(Clip_Filename);
-                        cci.PrevClip.Insert(j, hoge2);
+                        clipInfo = get_ClipInfo(Clip_Filename);
+                        cci.PrevClip.Insert(j, clipInfo);
                         break;
                     }
                     else if (j + 1 >= cci.PrevClip.Count)
                     {
-                        hoge2 = get_ClipInfo(Clip_Filename);
-                        cci.PrevClip.Add(hoge2);
+                        clipInfo = get_ClipInfo(Clip_Filename);
+                        cci.PrevClip.Add(clipInfo);
                         break;
                     }
                 }
@@ -516,8 +516,8 @@ namespace MuxBase
                 if (cci.PrevClip.Count == 0)
                 {
 
-                    hoge2 = get_ClipInfo(Clip_Filename);
-                    cci.PrevClip.Add(hoge2);
+                    clipInfo = get_ClipInfo(Clip_Filename);
+                    cci.PrevClip.Add(clipInfo);
                 }
             }
             return true;
@@ -555,13 +555,13 @@ namespace MuxBase
 
                 for (int i = 0; i < ClipInfo.MultiAngle.FileName.Count; i++)
                 {
-                    int hoge = ClipInfo.MultiAngle.FileName[i].CompareTo(ma.AngleClipInfoFileNames[j]);
+                    int order = ClipInfo.MultiAngle.FileName[i].CompareTo(ma.AngleClipInfoFileNames[j]);
 
-                    if (hoge == 0)
+                    if (order == 0)
                     {
                         break;/*該当あり*/
                     }
-                    else if (hoge > 0)
+                    else if (order > 0)
                     {
                         ClipInfo.MultiAngle.FileName.Insert(
                              i
@@ -623,13 +623,13 @@ namespace MuxBase
             {
                 for (int i = 0; i < ClipInfo.MultiAngle.FileName.Count; i++)
                 {
-                    int hoge = ClipInfo.MultiAngle.FileName[i].CompareTo(mc.subClip_entry[j].Clip_Information_file_name);
+                    int order = ClipInfo.MultiAngle.FileName[i].CompareTo(mc.subClip_entry[j].Clip_Information_file_name);
 
-                    if (hoge == 0)
+                    if (order == 0)
                     {
                         break;/*該当あり*/
                     }
-                    else if (hoge > 0)
+                    else if (order > 0)
                     {
                         ClipInfo.MultiAngle.FileName.Insert(
                              i
@@ -732,12 +732,12 @@ namespace MuxBase
 
             for (int i = 0; i < ClipInfo1.PairClip.Count; i++)
             {
-                int hoge = ClipInfo1.PairClip[i].ClipFileName.CompareTo(ClipInfo2.ClipFileName);
-                if (hoge == 0)
+                int order = ClipInfo1.PairClip[i].ClipFileName.CompareTo(ClipInfo2.ClipFileName);
+                if (order == 0)
                 {
                     break;
                 }
-                else if (hoge > 0)
+                else if (order > 0)
                 {
                     ClipInfo1.PairClip.Insert(i, ClipInfo2);
                     break;

@@ -115,9 +115,9 @@ namespace MuxBase
                 foreach (MuxCommon.MuxStatusCode enumNum in enumList)
                 {
                     String enumName = Enum.GetName(Type.GetType("MuxCommon.MuxStatusCode"), enumNum);
-                    StatusCodeTableInfo temp = new StatusCodeTableInfo();
-                    temp.StatusNum = enumNum;
-                    statusCodeTable[enumName] = temp;
+                    StatusCodeTableInfo ctInfo = new StatusCodeTableInfo();
+                    ctInfo.StatusNum = enumNum;
+                    statusCodeTable[enumName] = ctInfo;
                 }
 
 
@@ -139,34 +139,34 @@ namespace MuxBase
                 for (int i = 0; i < muxStatusCodeList.MuxStatusCodeStrings.Count; i++)
                 {
                     string name = muxStatusCodeList.MuxStatusCodeStrings[i].MuxStatusCodeName;
-                    StatusCodeTableInfo temp = (StatusCodeTableInfo)statusCodeTable[name];
-                    if (temp != null)
+                    StatusCodeTableInfo ctInfo = (StatusCodeTableInfo)statusCodeTable[name];
+                    if (ctInfo != null)
                     {
                         if (muxStatusCodeList.MuxStatusCodeStrings[i].IsStatusStringNull())
                         {
-                            temp.StatusString = null;
+                            ctInfo.StatusString = null;
                         }
                         else
                         {
-                            temp.StatusString = muxStatusCodeList.MuxStatusCodeStrings[i].StatusString;
+                            ctInfo.StatusString = muxStatusCodeList.MuxStatusCodeStrings[i].StatusString;
                         }
 
                         if (muxStatusCodeList.MuxStatusCodeStrings[i].IsTemplate1Null())
                         {
-                            temp.Template1 = null;
+                            ctInfo.Template1 = null;
                         }
                         else
                         {
-                            temp.Template1 = muxStatusCodeList.MuxStatusCodeStrings[i].Template1;
+                            ctInfo.Template1 = muxStatusCodeList.MuxStatusCodeStrings[i].Template1;
                         }
 
                         if (muxStatusCodeList.MuxStatusCodeStrings[i].IsTemplate2Null())
                         {
-                            temp.Template2 = null;
+                            ctInfo.Template2 = null;
                         }
                         else
                         {
-                            temp.Template2 = muxStatusCodeList.MuxStatusCodeStrings[i].Template2;
+                            ctInfo.Template2 = muxStatusCodeList.MuxStatusCodeStrings[i].Template2;
                         }
                     }
                 }
