@@ -214,14 +214,14 @@ namespace DBComp
             {
                 // Works on a local copy of the thread field, so a concurrent Termination that sets
                 // the field to null cannot make the checks below dereference null.
-                Thread tret = m_pProcThread;
-                if (tret != null)
+                Thread thread = m_pProcThread;
+                if (thread != null)
                 {
                     // A suspended worker cannot see the abort flag, so it is resumed first.
                     // Otherwise the abort request would wait until some later Resume.
                     if (m_bPause)
                     {
-                        tret.Resume();
+                        thread.Resume();
                         m_bPause = false;
                     }
 
@@ -252,10 +252,10 @@ namespace DBComp
 
             try
             {
-                Thread tret = m_pProcThread;
+                Thread thread = m_pProcThread;
                 // Setters are refused while generation is running, because the worker reads
                 // m_MarkLists, m_EpMapPlayLists and m_Clip.
-                if ((tret != null) && tret.IsAlive)
+                if ((thread != null) && thread.IsAlive)
                 {
                     this.ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_INVALID_API_CALLORDER, "XML is analyzed, and generated.");
                     return false;
@@ -333,8 +333,8 @@ namespace DBComp
 
             try
             {
-                Thread tret = m_pProcThread;
-                if ((tret != null) && (tret.IsAlive))
+                Thread thread = m_pProcThread;
+                if ((thread != null) && (thread.IsAlive))
                 {
                     this.ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_INVALID_API_CALLORDER, "XML is analyzed, and generated.");
                     return false;
@@ -382,10 +382,10 @@ namespace DBComp
         {
             try
             {
-                Thread tret = m_pProcThread;
+                Thread thread = m_pProcThread;
                 // The m_bPause check keeps Suspend from running twice, so one Resume is always
                 // enough to restart the thread.
-                if ((tret != null) && (tret.IsAlive) && (m_bPause == false))
+                if ((thread != null) && (thread.IsAlive) && (m_bPause == false))
                 {
                     m_pProcThread.Suspend();
                     m_bPause = true;
@@ -405,10 +405,10 @@ namespace DBComp
         {
             try
             {
-                Thread tret = m_pProcThread;
+                Thread thread = m_pProcThread;
                 // Resumes only a thread this class marked as paused, so a thread that was never
                 // suspended does not throw ThreadStateException.
-                if ((tret != null) && (tret.IsAlive) && m_bPause)
+                if ((thread != null) && (thread.IsAlive) && m_bPause)
                 {
                     m_pProcThread.Resume();
                     m_bPause = false;
@@ -440,8 +440,8 @@ namespace DBComp
             {
                 // Reads the thread field once into a local so the null and IsAlive checks and the
                 // wait act on the same thread object.
-                Thread tret = m_pProcThread;
-                if ((tret != null) && (tret.IsAlive))
+                Thread thread = m_pProcThread;
+                if ((thread != null) && (thread.IsAlive))
                 {
                     // A suspended thread can never finish, so it is resumed before the join.
                     // Without this, Join would always time out and the thread would always be
@@ -476,8 +476,8 @@ namespace DBComp
         // ret True:成功 False:失敗
         public bool Create(string xmlFileName, string outputPathName, int[] id)
         {
-            Thread tret = m_pProcThread;
-            if ((tret != null) && tret.IsAlive)
+            Thread thread = m_pProcThread;
+            if ((thread != null) && thread.IsAlive)
             {
                 this.ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_INVALID_API_CALLORDER, "XML is analyzed, and generated.");
                 return false;
@@ -498,8 +498,8 @@ namespace DBComp
         {
             ExecuteStatusInfo = new StatusInfo();
             ExecuteStatusInfo.FileName = m_OutputPathName;
-            Thread tret = m_pProcThread;
-            if ((tret != null) && tret.IsAlive)
+            Thread thread = m_pProcThread;
+            if ((thread != null) && thread.IsAlive)
             {
                 ExecuteStatusInfo.StatusNum = MuxCommon.MuxStatusCode.MUX_SN_S_PROC_DB;
                 return ProgressRetCode.PRC_EXECUTE;

@@ -110,10 +110,10 @@ namespace DBComp.dBparse {
             // then 64 bits of secondary counts and reserved bits.
             UInt32 dwLength = 128u;
             UInt32 i = 0u;
-            STN_table sTn_Table = pPlayItem.stn_table;
-            if (0u < sTn_Table.number_of_primary_video_stream_entries) {
+            STN_table stnTable = pPlayItem.stn_table;
+            if (0u < stnTable.number_of_primary_video_stream_entries) {
                 do {
-                    Stream pStream = ((IList)sTn_Table.loop_primary_video_stream)[(Int32)i] as Stream;
+                    Stream pStream = ((IList)stnTable.loop_primary_video_stream)[(Int32)i] as Stream;
                     // Each stream costs 80 bits for the 1-byte length plus 9-byte stream_entry,
                     // and 48 bits for the 1-byte length plus 5-byte attributes. The defaults 9 and
                     // 5 match that fixed budget, so variable-sized attributes are not sized from
@@ -129,14 +129,14 @@ namespace DBComp.dBparse {
                     i += 1u;
                     // The table is re-read on each pass because STN_table is copied into a local;
                     // the length updates go through the Stream references, not this copy.
-                    sTn_Table = pPlayItem.stn_table;
-                } while (i < sTn_Table.number_of_primary_video_stream_entries);
+                    stnTable = pPlayItem.stn_table;
+                } while (i < stnTable.number_of_primary_video_stream_entries);
             }
             UInt32 j = 0u;
-            sTn_Table = pPlayItem.stn_table;
-            if (0u < sTn_Table.number_of_primary_audio_stream_entries) {
+            stnTable = pPlayItem.stn_table;
+            if (0u < stnTable.number_of_primary_audio_stream_entries) {
                 do {
-                    Stream pStream = ((IList)sTn_Table.loop_primary_audio_stream)[(Int32)j] as Stream;
+                    Stream pStream = ((IList)stnTable.loop_primary_audio_stream)[(Int32)j] as Stream;
                     dwLength += 80u;
                     if (pStream.stream_entry.length == 0) {
                         pStream.stream_entry.length = 9;
@@ -146,17 +146,17 @@ namespace DBComp.dBparse {
                         pStream.stream_attributes.length = 5;
                     }
                     j += 1u;
-                    sTn_Table = pPlayItem.stn_table;
-                } while (j < sTn_Table.number_of_primary_audio_stream_entries);
+                    stnTable = pPlayItem.stn_table;
+                } while (j < stnTable.number_of_primary_audio_stream_entries);
             }
             UInt32 k = 0u;
-            sTn_Table = pPlayItem.stn_table;
+            stnTable = pPlayItem.stn_table;
             // The PG/textST loop covers the PiP entries as well as the plain ones, so
             // loop_PG_textST_stream must hold at least the sum of both counts. write_STN_table
             // walks the same range.
-            if (0u < sTn_Table.number_of_PiP_PG_textST_stream_entries_plus + sTn_Table.number_of_PG_textST_stream_entries) {
+            if (0u < stnTable.number_of_PiP_PG_textST_stream_entries_plus + stnTable.number_of_PG_textST_stream_entries) {
                 do {
-                    Stream pStream = ((IList)sTn_Table.loop_PG_textST_stream)[(Int32)k] as Stream;
+                    Stream pStream = ((IList)stnTable.loop_PG_textST_stream)[(Int32)k] as Stream;
                     dwLength += 80u;
                     if (pStream.stream_entry.length == 0) {
                         pStream.stream_entry.length = 9;
@@ -166,14 +166,14 @@ namespace DBComp.dBparse {
                         pStream.stream_attributes.length = 5;
                     }
                     k += 1u;
-                    sTn_Table = pPlayItem.stn_table;
-                } while (k < sTn_Table.number_of_PiP_PG_textST_stream_entries_plus + sTn_Table.number_of_PG_textST_stream_entries);
+                    stnTable = pPlayItem.stn_table;
+                } while (k < stnTable.number_of_PiP_PG_textST_stream_entries_plus + stnTable.number_of_PG_textST_stream_entries);
             }
             UInt32 l = 0u;
-            sTn_Table = pPlayItem.stn_table;
-            if (0u < sTn_Table.number_of_IG_stream_entries) {
+            stnTable = pPlayItem.stn_table;
+            if (0u < stnTable.number_of_IG_stream_entries) {
                 do {
-                    Stream pStream = ((IList)sTn_Table.loop_IG_stream)[(Int32)l] as Stream;
+                    Stream pStream = ((IList)stnTable.loop_IG_stream)[(Int32)l] as Stream;
                     dwLength += 80u;
                     if (pStream.stream_entry.length == 0) {
                         pStream.stream_entry.length = 9;
@@ -183,14 +183,14 @@ namespace DBComp.dBparse {
                         pStream.stream_attributes.length = 5;
                     }
                     l += 1u;
-                    sTn_Table = pPlayItem.stn_table;
-                } while (l < sTn_Table.number_of_IG_stream_entries);
+                    stnTable = pPlayItem.stn_table;
+                } while (l < stnTable.number_of_IG_stream_entries);
             }
             UInt32 m = 0u;
-            sTn_Table = pPlayItem.stn_table;
-            if (0u < sTn_Table.number_of_secondary_audio_stream_entries) {
+            stnTable = pPlayItem.stn_table;
+            if (0u < stnTable.number_of_secondary_audio_stream_entries) {
                 do {
-                    Secondary_Audio_Stream secondary_Audio_Stream = sTn_Table.loop_secondary_audio_stream[(Int32)m];
+                    Secondary_Audio_Stream secondary_Audio_Stream = stnTable.loop_secondary_audio_stream[(Int32)m];
                     dwLength += 80u;
                     if (secondary_Audio_Stream.stream_entry.length == 0) {
                         secondary_Audio_Stream.stream_entry.length = 9;
@@ -217,14 +217,14 @@ namespace DBComp.dBparse {
                         dwLength += 8u;
                     }
                     m += 1u;
-                    sTn_Table = pPlayItem.stn_table;
-                } while (m < sTn_Table.number_of_secondary_audio_stream_entries);
+                    stnTable = pPlayItem.stn_table;
+                } while (m < stnTable.number_of_secondary_audio_stream_entries);
             }
             UInt32 n = 0u;
-            sTn_Table = pPlayItem.stn_table;
-            if (0u < sTn_Table.number_of_secondary_video_stream_entries) {
+            stnTable = pPlayItem.stn_table;
+            if (0u < stnTable.number_of_secondary_video_stream_entries) {
                 do {
-                    Secondary_Video_Stream secondary_Video_Stream = ((IList)sTn_Table.loop_secondary_video_stream)[(Int32)n] as Secondary_Video_Stream;
+                    Secondary_Video_Stream secondary_Video_Stream = ((IList)stnTable.loop_secondary_video_stream)[(Int32)n] as Secondary_Video_Stream;
                     dwLength += 80u;
                     if (secondary_Video_Stream.stream_entry.length == 0) {
                         secondary_Video_Stream.stream_entry.length = 9;
@@ -258,8 +258,8 @@ namespace DBComp.dBparse {
                         dwLength += 8u;
                     }
                     n += 1u;
-                    sTn_Table = pPlayItem.stn_table;
-                } while (n < sTn_Table.number_of_secondary_video_stream_entries);
+                    stnTable = pPlayItem.stn_table;
+                } while (n < stnTable.number_of_secondary_video_stream_entries);
             }
             // STN_table length excludes its own 16-bit field.
             if (pPlayItem.stn_table.length == 0) {
