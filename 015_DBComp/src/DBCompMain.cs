@@ -186,15 +186,13 @@ namespace DBComp
         // 映像集ファイル作成しスレッド開始
         public void ProcThreadMain()
         {
-            bool flag = true;
-
             CwdxParse par = new CwdxParse(this, this.ErrDelegate, this.WngDelegate);
 
             try
             {
                 // m_bAnalyzeXmlFlag is set only when ParseXML returns true. A false result or an
                 // exception leaves it false, so the setters stay usable afterwards.
-                if (par.ParseXML(m_XmlFileName, m_OutputPathName, m_ID, m_pNotice) == flag)
+                if (par.ParseXML(m_XmlFileName, m_OutputPathName, m_ID, m_pNotice))
                 {
                     m_bAnalyzeXmlFlag = true;
                 }
@@ -248,8 +246,6 @@ namespace DBComp
         public bool SetMoviePlayLists(ref MuxBase.MPLSInfo[] MPLSInfo)
 #pragma warning restore 0109
         {
-            bool flag = true;
-
             try
             {
                 Thread thread = m_pProcThread;
@@ -262,7 +258,7 @@ namespace DBComp
                 }
                 // Setters are also refused after a successful parse. Clean or Initialize must
                 // reset m_bAnalyzeXmlFlag before new input is accepted.
-                if (m_bAnalyzeXmlFlag == flag)
+                if (m_bAnalyzeXmlFlag)
                 {
                     this.ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_INVALID_API_CALLORDER, "XML is analyzed, and generation ends.");
                     return false;
@@ -329,8 +325,6 @@ namespace DBComp
         // ret True:成功 False:失敗
         public bool SetDbInformation_SeenFromClip(ref MuxBase.DbInformation_SeenFromClip[] DbInformation_SeenFromClip)
         {
-            bool flag = true;
-
             try
             {
                 Thread thread = m_pProcThread;
@@ -339,7 +333,7 @@ namespace DBComp
                     this.ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_INVALID_API_CALLORDER, "XML is analyzed, and generated.");
                     return false;
                 }
-                if (m_bAnalyzeXmlFlag == flag)
+                if (m_bAnalyzeXmlFlag)
                 {
                     this.ThrowMuxErr(MuxCommon.MuxStatusCode.MUX_INVALID_API_CALLORDER, "XML is analyzed, and generation ends.");
                     return false;
@@ -536,10 +530,9 @@ namespace DBComp
                 var multi = playItem.multiAngleEntry;
                 if (multi != null)
                 {
-                    var entryAngle = multi;
-                    for (int j = 0; j < entryAngle.AngleClipInfoFileNames.Length; j++)
+                    for (int j = 0; j < multi.AngleClipInfoFileNames.Length; j++)
                     {
-                        use.AddClip(entryAngle.AngleClipInfoFileNames[j]);
+                        use.AddClip(multi.AngleClipInfoFileNames[j]);
                     }
                 }
             }
