@@ -417,8 +417,7 @@ namespace TS_Wapper
 	    unsafe public string GetTSCoreVersionNumber()
 	    {
 		    // The version string is built from the char pointer that the native muxer returns.
-		    string strRef = new string(ts_comp.CTsMuxer.version_no_ref());
-		    return strRef;
+		    return new string(ts_comp.CTsMuxer.version_no_ref());
 	    }
 
 	    [return: MarshalAs(UnmanagedType.U1)]
