@@ -160,12 +160,12 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom
         //==================================================
         public bool IsMuxingDone()
         {
-            int fTransDone = (int)FALSE;
+            int fTransDone = FALSE;
             // Adding 0 through Interlocked gives an atomic read, so a value set by the callback
             // thread is seen here.
             fTransDone = Interlocked.Add(ref m_fMuxingDone, 0);
 
-            return (fTransDone == (int)TRUE);
+            return (fTransDone == TRUE);
         }
         //==================================================
         // HasMoreEvents
