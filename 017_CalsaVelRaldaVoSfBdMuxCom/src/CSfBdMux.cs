@@ -173,17 +173,17 @@ namespace CalsaVel.RaldaVo.SfBdMuxCom
         public bool HasMoreEvents()
         {
 
-            bool iRet = false;
+            bool hasEvents = false;
 
             // Queue is not thread-safe. Every access locks SyncRoot, because CallBackProc enqueues
             // from the controller's thread. This throws NullReferenceException if Initialize was
             // never called.
             lock (m_queueStatusItems.SyncRoot)
             {
-                iRet = (0 < m_queueStatusItems.Count);
+                hasEvents = (0 < m_queueStatusItems.Count);
             }
 
-            return iRet;
+            return hasEvents;
         }
         //==================================================
         // GetNextEvent
