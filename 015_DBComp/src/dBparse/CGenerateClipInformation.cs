@@ -100,7 +100,6 @@ namespace DBComp.dBparse
         /// <returns></returns>
         private uint calcSize_ClipInfo(ref CParseClipDescriptor.ClipInfo pClipInfo)
         {
-            const Boolean flg = true;
             // The base of 1440 bits is replaced, not added to, when ATC delta is on. With 0 delta
             // entries the formula gives (0+13)*112 = 1456, so the ATC case can never be smaller
             // than the base.
@@ -114,7 +113,7 @@ namespace DBComp.dBparse
             }
 
             // ATC 変更
-            if (pClipInfo.is_ATC_delta == flg)
+            if (pClipInfo.is_ATC_delta)
             {
                 calc_size = (pClipInfo.atc_delta_info.number_of_ATC_delta_entries + (uint)13) * 112;
             }
@@ -327,8 +326,6 @@ namespace DBComp.dBparse
         /// <param name="pClipInfo"></param>
         private void write_ClipInfo(ref CParseClipDescriptor.ClipInfo pClipInfo)
         {
-            const Boolean flg = true;
-
             // Packs one 64-bit word, from high bits to low: length, the 16-bit reserved_1,
             // clip_stream_type, then application_type. Each of the last two fills one byte.
             this.set_integer(
@@ -347,7 +344,7 @@ namespace DBComp.dBparse
             this.set_integer(
                 (
                     // ATC 変更確認      
-                    ( pClipInfo.is_ATC_delta == flg ? (uint)1 : 0 )
+                    ( pClipInfo.is_ATC_delta ? (uint)1 : 0 )
                     // 予約領域
                     | ( pClipInfo.reserved_for_future_use_2 << 1)
                 )
@@ -381,7 +378,7 @@ namespace DBComp.dBparse
             this.set_byteArray(pClipInfo.TS_type_info_block.stream_format_name);
 
             // 変更有無設定
-            if (pClipInfo.is_ATC_delta == flg)
+            if (pClipInfo.is_ATC_delta)
             {
                 CParseClipDescriptor.ATC_delta_info atcDeltaInfo = pClipInfo.atc_delta_info;
 
@@ -591,8 +588,6 @@ namespace DBComp.dBparse
         /// <param name="pStreamCodingInfo"></param>
         private void write_StreamCodingInfo(ref CParseClipDescriptor.StreamCodingInfo pStreamCodingInfo)
         {
-            const Boolean flg = true;
-            
             // The coding info length goes in the high byte and stream_coding_type in the low byte.
             this.set_integer(
                 (ushort)
@@ -624,7 +619,7 @@ namespace DBComp.dBparse
                         )
                         | (cv.reserved_for_future_use_1 & 0x03)
                     ) << 1
-                    | (cv.cc_flag == flg ? (ushort)1 : 0))
+                    | (cv.cc_flag ? (ushort)1 : 0))
                     << 17 
                     | (
                         cv.reserved_for_future_use_2 & 0x1ffff

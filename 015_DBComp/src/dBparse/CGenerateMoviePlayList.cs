@@ -95,9 +95,8 @@ namespace DBComp.dBparse {
         /// </summary>
         private UInt32 calcSize_PlayItem(PlayItem pPlayItem)
         {
-            const bool bIsMultiAngle = true;
             UInt32 dwItemLength;
-            if (pPlayItem.is_multi_angle == bIsMultiAngle) {
+            if (pPlayItem.is_multi_angle) {
                 // A single-angle item has a fixed 272-bit body. Multi-angle adds 16 bits of angle
                 // header plus 80 bits (5 + 4 + 1 bytes) for each angle after the first. Example: 3
                 // angles give 2 * 80 + 288 = 448.
@@ -297,11 +296,10 @@ namespace DBComp.dBparse {
 
         private UInt32 calcSize_SubPlayItem(SubPlayItem pSubPlayItem)
         {
-            const Boolean bIsMultiClip = true;
             // A single-clip SubPlayItem is 240 bits. Multi-clip adds 16 bits of header plus 80
             // bits per clip after the first, so 2 clips give 80 + 256 = 336.
             var ret = 240u;
-            if (pSubPlayItem.is_multi_Clip_entries == bIsMultiClip) {
+            if (pSubPlayItem.is_multi_Clip_entries) {
                 ret = (pSubPlayItem.multi_clip_entries.number_of_Clip_entries - 1u) * 80u + 256u;
             }
             if (pSubPlayItem.length == 0) {
@@ -463,7 +461,6 @@ namespace DBComp.dBparse {
 
         private void write_PlayItem([In] PlayItem pPlayItem)
         {
-            const Boolean bIsMultiAngle = true;
             set_integer(pPlayItem.length);
             set_string(pPlayItem.clip_Information_file_name, 5u);
             set_string(pPlayItem.clip_codec_identifier, 4u);
@@ -490,7 +487,7 @@ namespace DBComp.dBparse {
             } else {
                 set_reservedForFutureUse(pPlayItem.sel_reserved_for_future_use);
             }
-            if (pPlayItem.is_multi_angle == bIsMultiAngle) {
+            if (pPlayItem.is_multi_angle) {
                 set_byte(pPlayItem.multi_clip_entries.number_of_angles);
                 PlayItem_Multi_clip_entries multi_clip_entries = pPlayItem.multi_clip_entries;
                 var angleFlags = (Byte)(multi_clip_entries.reserved_for_future_use << 2);
@@ -700,7 +697,6 @@ namespace DBComp.dBparse {
 
         private void write_SubPlayItem([In] SubPlayItem pSubPlayItem)
         {
-            const Boolean bIsMultiClip = true;
             set_integer(pSubPlayItem.length);
             set_string(pSubPlayItem.clip_Information_file_name, 5u);
             set_string(pSubPlayItem.clip_codec_identifier, 4u);
@@ -717,7 +713,7 @@ namespace DBComp.dBparse {
             set_integer(pSubPlayItem.subPlayItem_OUT_time);
             set_integer(pSubPlayItem.sync_PlayItem_id);
             set_integer(pSubPlayItem.sync_start_PTS_of_PlayItem);
-            if (pSubPlayItem.is_multi_Clip_entries == bIsMultiClip) {
+            if (pSubPlayItem.is_multi_Clip_entries) {
                 set_byte(pSubPlayItem.multi_clip_entries.number_of_Clip_entries);
                 set_reservedForFutureUse(pSubPlayItem.multi_clip_entries.reserved_for_future_use);
                 Int32 clipIndex = 0;
@@ -786,12 +782,11 @@ namespace DBComp.dBparse {
             var j = 0;
             var playList = pDBData.playList;
             Int32 itemCount = playList.number_of_PlayItems;
-            const Boolean bIsMultiAngle = true;
             if (0 < itemCount) {
                 PlayItem[] playItems = playList.loop_PlayItem;
                 do {
                     PlayItem playItem = playItems[j];
-                    if (playItem.is_multi_angle == bIsMultiAngle) {
+                    if (playItem.is_multi_angle) {
                         i = playItem.multi_clip_entries.number_of_angles + i;
                     } else {
                         i++;
@@ -807,7 +802,6 @@ namespace DBComp.dBparse {
         /// </summary>
         private int getSubPathClipCount([In] ref DBData pDBData)
         {
-            Boolean bIsMultiClip = true;
             Int32 clipCount = 0;
             Int32 subPathIndex = 0;
             PlayList playList = pDBData.playList;
@@ -822,7 +816,7 @@ namespace DBComp.dBparse {
                         SubPlayItem[] subPlayItems = subPath.loop_SubPlayItem;
                         do {
                             SubPlayItem subPlayItem = subPlayItems[subPlayItemIndex];
-                            if (subPlayItem.is_multi_Clip_entries == bIsMultiClip) {
+                            if (subPlayItem.is_multi_Clip_entries) {
                                 clipCount = subPlayItem.multi_clip_entries.number_of_Clip_entries + clipCount;
                             } else {
                                 clipCount++;
