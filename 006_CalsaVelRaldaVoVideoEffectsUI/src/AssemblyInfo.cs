@@ -1,4 +1,0 @@
-using System.Runtime.CompilerServices;
-
-[assembly: InternalsVisibleTo("006_CalsaVelRaldaVoVideoEffectsUI.Tests")]
-[assembly: InternalsVisibleTo("Examples")]

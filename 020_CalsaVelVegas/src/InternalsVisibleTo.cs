@@ -1,4 +1,0 @@
-using System.Runtime.CompilerServices;
-
-// The unit tests build a CustomDataContainer over their own store (its constructor is internal).
-[assembly: InternalsVisibleTo("020_CalsaVelVegas.Tests")]

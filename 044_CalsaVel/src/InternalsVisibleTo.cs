@@ -1,2 +1,0 @@
-// The unit tests reach the speech-to-text analysis (internal).
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("044_CalsaVel.Tests")]

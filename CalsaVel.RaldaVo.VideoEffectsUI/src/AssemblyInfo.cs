@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("CalsaVel.RaldaVo.VideoEffectsUI.Tests")]
+[assembly: InternalsVisibleTo("Examples")]
