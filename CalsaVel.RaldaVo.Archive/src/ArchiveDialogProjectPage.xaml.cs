@@ -113,6 +113,12 @@ namespace CalsaVel.RaldaVo.Archive
                 return false;
             }
 
+            // Path calls throw on invalid path characters, such as the quotes of a pasted "C:\a.veg".
+            if (path.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
+            {
+                return false;
+            }
+
             // Splitting on invalid characters yields more than one part when any are present, e.g.
             // "a?b.veg" gives two parts.
             String[] parts = Path.GetFileName(path).Split(Path.GetInvalidFileNameChars());
