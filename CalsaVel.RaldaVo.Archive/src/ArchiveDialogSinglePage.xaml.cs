@@ -322,7 +322,7 @@ namespace CalsaVel.RaldaVo.Archive
                 dlg.OverwritePrompt = true;
 
                 // capture extension
-                String ext = Choices.ArchiveType.ProjectFileExtension;
+                String ext = Choices.ArchiveType != null ? Choices.ArchiveType.ProjectFileExtension : null;
                 if (ext != null)
                 {
                     // With a null extension the dialog gets no filter or default extension and
