@@ -24,6 +24,10 @@ namespace CalsaVel.RaldaVo.Archive
         /// Once the user accepts offline media, later attempts to finish do not ask again.
         /// </summary>
         private bool m_offlineConfirmed;
+        /// <summary>
+        /// False when an earlier page leads here, so Back returns to it.
+        /// </summary>
+        private bool m_isFirstPage;
 
         public ArchiveDialogSinglePage(ArchiveChoices dataContext) : this(dataContext, true)
         {
@@ -37,6 +41,7 @@ namespace CalsaVel.RaldaVo.Archive
         {
             InitializeComponent();
             SetupSkins();
+            m_isFirstPage = isFirstPage;
             this.Loaded += ArchiveDialogSinglePage_Loaded;
             // No page follows this one: its forward button reads Finish.
             Controls.IsLastPage = true;
@@ -146,11 +151,11 @@ namespace CalsaVel.RaldaVo.Archive
         }
 
         /// <summary>
-        /// As the first page there is nothing to go back to.
+        /// As the first page there is nothing to go back to; after the type page, Back returns to it.
         /// </summary>
         protected override bool CanGoBack()
         {
-            return false;
+            return !m_isFirstPage;
         }
 
         /// <summary>
