@@ -199,8 +199,13 @@ namespace CalsaVel.RaldaVo.Archive
             {
                 dlg.Title = LocalizedStrings.Title_SelectProjectFile;
 
-                dlg.InitialDirectory = Path.GetDirectoryName(Choices.ProjectFile);
-                dlg.FileName = Path.GetFileName(Choices.ProjectFile);
+                // An empty box or invalid path characters would make these path calls throw.
+                if (!String.IsNullOrWhiteSpace(Choices.ProjectFile) &&
+                    Choices.ProjectFile.IndexOfAny(Path.GetInvalidPathChars()) < 0)
+                {
+                    dlg.InitialDirectory = Path.GetDirectoryName(Choices.ProjectFile);
+                    dlg.FileName = Path.GetFileName(Choices.ProjectFile);
+                }
                 dlg.OverwritePrompt = true;
 
                 // capture extension

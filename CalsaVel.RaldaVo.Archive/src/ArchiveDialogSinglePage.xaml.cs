@@ -321,9 +321,14 @@ namespace CalsaVel.RaldaVo.Archive
             {
                 dlg.Title = LocalizedStrings.Title_SelectProjectFile;
 
-                // Starts browsing from the folder and name of the current choice.
-                dlg.InitialDirectory = Path.GetDirectoryName(Choices.ProjectFile);
-                dlg.FileName = Path.GetFileName(Choices.ProjectFile);
+                // Starts browsing from the folder and name of the current choice; an empty box or
+                // invalid path characters would make these path calls throw.
+                if (!String.IsNullOrWhiteSpace(Choices.ProjectFile) &&
+                    Choices.ProjectFile.IndexOfAny(Path.GetInvalidPathChars()) < 0)
+                {
+                    dlg.InitialDirectory = Path.GetDirectoryName(Choices.ProjectFile);
+                    dlg.FileName = Path.GetFileName(Choices.ProjectFile);
+                }
                 dlg.OverwritePrompt = true;
 
                 // capture extension
