@@ -96,5 +96,14 @@ namespace OFXInteropTests
             Assert.Equal(5, table[2].Green);
             Assert.Null(RtfLibrary.ColorTable.FromRtf(g));
         }
+
+        [Fact]
+        public void SpacesBetweenColorTableEntriesAddNoEntries()
+        {
+            Group g = RtfLibrary.ParseRtf(@"{\colortbl ;\red1\green2\blue3; \red4\green5\blue6; }");
+            var table = RtfLibrary.ColorTable.FromRtf((Group)g.Items[0]);
+            Assert.Equal(3, table.Count);
+            Assert.Equal(5, table[2].Green);
+        }
     }
 }

@@ -79,7 +79,7 @@ namespace CalsaVel.RaldaVo.TextGen.OFXInterop.Rtf
                         Text t = (Text)item;
                         // A run of several ';' with no colour words between them adds that many
                         // entries, each with 0,0,0 values.
-                        int count = t.GetValue(0).Length;
+                        int count = t.GetValue(0).Count(c => c == ';');
                         for (int i = 0; i < count; i++)
                         {
                             ct.Add(ci);
