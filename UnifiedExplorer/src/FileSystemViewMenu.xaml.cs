@@ -100,12 +100,13 @@ namespace CalsaVel.Vegas.UnifiedExplorer
         }
 
         /// <summary>
-        /// Only the sort field is passed on to the content view; sortDirection is accepted here but
-        /// not forwarded.
+        /// SortBy reads the content view's SortDirection flag and then inverts it, so the chosen
+        /// direction is written to the flag first, as SetDefaultSort does with the saved one.
         /// </summary>
         private void NotifySortBy(string sortBy, string sortDirection)
         {
             // make call
+            FileSystemWrapper.ContentView.SortDirection = sortDirection == Descending.Tag.ToString();
             FileSystemWrapper.ContentView.SortBy(sortBy);
         }
 
