@@ -1096,6 +1096,7 @@ private bool CheckSeamlessConnection( ulong nExtSsSize,  ulong nExtSizeSsFrom,  
       }
       m_bLayerBreakDone = false;
       m_bBackUpFileAdjustDone = false;
+      m_nMirrorLBN = 0;
       return (AllocateAD());
     }
     private bool IsRequiredAED()

@@ -101,6 +101,29 @@ namespace FileAllocator.Tests
             Assert.Equal(vm.SearchFile(11).GetTopLBN() + 6, b.GetExtent(1).LBN);
         }
 
+        [Fact]
+        public void Allocate_AedRerunWithMirrorBeforeMultiAngle_PlacesTheMirrorAgain()
+        {
+            // 113 extents a file require the AED layout, which runs the allocation a second time
+            var sizes = new uint[113];
+            for (int i = 0; i < sizes.Length; i++) sizes[i] = 32;
+            vm.AddDirectory(0, 1, "BDMV");
+            vm.AddDirectory(1, 2, "STREAM");
+            vm.AddFile(1, 10, "index.bdmv", RealFile("index.bdmv", 5000), null);
+            vm.AddFile(2, 11, "00001.m2ts", RealFile("00001.m2ts", 6144 * 113), ExtentIfo("a", sizes));
+            vm.AddFile(2, 12, "00002.m2ts", RealFile("00002.m2ts", 6144 * 113), ExtentIfo("b", sizes));
+            Assert.True(vm.AddPhysicalFileGroup((byte)enumPhysicalGroup.Normal, 1, new uint[] { 10 }));
+            Assert.True(vm.AddPhysicalFileGroup((byte)enumPhysicalGroup.MultiAngle, 2, new uint[] { 11, 12 }));
+            CAllocator alloc = Allocator();
+            alloc.IsMirrorSpec = true;
+            alloc.MirrorBeforeID = 11;
+
+            Assert.True(alloc.Allocate(), string.Join("|", err.GetErrorList()));
+
+            // the mirror (32 + metadata) is placed again, before the first angle
+            Assert.True(vm.SearchFile(11).GetTopLBN() >= vm.MirrorLBN + 32 + vm.MetadataMirrorFile);
+        }
+
         /// <summary>extent.ifo of the TS stage: a 10-byte header, then big-endian start and size (packets).</summary>
         string ExtentIfo(string name, params uint[] sizes)
         {
