@@ -107,13 +107,14 @@ namespace FileAllocator
         }
 
         /// <summary>
-        /// Unlike the constructor, Clear leaves m_nFirstAuIndex unchanged; the candidate list is
-        /// replaced with a new one, so a list obtained earlier is no longer the live one.
+        /// The candidate list is replaced with a new one, so a list obtained earlier is no longer
+        /// the live one.
         /// </summary>
         public void Clear()
         {
             // 初期化
             m_nExtentIndex = -1;            // Extentのインデックス
+            m_nFirstAuIndex = -1;           // Extentの最初のAUのインデックス
             m_nFirstAuStartATC = -1;        // Extentの最初のAUの開始ATC
             m_nFirstAuEndATC = -1;          // Extentの最初のAUの終了ATC
             m_nNextExtAuIndex = -1;         // Extentの次Extentの最初のAUのインデックス

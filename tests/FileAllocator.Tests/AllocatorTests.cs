@@ -160,6 +160,15 @@ namespace FileAllocator.Tests
         }
 
         [Fact]
+        public void FinalAuCandidateInfo_Clear_ResetsTheFirstAuIndexWithTheOtherFields()
+        {
+            var info = new CFinalAuCandidateInfo(1) { FirstAuIndex = 40, FirstAuStartATC = 1000 };
+            info.Clear();
+            Assert.Equal(-1, info.FirstAuStartATC);
+            Assert.Equal(-1, info.FirstAuIndex);
+        }
+
+        [Fact]
         public void ExtentStartPointInfo_WrittenInTheImfFolderWithBigEndianSpns()
         {
             vm.AddFile(0, 10, "00001.m2ts", RealFile("00001.m2ts", 10), dir);
