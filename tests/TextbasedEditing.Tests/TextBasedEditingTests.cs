@@ -259,6 +259,23 @@ namespace TextBasedEditing.Tests
         }
 
         [Fact]
+        public void Pasting_at_the_first_word_of_an_event_puts_the_clip_where_the_event_began()
+        {
+            StoreWords();
+            myEvent.Start = Timecode.FromSeconds(2);
+            SpeechEvent.SpeechEventItem item = SpeechItem(myEvent);
+            Select(item, "big");
+            SpeechEvent.PerformCopy(item);
+
+            Select(item, null); // the pause before the first word
+            SpeechEvent.PerformPaste(item);
+
+            TrackEvents events = myEngine.Vegas.Project.Tracks[0].Events;
+            Assert.Contains(events, e => e.Start.Nanos == Seconds(2).Nanos && e.ActiveTake.Offset.Nanos == Seconds(1).Nanos);
+            Assert.Contains(events, e => e.Start.Nanos == Seconds(2.4).Nanos && e.ActiveTake.Offset.Nanos == 0);
+        }
+
+        [Fact]
         public void Script_edits_are_saved_to_the_media_words()
         {
             StoreWords();

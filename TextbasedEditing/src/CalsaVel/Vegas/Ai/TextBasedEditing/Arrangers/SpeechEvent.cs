@@ -291,6 +291,9 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
                             // the event start.
                             var splitTime = firstItem.WordStartTime - TimeCode.FromTimecode(trackEvent.ActiveTake.Offset);
                             bool rippleActive = vegas.GetPreference(TPreferenceBOOLType.EditingRippleActiveTrack);
+                            // Timeline position of the paste point: the event start plus the
+                            // relative split time, read before the event is moved to open the gap.
+                            var start = Timecode.FromNanos(splitTime.Nanos + trackEvent.Start.Nanos);
 
                             // Splits only when the paste point lies past the event's first 10
                             // nanoseconds; otherwise the whole event is moved instead.
@@ -327,10 +330,6 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
                                     } 
                                 }
                             }
-
-                            // Timeline position of the paste point: the event start plus the
-                            // relative split time.
-                            var start = Timecode.FromNanos(splitTime.Nanos + trackEvent.Start.Nanos);
 
                             if (rippleActive)
                             {
