@@ -222,6 +222,17 @@ namespace TextBasedEditing.Tests
         }
 
         [Fact]
+        public async Task Analysing_without_a_speech_hub_address_fails_naming_it()
+        {
+            myEngine.Vegas.SetPreference(TPreferenceStringType.RecognitionServiceProductKey, ServicesFixture.ProductKey);
+            ScriptEvent.ScriptEventItem item = ScriptItem();
+
+            var e = await Assert.ThrowsAsync<ArgumentException>(() => SpeechToText.AnalyzeAsync(myEngine.Vegas, item, "token", CancellationToken.None));
+
+            Assert.Contains("HubUrl", e.Message);
+        }
+
+        [Fact]
         public async Task Audio_sent_without_a_connection_fails_instead_of_being_lost()
         {
             myEngine.Vegas.SetPreference(TPreferenceStringType.RecognitionServiceHubUrl, myServices.SpeechHubUrl);

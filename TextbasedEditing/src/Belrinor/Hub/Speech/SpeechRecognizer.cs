@@ -41,7 +41,7 @@ namespace Belrinor.Hub.Speech
         /// <param name="token">The access token required to access the Vegas Hub services.</param>
         public SpeechRecognizer(SpeechRecognizerConfig recognizerConfig, ProductConfig productConfig, string token)
         {
-            // If any check below fails, construction still returns, but connection stays null.
+            // If any check below fails, construction throws and the caller gets no instance.
             try
             {
              
@@ -122,6 +122,7 @@ namespace Belrinor.Hub.Speech
             }
             catch (Exception)
             {
+                throw;
             }
         }
         #endregion
@@ -134,8 +135,7 @@ namespace Belrinor.Hub.Speech
         /// <exception cref="NotImplementedException">This State is not implemented on this connection</exception>
         public ConnectionState GetConnectionState()
         {
-            // When the constructor rejected its input, the connection is missing, and this reports
-            // Disconnected instead of throwing.
+            // Without a connection this reports Disconnected instead of throwing.
             if (connection is null)
             {
                 return ConnectionState.Disconnected;
