@@ -97,7 +97,7 @@ namespace CalsaVel.Vegas.Ai.TextBasedEditing.Arrangers
                 // Custom sits at index 0 and the presets follow, so preset i of the generator is
                 // at combo index i + 1. Elsewhere, SelectedIndex 0 is read as "custom font and
                 // position".
-                Combobox_Preset.SelectedIndex = 53;
+                Combobox_Preset.SelectedIndex = 0;
 
                 PropertyInfo[] colorInfo = typeof(System.Windows.Media.Colors).GetProperties();
                 int index = 0;
