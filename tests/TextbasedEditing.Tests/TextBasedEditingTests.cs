@@ -222,6 +222,17 @@ namespace TextBasedEditing.Tests
         }
 
         [Fact]
+        public async Task Analysing_without_a_speech_hub_address_fails_naming_it()
+        {
+            myEngine.Vegas.SetPreference(TPreferenceStringType.RecognitionServiceProductKey, ServicesFixture.ProductKey);
+            ScriptEvent.ScriptEventItem item = ScriptItem();
+
+            var e = await Assert.ThrowsAsync<ArgumentException>(() => SpeechToText.AnalyzeAsync(myEngine.Vegas, item, "token", CancellationToken.None));
+
+            Assert.Contains("HubUrl", e.Message);
+        }
+
+        [Fact]
         public async Task Audio_sent_without_a_connection_fails_instead_of_being_lost()
         {
             myEngine.Vegas.SetPreference(TPreferenceStringType.RecognitionServiceHubUrl, myServices.SpeechHubUrl);
@@ -256,6 +267,23 @@ namespace TextBasedEditing.Tests
             Assert.Equal(Seconds(1).Nanos, pasted.ActiveTake.Offset.Nanos);
             // the part after the paste point made room for it
             Assert.Contains(events, e => e.Start.Nanos == Seconds(2.9).Nanos && e.ActiveTake.Offset.Nanos == Seconds(0.5).Nanos);
+        }
+
+        [Fact]
+        public void Pasting_at_the_first_word_of_an_event_puts_the_clip_where_the_event_began()
+        {
+            StoreWords();
+            myEvent.Start = Timecode.FromSeconds(2);
+            SpeechEvent.SpeechEventItem item = SpeechItem(myEvent);
+            Select(item, "big");
+            SpeechEvent.PerformCopy(item);
+
+            Select(item, null); // the pause before the first word
+            SpeechEvent.PerformPaste(item);
+
+            TrackEvents events = myEngine.Vegas.Project.Tracks[0].Events;
+            Assert.Contains(events, e => e.Start.Nanos == Seconds(2).Nanos && e.ActiveTake.Offset.Nanos == Seconds(1).Nanos);
+            Assert.Contains(events, e => e.Start.Nanos == Seconds(2.4).Nanos && e.ActiveTake.Offset.Nanos == 0);
         }
 
         [Fact]
