@@ -27,10 +27,9 @@ namespace CalsaVel.Vegas
     public enum VMKeyframeType
     {
         /// <summary>
-        /// None and Mask share the value 1, so they compare equal and a stored 1 cannot tell them
-        /// apart. Count follows Mask and so gets 2.
+        /// -1 lies outside the 0 to 1 range of the keyframe lists. Count follows Mask and so gets 2.
         /// </summary>
-        None = 1,
+        None = -1,
         Position = 0,
         Mask = 1,
         Count

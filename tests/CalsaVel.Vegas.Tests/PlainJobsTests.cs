@@ -134,6 +134,16 @@ namespace CalsaVel.Vegas.Tests
         }
     }
 
+    public class VideoMotionTypeTests
+    {
+        [Fact]
+        public void KeyframeListTypesAreDistinct()
+        {
+            // the host keeps Position (0) and Mask (1) lists; None names neither
+            Assert.Equal(3, new[] { VMKeyframeType.None, VMKeyframeType.Position, VMKeyframeType.Mask }.Distinct().Count());
+        }
+    }
+
     public class LogFileTests
     {
         [Fact]
