@@ -305,10 +305,11 @@ namespace CalsaVel.Vegas.MobileSync
                         var state = m_Vegas.BeginRender(args);
 
                         // Canceled, Rendering and Waiting all count as a successful start; any
-                        // other state means the render never began, and the finished handler stays
-                        // subscribed.
+                        // other state means the render never began, so the finished handler is
+                        // unhooked before the error.
                         if (RenderStatus.Canceled != state &&  RenderStatus.Rendering != state && RenderStatus.Waiting != state)
                         {
+                            m_Vegas.RenderFinished -= new RenderStatusEventHandler(this.HandleRenderFinished);
                             throw new ApplicationException(LocalizedStrings.Err_RenderStartFail);
                         }
                     }

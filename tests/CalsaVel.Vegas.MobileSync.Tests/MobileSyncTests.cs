@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using CalsaVel.Vegas;
 using CalsaVel.Vegas.MobileSync;
@@ -107,6 +109,54 @@ namespace MobileSync.Tests
                 Assert.Contains("already prepared", driver.Seen.Last());
             }
             Assert.Equal(rendered, File.GetLastWriteTimeUtc(video));
+        }
+
+        /// <summary>The host's COM object, whose BeginRender refuses every render (E_FAIL).</summary>
+        private class RefusingRender : RealProxy
+        {
+            private readonly IVegasCOM myInner;
+
+            public RefusingRender(IVegasCOM inner) : base(typeof(IVegasCOM)) { myInner = inner; }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                object[] args = call.Args;
+                try
+                {
+                    object result = call.MethodName == "BeginRender" ? unchecked((int)0x80004005) : call.MethodBase.Invoke(myInner, args);
+                    return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    return new ReturnMessage(ex.InnerException, call);
+                }
+            }
+        }
+
+        [Fact]
+        public void SyncToMobile_RenderThatFailsToStart_LeavesLaterRendersAlone()
+        {
+            SavedProject("p.veg");
+            string earlier = Path.Combine(mySyncDir, "p-MobileSync-All.mp4");
+            File.WriteAllBytes(earlier, new byte[10]);
+            myEngine.Vegas = new Vegas((IVegasCOM)new RefusingRender(myEngine.COM).GetTransparentProxy());
+            ModuleLoader loader = new ModuleLoader(myEngine.Vegas);
+            loader.LoadModules(typeof(MobileSyncModule).Assembly);
+            CustomCommand sync = loader.Find("SyncToMobile");
+            sync.GetType().GetField("defaultSyncPath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sync, mySyncDir);
+
+            // the dialog, then "prepare the clip again?" without its sidecar
+            using (DialogDriver driver = new DialogDriver(DialogDriver.Click("OK"), DialogDriver.Click("OK")))
+            {
+                sync.Invoke();
+                Assert.Equal(0, driver.Pending);
+            }
+            Assert.Contains(myEngine.Log, l => l.Contains("could not be started"));
+
+            // another render, not this command's, is canceled: the earlier clip stays
+            myEngine.Fire(VegasEventID.RenderFinished, new RenderStatusArgs(RenderStatus.Canceled, 0, null));
+            Assert.True(File.Exists(earlier));
         }
 
         [Fact]
