@@ -28,11 +28,11 @@ namespace CalsaVel.RaldaVo.DeviceExp
                     break;
 
                 case "smpte-30":
-                    format = RulerFormat.Time30Drop;
+                    format = RulerFormat.Time30;
                     break;
 
                 case "smpte-30-drop":
-                    format = RulerFormat.Time30;
+                    format = RulerFormat.Time30Drop;
                     break;
 
                 // These have no matching RulerFormat here, so they return None.

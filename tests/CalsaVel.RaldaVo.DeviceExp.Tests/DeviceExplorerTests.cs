@@ -175,6 +175,14 @@ namespace DeviceExpTests
             Assert.Equal(2, clip.VideoFilesOnDevice.Count);
         }
 
+        [Theory]
+        [InlineData("smpte-30", RulerFormat.Time30)]
+        [InlineData("smpte-30-drop", RulerFormat.Time30Drop)]
+        public void XdcamTimecodeNameGivesItsRulerFormat(string name, RulerFormat format)
+        {
+            Assert.Equal(format, XDCAMRulerFormat.FromString(name));
+        }
+
         [Fact]
         public void FolderWithoutACardLayoutIsNoDevice()
         {
