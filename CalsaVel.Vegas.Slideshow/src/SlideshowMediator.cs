@@ -26,7 +26,8 @@ namespace CalsaVel.Vegas.Slideshow
 		{
 			get
 			{
-				// The presets file is read and sorted only once. Read errors are swallowed.
+				// The presets file is read and sorted only once. A file that cannot be read leaves
+				// the list empty.
 				// Validation runs on every access.
 				if ( _effects == null )
 				{
@@ -35,7 +36,7 @@ namespace CalsaVel.Vegas.Slideshow
 						_effects = SlideshowTransitionSet.ReadFromXml( GetTransitionsPath() );
 						_effects.Sort();
 					}
-					catch ( Exception ) { }
+					catch ( Exception ) { _effects = new List<SlideshowTransitionSet>(); }
 				}
 				ValidateEffects();
 				return _effects;

@@ -182,6 +182,22 @@ namespace CalsaVel.Vegas.Slideshow.Tests
         }
 
         [Fact]
+        public void TransitionsFileThatCannotBeReadGivesNoSets()
+        {
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CalsaVel.Vegas.Slideshow.xml");
+            File.WriteAllText(data, "<transitions-list><transition-set>");
+            try
+            {
+                HostEngine engine = new HostEngine();
+                Assert.Empty(new SlideshowMediator(new Vegas(engine.COM)).EffectsList);
+            }
+            finally
+            {
+                File.Delete(data);
+            }
+        }
+
+        [Fact]
         public void PicturesAreAddedSortedAndMoved()
         {
             using (Running run = new Running())
