@@ -91,6 +91,52 @@ namespace Capture001.Tests
 			}
 		}
 
+		/// <summary>The layer's deck under another ID, noting the mode its property pages are asked for.</summary>
+		class PagedDeck : IVideoDeviceInfo
+		{
+			public static readonly Guid ID = new Guid("6a1e0c52-3f7d-4b9a-8c21-5e4d7b0f9a13");
+			readonly DeckDevice myDeck;
+			public DeviceMode PagesMode = DeviceMode.Unloaded;
+			public PagedDeck(DeckDevice deck) { myDeck = deck; }
+			public uint RuntimeID() { return 2; }
+			public void GetDeviceDescription(out string description) { description = "Paged deck"; }
+			public void GetModuleClassID(out Guid classID) { myDeck.GetModuleClassID(out classID); }
+			public void GetDeviceClassID(out Guid classID) { classID = ID; }
+			public bool IsHotSwappable() { return true; }
+			public bool SupportsCapture() { return true; }
+			public bool SupportsPreview() { return false; }
+			public bool SupportsPrint() { return true; }
+			public bool IsAvailable() { return true; }
+			public bool IsBroken() { return false; }
+			public void GetDeckControl(out IDeckControl deckControl) { deckControl = myDeck; }
+			public bool IsSuperDevice() { return false; }
+			public ulong SubDeviceID() { return 0; }
+			public void GetSubDevices(IObjectList list) { }
+			public void GetSubDevice(out IVideoSubDevice subDevice) { subDevice = null; }
+			public void SetSubDevice(IVideoSubDevice subDevice) { }
+			public void GetPropPages(DeviceMode mode, IObjectList pages) { PagesMode = mode; }
+			public void GetProps(DeviceModeFlags modeMask, out ISettings settings) { settings = null; }
+			public void SetProps(DeviceModeFlags modeMask, ISettings settings) { }
+		}
+
+		[Fact]
+		public void DevicePageShowsThePrintSettingsOfTheDevice()
+		{
+			HostEngine engine = new HostEngine();
+			new CalsaVel.Vegas.Vegas(engine.COM);
+			using (VideoDeviceLayer layer = new VideoDeviceLayer(new DeviceHost()))
+			{
+				PagedDeck deck = new PagedDeck(layer.Deck);
+				layer.Devices.Add(deck);
+				CalsaVel.Vegas.PrintWizard wizard = new CalsaVel.Vegas.PrintWizard();
+				wizard.SelectedDeviceID = PagedDeck.ID;
+				ClickThrough(delegate(CalsaVel.Capture.PrintWizard shown, int page) { });
+				((IPrintUI)wizard).DoDialog(layer);
+				Assert.Equal(DeviceMode.Print, deck.PagesMode);
+				wizard.Dispose();
+			}
+		}
+
 		[Fact]
 		public void HostHandsTheWizardItsTestPatternGeneratorAndRecordsTheChosenPreset()
 		{

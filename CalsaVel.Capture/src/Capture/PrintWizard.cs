@@ -550,7 +550,7 @@ namespace CalsaVel.Capture
 				myInitDevicePage = false;
 
 				// create the device selector (no need to pass DeviceSourceSink mode as only devices supporting output will be available for print)
-				myDeviceSelector = new Controls.VideoDeviceSelector( DeviceMode.Source, myController );
+				myDeviceSelector = new Controls.VideoDeviceSelector( DeviceMode.Print, myController );
 				myDeviceSelector.Size = myDevicePage.ClientSize;
 				myDeviceSelector.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top | AnchorStyles.Bottom;
 
