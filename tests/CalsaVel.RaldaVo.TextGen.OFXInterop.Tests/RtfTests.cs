@@ -87,23 +87,16 @@ namespace OFXInteropTests
             Assert.Equal(1.0, b.Lines[0].Spans[2].State.ForegroundAlpha);
         }
 
-        [Fact]
-        public void ColorTableCountsEntriesBySemicolon()
+        [Theory]
+        [InlineData(@"{\colortbl ;\red1\green2\blue3;\red4\green5\blue6}")]
+        [InlineData(@"{\colortbl ;\red1\green2\blue3; \red4\green5\blue6; }")] // spaces between entries add none
+        public void ColorTableCountsEntriesBySemicolon(string rtf)
         {
-            Group g = RtfLibrary.ParseRtf(@"{\colortbl ;\red1\green2\blue3;\red4\green5\blue6}");
+            Group g = RtfLibrary.ParseRtf(rtf);
             var table = RtfLibrary.ColorTable.FromRtf((Group)g.Items[0]);
             Assert.Equal(3, table.Count);
             Assert.Equal(5, table[2].Green);
             Assert.Null(RtfLibrary.ColorTable.FromRtf(g));
-        }
-
-        [Fact]
-        public void SpacesBetweenColorTableEntriesAddNoEntries()
-        {
-            Group g = RtfLibrary.ParseRtf(@"{\colortbl ;\red1\green2\blue3; \red4\green5\blue6; }");
-            var table = RtfLibrary.ColorTable.FromRtf((Group)g.Items[0]);
-            Assert.Equal(3, table.Count);
-            Assert.Equal(5, table[2].Green);
         }
     }
 }
